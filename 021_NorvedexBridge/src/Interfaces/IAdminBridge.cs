@@ -1,0 +1,10 @@
+using Norvedex.Bridge.Models;
+
+namespace Norvedex.Bridge.Interfaces
+{
+    public interface IAdminBridge
+    {
+        JalririoResult GetEnvironments();
+        JalririoResult GetRepositories(string environmentId);
+    }
+}

@@ -1,0 +1,9 @@
+using Norvedex.Bridge.Models;
+
+namespace Norvedex.Bridge.Interfaces
+{
+    public interface IConfigurationBridge
+    {
+        JalririoResult GetConfiguration(string environment);
+    }
+}

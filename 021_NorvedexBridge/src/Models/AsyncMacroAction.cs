@@ -1,0 +1,8 @@
+namespace Norvedex.Bridge.Models
+{
+    public enum AsyncMacroAction
+    {
+        Execute,
+        GetResult,
+    }
+}

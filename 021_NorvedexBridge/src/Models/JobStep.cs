@@ -1,0 +1,9 @@
+namespace Norvedex.Bridge.Models
+{
+    public enum JobStep
+    {
+        Start,
+        GetStatus,
+        GetResult
+    }
+}

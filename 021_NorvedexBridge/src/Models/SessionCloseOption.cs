@@ -1,0 +1,9 @@
+namespace Norvedex.Bridge.Models
+{
+    public enum SessionCloseOption
+    {
+        Keep = 10,
+        Abort = 20,
+        Dispatch = 30
+    }
+}

@@ -1,0 +1,7 @@
+namespace Norvedex.Uas.WindowsAuthenticationService
+{
+    public interface IUserNameConverter
+    {
+        string Convert(string oldFormat);
+    }
+}

@@ -1,0 +1,54 @@
+namespace Norvedex.Macro.API.Drawings
+{
+    /// <summary>
+    /// Each property call goes straight to the native shadow, so no value is cached.
+    /// </summary>
+    public class DrawingShadow : NorvedexCOMObject
+    {
+        public DrawingShadow(object obj) : base(obj)
+        {
+        }
+
+        public int Id
+        {
+            get { return (int)((dynamic)nativeObject).Id; }
+        }
+
+        public int Style
+        {
+            get { return (int)((dynamic)nativeObject).Style; }
+            set { ((dynamic)nativeObject).Style = value; }
+        }
+
+        public int Color
+        {
+            get { return (int)((dynamic)nativeObject).Color; }
+            set { ((dynamic)nativeObject).Color = value; }
+        }
+
+        /// <summary>
+        /// Components are passed as short and forwarded unchanged; any range check is left to the
+        /// native colorSet.
+        /// </summary>
+        public void ColorSet(short alpha, short red, short green, short blue)
+        {
+            ((dynamic)nativeObject).colorSet(alpha, red, green, blue);
+        }
+
+        /// <summary>
+        /// SizeCx and SizeCy are separate native properties, so setting one leaves the other
+        /// unchanged.
+        /// </summary>
+        public int SizeCx
+        {
+            get { return (int)((dynamic)nativeObject).SizeCx; }
+            set { ((dynamic)nativeObject).SizeCx = value; }
+        }
+
+        public int SizeCy
+        {
+            get { return (int)((dynamic)nativeObject).SizeCy; }
+            set { ((dynamic)nativeObject).SizeCy = value; }
+        }
+    }
+}

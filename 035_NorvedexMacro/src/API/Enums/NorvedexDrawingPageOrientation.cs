@@ -1,0 +1,11 @@
+namespace Norvedex.Macro.API.Enums
+{
+    /// <summary>
+    /// Converted by value to the native orientation enum.
+    /// </summary>
+    public enum NorvedexDrawingPageOrientation
+    {
+        Portrait = 0,
+        Landscape
+    }
+}
