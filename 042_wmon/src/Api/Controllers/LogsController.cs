@@ -9,7 +9,6 @@ using System.Web.Http;
 using System.Web.Script.Serialization;
 using wmon.Api.Models;
 using norvedex.tools.common;
-using static norvedex.soap.wa.WAService;
 
 namespace wmon.Api.Controllers
 {

@@ -9,7 +9,6 @@ using System.Net.Http;
 using System.Web.Script.Serialization;
 using System.Text;
 using wmon.Api.Controllers;
-using norvedex.soap.webconcept.Logic;
 using norvedex.tools.common;
 using wmon.Api.Models;
 using System.Web.Configuration;

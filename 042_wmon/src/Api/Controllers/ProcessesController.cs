@@ -75,7 +75,7 @@ namespace wmon.Api.Controllers
                 Node servernode = jsSerializer.Deserialize<List<Node>>(postParams.servernodesEncoded).First();
                 string siteName = Utilities.getMoreAppropriateServerNodeUrl(servernode);
 				// Processing command
-				SupervisorActionResponse supervisorActionResponse = SupervisorCommandService.LaunchCommand(siteName, "webprocesslist");
+				SupervisorActionResponse supervisorActionResponse = SupervisorCommandService.LaunchCommand(siteName, "webprocesslist", null);
 				// This can return "pending" with an operationid. The client then polls
 				// processes/{operationid}/result until it gets a success or an error.
 				transformActionResponse(servernode, supervisorActionResponse, apiResponse);

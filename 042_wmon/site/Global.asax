@@ -1,0 +1,1 @@
+<%@ Application Inherits="wmon.WebApiApplication" Language="C#" %>

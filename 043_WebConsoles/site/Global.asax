@@ -1,0 +1,1 @@
+<%@ Application Inherits="WebConsoles.WebApiApplication" Language="C#" %>
