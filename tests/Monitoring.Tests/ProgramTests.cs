@@ -18,7 +18,7 @@ namespace Monitoring.Tests
 
         public readonly HostedProgram Monitor = HostedProgram.Web("wmon", new Dictionary<string, string>
         {
-            ["downloadTestFilesPath"] = "042_wmon/site/downloadtest",
+            ["downloadTestFilesPath"] = "042_wmon/site/downloadfiles",
         });
 
         public void Dispose()
