@@ -12,10 +12,8 @@ pids=()
 trap 'kill ${pids[@]} 2>/dev/null' EXIT INT TERM
 wait_port() { for _ in $(seq 100); do (echo >/dev/tcp/127.0.0.1/$1) 2>/dev/null && return; sleep 0.1; done; }
 core=stubs/CoreServer/bin/Debug/net48/CoreServer.exe
-if [ -f "$core" ]; then
-  mono "$core" --port 8700 > out/logs/core.log 2>&1 & pids+=($!)
-  wait_port 8700; echo "core stand-in: http://127.0.0.1:8700"
-fi
+mono "$core" --port 8700 > out/logs/core.log 2>&1 & pids+=($!)
+wait_port 8700; echo "core stand-in: http://127.0.0.1:8700"
 apps=()
 for p in "${programs[@]}"; do
   [ -d "out/$p" ] || { echo "unknown program $p (not in out/)" >&2; exit 1; }

@@ -6,7 +6,8 @@ export MONO_IOMAP=all
 dotnet build Norvedex.sln -nologo -v q -clp:ErrorsOnly || { echo "build failed"; echo "0 passed, 1 failed"; exit 1; }
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 passed=0; failed=0
-for dll in tests/*/bin/Debug/net48/*.Tests.dll; do
+for proj in $(grep -oE 'tests[\\/][^"]+\.csproj' Norvedex.sln | tr '\\' /); do
+  name=$(basename "$proj" .csproj); dll="$(dirname "$proj")/bin/Debug/net48/$name.dll"
   out=$(mono "$runner" "$dll" -noshadow 2>&1); code=$?
   echo "$out" | grep -vE '^\s*$'
   line=$(echo "$out" | grep -E 'Total: [0-9]+' | tail -1)
