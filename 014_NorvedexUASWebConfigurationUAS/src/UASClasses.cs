@@ -25,9 +25,8 @@ namespace Norvedex.UAS.Web.Configuration.UAS
     }
 
     /// <summary>
-    /// The dictionary shapes differ: writing produces an object keyed "1", "2" and so on with one
-    /// Cors per key. Reading expects "Url" and "Client" objects keyed by index instead, so the
-    /// output is not read back by this converter.
+    /// Writes and reads the shape the authentication server reads: "Url" and "Client" objects keyed
+    /// by index "1", "2" and so on.
     /// </summary>
     public class CorsListConverter : JsonConverter
     {
@@ -35,11 +34,13 @@ namespace Norvedex.UAS.Web.Configuration.UAS
         {
             var corsList = (List<Cors>)value;
             var i = 1; 
-            JObject corsObject = new JObject();
+            JObject urls = new JObject(), clients = new JObject();
+            JObject corsObject = new JObject { ["Url"] = urls, ["Client"] = clients };
             foreach (var cors in corsList)
             {
                 // Numbering starts at 1 to match the indices that ReadJson looks up.
-                corsObject.Add(i.ToString(), JObject.FromObject(cors));
+                urls.Add(i.ToString(), cors.Url);
+                clients.Add(i.ToString(), cors.Client);
                 i++;
             }
 

@@ -344,7 +344,7 @@ namespace Norvedex.UAS.Web.Configuration.UAS
                 fileInfo.Delete();
             }
 
-            if (version == PublishVersion.Old)
+            if (version == PublishVersion.V770)
             {
                 File.WriteAllText(fileInfo.FullName, JsonConvert.SerializeObject(data));
             }

@@ -93,6 +93,12 @@ namespace Norvedex.UAS.Web.Configuration
 
                 liner.AppendLine(line);
             }
+
+            // The last record has no next record to close it.
+            if (liner.Length > 0)
+            {
+                CheckRecord(liner.ToString(), errors);
+            }
             
             var diagnosticSectionResults = new List<DiagnosticSectionResult>();
 
@@ -179,13 +185,13 @@ namespace Norvedex.UAS.Web.Configuration
             }
             if (record.Contains(" DEBUG ") && record.Contains("SSP : "))
             {
-                // AppendLine adds "\r\n" on .NET Framework, so that and any quotes are stripped to
+                // AppendLine adds the platform's line ending, so that and any quotes are stripped to
                 // leave a bare URL. A later SSP record overwrites an earlier one.
-                _sspUrl = (record.Substring(record.LastIndexOf("SSP : ", StringComparison.Ordinal) + "SSP : ".Length)).Replace("\"", "").Replace("\r\n", "");
+                _sspUrl = (record.Substring(record.LastIndexOf("SSP : ", StringComparison.Ordinal) + "SSP : ".Length)).Replace("\"", "").Replace(Environment.NewLine, "");
             }
             if (record.Contains(" DEBUG ") && record.Contains("SecurityKey : "))
             {
-                _securityKey = (record.Substring(record.LastIndexOf("SecurityKey : ", StringComparison.Ordinal) + "SecurityKey : ".Length)).Replace("\"", "").Replace("\r\n", "");
+                _securityKey = (record.Substring(record.LastIndexOf("SecurityKey : ", StringComparison.Ordinal) + "SecurityKey : ".Length)).Replace("\"", "").Replace(Environment.NewLine, "");
             }
         }
 

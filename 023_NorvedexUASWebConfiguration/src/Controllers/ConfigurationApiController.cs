@@ -69,7 +69,7 @@ namespace Norvedex.UAS.Web.Configuration.Controllers
                 var publisher = PluginContainer.GetInstance<IPublisherProcess>(assembly);
                 var resultPublisher = publisher?.Execute(
                     uasSetting,
-                    ConfigurationManager.AppSettings["JalririoVersion"] == "V2" ? PublishVersion.V2 : PublishVersion.Oci,
+                    ConfigurationManager.AppSettings["JalririoVersion"] == "V2" ? PublishVersion.V770 : PublishVersion.V785,
                     HttpContext.Current.Server.MapPath("~/data/PublishSettings.json"),
                     ConfigurationManager.AppSettings["JalririoVersion"] == "V2" ? HttpContext.Current.Server.MapPath("~/data/config.json") : HttpContext.Current.Server.MapPath("~/data/megasite.ini"));
 
@@ -86,8 +86,8 @@ namespace Norvedex.UAS.Web.Configuration.Controllers
             }
         }
 
-        [System.Web.Mvc.HttpGet]
-        [System.Web.Mvc.Route("file")]
+        [HttpGet]
+        [Route("file")]
         public IHttpActionResult GetFile()
         {
             var myFile = System.IO.File.OpenRead(HttpContext.Current.Server.MapPath(Path));

@@ -12,8 +12,8 @@ namespace Norvedex.UAS.Web.Configuration.Controllers
 
         public ActionResult Diagnose()
         {
-            var errorFilePath = Server.MapPath("../data/errorDefinition.json");
-            var logFilePath = Server.MapPath("../data/uaslogging.log");
+            var errorFilePath = Server.MapPath("~/data/errorDefinition.json");
+            var logFilePath = Server.MapPath("~/data/uaslogging.log");
 
             if (Request.Files["uasLogging"] != null && Request.Files["uasLogging"].ContentLength > 0)
             {

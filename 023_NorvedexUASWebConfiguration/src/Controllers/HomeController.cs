@@ -16,7 +16,7 @@ namespace Norvedex.UAS.Web.Configuration.Controllers
         public ActionResult Download()
         {
             string serverPath = System.Web.HttpContext.Current.Server.MapPath("~/data/data.json");
-            string textData = File.ReadAllText(serverPath);
+            string textData = System.IO.File.ReadAllText(serverPath);
             var uasSettings = JsonConvert.DeserializeObject<UasSetting>(textData);
 
             return View(uasSettings);

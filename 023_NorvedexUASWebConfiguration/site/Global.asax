@@ -1,0 +1,1 @@
+<%@ Application Inherits="Norvedex.UAS.Web.Configuration.MvcApplication" Language="C#" %>
