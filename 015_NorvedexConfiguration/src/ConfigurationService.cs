@@ -130,9 +130,9 @@ namespace Norvedex.Configuration
             CacheProvider = CacheManager.Get(wsConfiguration.CacheInformation.CacheProviderType, wsConfiguration.CacheInformation.Parameter);
 
             // All three sources are enabled at the performance level, not the logger level.
-            Telemetry?.InstanceListener.EnableEvents(ConfigurationEventSource.Instance, wsConfiguration.PerformanceInformation.Level);
-            Telemetry?.InstanceListener.EnableEvents(LoggingEventSource.Instance, wsConfiguration.PerformanceInformation.Level);
-            Telemetry?.InstanceListener.EnableEvents(ErrorEventSource.Instance, wsConfiguration.PerformanceInformation.Level);
+            Telemetry?.InstanceListener.EnableEvents(ConfigurationEventSource.Instance, (System.Diagnostics.Tracing.EventLevel)wsConfiguration.PerformanceInformation.Level);
+            Telemetry?.InstanceListener.EnableEvents(LoggingEventSource.Instance, (System.Diagnostics.Tracing.EventLevel)wsConfiguration.PerformanceInformation.Level);
+            Telemetry?.InstanceListener.EnableEvents(ErrorEventSource.Instance, (System.Diagnostics.Tracing.EventLevel)wsConfiguration.PerformanceInformation.Level);
 
             // Written after the sources are enabled so the telemetry listener can receive it.
             ConfigurationEventSource.Instance.WebserviceFactoryStarted();

@@ -17,7 +17,7 @@ namespace Norvedex.Configuration
             if (log == null)
                 throw new ConfigurationErrorsException("Error with event listener provider : cannot create any instance of " + type);
             log.Parameters = parameter;
-            log.EventLevel = level;
+            log.EventLevel = (System.Diagnostics.Tracing.EventLevel)level;
             log.Initialize();
             return log;
         }

@@ -25,6 +25,10 @@ namespace Norvedex.WebServiceFactory.Models
         {
         }
         
+        public CacheItemElement(string key, string value, TimeSpan lifeTime) : this(key, value, DateTimeOffset.Now.Add(lifeTime))
+        {
+        }
+
         /// <summary>
         /// Culture is optional and stays null when omitted.
         /// </summary>

@@ -10,6 +10,11 @@ namespace Norvedex.WebServiceFactory.Models
         Error,
         Warning,
         Informational,
-        Verbose
+        Verbose,
+        Emerg = LogAlways,
+        Fatal = Critical,
+        Warn = Warning,
+        Info = Informational,
+        Debug = Verbose
     }
 }

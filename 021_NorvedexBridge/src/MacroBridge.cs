@@ -1,7 +1,6 @@
 namespace Norvedex.Bridge
 {
     using Core;
-    using Exceptions;
     using Interfaces;
     using Models;
     using Newtonsoft.Json;

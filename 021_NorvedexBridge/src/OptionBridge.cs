@@ -5,7 +5,6 @@ namespace Norvedex.Bridge
     using Interfaces;
     using Norvedex.Bridge.Models;
     using Newtonsoft.Json;
-    using Exceptions;
 
     public class OptionBridge: IOptionBridge
     {

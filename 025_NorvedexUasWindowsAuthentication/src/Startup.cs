@@ -25,7 +25,7 @@ namespace Norvedex.Uas.WindowsAuthenticationService
             #region Global Parameters
 
             Norvedex.WebServiceFactory.Extensions.Core.PluginContainer.RegisterService<Norvedex.Bridge.Interfaces.IConfigurationBridge>(new Norvedex.Bridge.ConfigurationBridge());
-            Norvedex.WebServiceFactory.Extensions.Core.PluginContainer.RegisterService<Norvedex.WebServiceFactory.Interfaces.IServiceProvider>(new Norvedex.Configuration.ConfigurationService(Norvedex.Configuration.ConfigurationService.ConfigType.AppSettings));
+            Norvedex.WebServiceFactory.Extensions.Core.PluginContainer.RegisterService<Norvedex.WebServiceFactory.Interfaces.IServiceProvider>(new Norvedex.Configuration.ConfigurationService(Norvedex.Configuration.ConfigurationService.ConfigType.Jalririo));
 
             #endregion
 

@@ -58,7 +58,7 @@ namespace Norvedex.UAS.Client.Owin
                 PluginContainer.RegisterService<IAuthenticationBridge>(new AuthenticationBridge());
                 PluginContainer.RegisterService<IServiceProvider>(new ConfigurationService(type));
 
-                if (type == ConfigurationService.ConfigType.Server)
+                if (type == ConfigurationService.ConfigType.Jalririo)
                     PluginContainer.RegisterService<IOptionBridge>(new OptionBridge());
                 else
                     PluginContainer.RegisterService<IOptionBridge>(new OptionBridgeStandalone());

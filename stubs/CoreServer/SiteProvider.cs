@@ -145,14 +145,14 @@ namespace CoreServer
                 return Reply.Text(JsonConvert.SerializeObject(new
                 {
                     AuthenticatedPerson = "", AuthenticatedWebUser = "", AuthenticatedLogin = login ?? "", AuthToken = "",
-                    IsAuthenticated = false, PasswdIsExpired = user != null && user.PasswordExpired ? "1" : "0", Error = error
+                    IsAuthenticated = false, PasswdIsExpired = user != null && user.PasswordExpired, Error = error
                 }), "application/json");
             }
             AuthTicket ticket = string.IsNullOrEmpty(token) ? webAccess.IssueTicket(user, env) : webAccess.FindTicket(token);
             return Reply.Text(JsonConvert.SerializeObject(new
             {
                 AuthenticatedPerson = user.Person, AuthenticatedWebUser = user.WebUser, AuthenticatedLogin = user.Login, AuthToken = ticket.Token,
-                IsAuthenticated = true, PasswdIsExpired = "0", Error = ""
+                IsAuthenticated = true, PasswdIsExpired = false, Error = ""
             }), "application/json");
         }
 

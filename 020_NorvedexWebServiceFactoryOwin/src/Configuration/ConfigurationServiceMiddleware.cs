@@ -19,7 +19,7 @@ namespace Norvedex.WebServiceFactory.Owin.Configuration
             // setting, uses the key-value data store.
             var configurationType = (configurationMode == "Standalone" || configurationMode == "File")
                 ? ConfigurationService.ConfigType.File
-                : ConfigurationService.ConfigType.JalririoKeyValueDataStore;
+                : ConfigurationService.ConfigType.Jalririo;
             var configurationService = new ConfigurationService(configurationType);
             // Initialized first, because InstallPackages registers this service and reads
             // ConfigurationElement through the container right away.
