@@ -23,7 +23,7 @@ namespace Norvedex.Macro {
 		Logger log = new Logger();
 
 		private AssemblyLoader(string baseDirectory = null) {
-			this.baseDirectory = baseDirectory ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..\\dotnet");
+			this.baseDirectory = baseDirectory ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "dotnet");
 			// The handler resolves dependencies of loaded macros by name from the same folders,
 			// with no key check.
 			AppDomain.CurrentDomain.AssemblyResolve += CurrentDomain_AssemblyResolve;

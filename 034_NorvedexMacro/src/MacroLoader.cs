@@ -41,15 +41,14 @@ namespace Norvedex.Macro {
 		/// </summary>
 		internal void WrapNorvedexObjectParameters(object[] args) {
 			// Replaces in place each argument whose declared type is in the Norvedex.Macro.API
-			// namespace with an object built from the raw value by a one-argument constructor. The
+			// namespace with that type's wrapper of the raw value (NorvedexWrapperObject.Cast). The
 			// args array must be at least as long as the parameter list.
 			foreach (var p in parametersByPosition) {
 				// Проверяем, находится ли тип параметра в Norvedex.Macro.API
 				if (p.ParameterType.FullName.StartsWith("Norvedex.Macro.API."))
 					try {
-						// If the type has no fitting constructor, the raw argument is left
-						// unchanged and Invoke receives it as it is.
-						args[p.Position] = Activator.CreateInstance(p.ParameterType, args[p.Position]);
+						// A type that is no wrapper gets the raw argument as it is.
+						args[p.Position] = Norvedex.Macro.API.NorvedexWrapperObject.Cast<object>(p.ParameterType, args[p.Position]);
 					} catch {
 						;
 					}

@@ -68,6 +68,7 @@ namespace CoreServer
 
             Data = CoreData.Load(dataFile);
             webAccess = new WebAccessServer(Data);
+            BridgeMacro.Register(webAccess);
             siteProvider = new SiteProvider(Data, webAccess);
             supervisor = new Supervisor(Data, webAccess);
 

@@ -50,8 +50,7 @@ namespace Norvedex.Macro.API
         {
             get
             {
-                // Returned without any wrapper cast, unlike AddedObject.
-                return NativeNorvedexAdviseToken.Object();
+                return CastIfAny<NorvedexItem>(NativeNorvedexAdviseToken.Object());
             }
         }
 

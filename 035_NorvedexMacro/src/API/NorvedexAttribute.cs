@@ -94,7 +94,7 @@ namespace Norvedex.Macro.API
 
         public string GetTextType(string format)
         {
-            return NativeNorvedexAttribute.TextType[format].ToString();
+            return NativeNorvedexAttribute.get_TextType(format).ToString();
         }
 
         public NorvedexObject DescriptionObject
@@ -115,7 +115,7 @@ namespace Norvedex.Macro.API
         public NorvedexAttribute Translate(NorvedexId languageId)
         {
             // A null languageId passes a null key to Translate instead of throwing here.
-            return CastIfAny<NorvedexAttribute>(NativeNorvedexAttribute.Translate[languageId?.Value]);
+            return CastIfAny<NorvedexAttribute>(NativeNorvedexAttribute.get_Translate(languageId?.Value));
         }
 
         public string TestValue(object value, ValueFormat? format = null)
@@ -126,7 +126,7 @@ namespace Norvedex.Macro.API
         public string GetFormatted(OutputFormat format, string options, object parser = null)
         {
             // parser: a parser object, which is used when formatting numbers, dates and datetime data.
-            return NativeNorvedexAttribute.GetFormated(OutputFormatToString(format), parser, options);
+            return NativeNorvedexAttribute.get_GetFormated(OutputFormatToString(format), parser, options);
         }
 
         public NorvedexPrivateProfile AsPrivateProfile

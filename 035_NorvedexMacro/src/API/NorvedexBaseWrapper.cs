@@ -4,7 +4,7 @@ namespace Norvedex.Macro.API
 {
 	public abstract class NorvedexBaseWrapper
 	{
-		protected object nativeObject;
+		protected dynamic nativeObject;
 
 		public object NativeObject
 		{

@@ -119,7 +119,7 @@ namespace Norvedex.Macro.API
 
         public NorvedexAdviseToken AdviseRegister(NorvedexAdviseTarget target)
         {
-            object ret = NativeNorvedexCollection.AdviseRegister[target.NativeObject];
+            object ret = NativeNorvedexCollection.get_AdviseRegister(target.NativeObject);
             return ret.CastIfAny<NorvedexAdviseToken>();
         }
 

@@ -26,7 +26,7 @@ namespace Norvedex.Macro.API
 		/// </summary>
 		public static NorvedexErrorManager getErrorManager(NorvedexCurrentEnvironment currentEnvironment)
 		{
-			var site = currentEnvironment?.Site();
+			var site = currentEnvironment?.Site;
 			if (site != null)
 			{
 				return new NorvedexErrorManager(site);
@@ -39,7 +39,7 @@ namespace Norvedex.Macro.API
 		/// </summary>
 		public static NorvedexErrorManager getErrorManager(NorvedexRoot root)
 		{
-			var site = root?.CurrentEnvironment()?.Site();
+			var site = root?.CurrentEnvironment?.Site;
 			if (site != null)
 			{
 				return getErrorManager(site);
@@ -52,7 +52,7 @@ namespace Norvedex.Macro.API
 		/// </summary>
 		public static NorvedexErrorManager getErrorManager(NorvedexObject obj)
 		{
-			var site = obj?.GetRoot()?.CurrentEnvironment()?.Site();
+			var site = obj?.Root?.CurrentEnvironment?.Site;
 			if (site != null)
 			{
 				return getErrorManager(site);

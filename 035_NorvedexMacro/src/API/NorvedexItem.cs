@@ -25,7 +25,7 @@ namespace Norvedex.Macro.API
         
         public NorvedexId GetMethodId(string name)
         {
-            return NorvedexId.Create(NativeNorvedexItem.GetMethodID[name]);
+            return NorvedexId.Create(NativeNorvedexItem.get_GetMethodID(name));
         }
 
         public void CallMethod(NorvedexId methodId, object arg1= null, object arg2 = null, object arg3 = null, object arg4 = null, object arg5 = null, object arg6 = null)
@@ -39,12 +39,12 @@ namespace Norvedex.Macro.API
         {
             // Result is wrapped as T through CastIfAny; use the untyped overload for scalar or
             // non-wrapper returns.
-            return CastIfAny<T>(NativeNorvedexItem.CallFunction[(methodId)?.Value, arg1, arg2, arg3, arg4, arg5, arg6]);
+            return CastIfAny<T>(NativeNorvedexItem.get_CallFunction((methodId)?.Value, arg1, arg2, arg3, arg4, arg5, arg6));
         }
         
         public object CallFunction(NorvedexId methodId, object arg1= null, object arg2 = null, object arg3 = null, object arg4 = null, object arg5 = null, object arg6 = null)
         {
-            return NativeNorvedexItem.CallFunction[(methodId)?.Value, arg1, arg2, arg3, arg4, arg5, arg6];
+            return NativeNorvedexItem.get_CallFunction((methodId)?.Value, arg1, arg2, arg3, arg4, arg5, arg6);
         }
         
         public NorvedexObject GetTypeObject()

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using MelvoDor;
-using Norvedex.Macro.API.Shared;
 
 #pragma warning disable 1591    // hide XML comments warning 
 #pragma warning disable 1587    // hide XML comments warning

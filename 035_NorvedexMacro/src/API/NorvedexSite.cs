@@ -1,4 +1,3 @@
-using MelvoDor = NorvedexMacroIntegration.MelvoDor;
 
 namespace Norvedex.Macro.API
 {

@@ -20,7 +20,7 @@ namespace Norvedex.Macro.API
         /// A null id reaches the native CreateNorvedexObject as null; CastIfAny wraps whatever comes
         /// back.
         /// </summary>
-        public NorvedexObject CreateNorvedexObject(NorvedexId objectId) { return this.CastIfAny<NorvedexObject>(NativeNorvedexToolkit.CreateNorvedexObject(objectId != null ? objectId.Value : null)); }
+        public NorvedexObject CreateNorvedexObject(NorvedexId objectId) { return CastIfAny<NorvedexObject>(NativeNorvedexToolkit.CreateNorvedexObject(objectId != null ? objectId.Value : null)); }
         public string FieldId(NorvedexId objectId) { return NativeNorvedexToolkit.FieldID(objectId != null ? objectId.Value : null); }
         public NorvedexId GenerateId() { return NorvedexId.Create(NativeNorvedexToolkit.GenerateID()); }
         /// <summary>

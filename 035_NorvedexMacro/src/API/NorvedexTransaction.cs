@@ -11,7 +11,7 @@ namespace Norvedex.Macro.API
         private MelvoDor.NorvedexTransaction NativeNorvedexTransaction { get { return (MelvoDor.NorvedexTransaction)this.NativeObject; } }
 
         public string Name { get { return NativeNorvedexTransaction.Name; } }
-        public string ObjectId { get { return NativeNorvedexTransaction.ObjectID; } }
+        public string ObjectId { get { return NativeNorvedexTransaction.ObjectID?.ToString(); } }
         public NorvedexUser OwnedUser { get { return CastIfAny<NorvedexUser>(NativeNorvedexTransaction.User); } }       
         public string HostName { get { return this.NativeNorvedexTransaction.HostName; } }       
         public NorvedexDatabase OwnedDatabase { get { return CastIfAny<NorvedexDatabase>(NativeNorvedexTransaction.Database); } }

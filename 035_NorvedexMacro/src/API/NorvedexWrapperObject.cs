@@ -110,6 +110,13 @@ public bool IsMemberName(string memberName)
 return NativeObject.IsMemberName(memberName) == 1;
 }
 
+///<summary>
+///Late binding goes through the native object's own type: a COM object's type dispatches through
+///IDispatch, any other object's binds by reflection, public instance members matched without case
+///as IDispatch matches names. A function is called as a method or read as a property.
+///</summary>
+const BindingFlags LateBound = BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase;
+
 ///<summary>Calls .NET method with optional arguments</summary>
 public void InvokeMethod(string method, params object[] args)
 {
@@ -118,9 +125,9 @@ public void InvokeMethod(string method, params object[] args)
 object Convert(dynamic a) => a is NorvedexWrapperObject obj ? obj.NativeObject : a;
 
 // The method's return value is discarded.
-typeof(object).InvokeMember(
+((object)NativeObject).GetType().InvokeMember(
     method,
-    BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn,
+    BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | LateBound,
     null,
     NativeObject,
     args.Select(a => (object)Convert(a)).ToArray(),
@@ -132,9 +139,9 @@ public T InvokeFunction<T>(string function, params object[] args)
 {
 object Convert(dynamic a) => a is NorvedexWrapperObject obj ? obj.NativeObject : a;
 
-var value = typeof(object).InvokeMember(
+var value = ((object)NativeObject).GetType().InvokeMember(
     function,
-    BindingFlags.InvokeMethod,
+    BindingFlags.InvokeMethod | BindingFlags.GetProperty | LateBound,
     null,
     NativeObject,
     args.Select(a => Convert(a)).ToArray(),
@@ -149,9 +156,9 @@ public T InvokePropertyGet<T>(string property, params object[] args)
 {
 object Convert(dynamic a) => a is NorvedexWrapperObject obj ? obj.NativeObject : a;
 
-var value = typeof(object).InvokeMember(
+var value = ((object)NativeObject).GetType().InvokeMember(
     property,
-    BindingFlags.GetProperty,
+    BindingFlags.GetProperty | LateBound,
     null,
     NativeObject,
     args.Select(a => Convert(a)).ToArray(),
@@ -165,9 +172,9 @@ public void InvokePropertyPut(string property, params object[] args)
 {
 object Convert(dynamic a) => a is NorvedexWrapperObject obj ? obj.NativeObject : a;
 
-typeof(object).InvokeMember(
+((object)NativeObject).GetType().InvokeMember(
     property,
-    BindingFlags.SetProperty,
+    BindingFlags.SetProperty | LateBound,
     null,
     NativeObject,
     args.Select(a => Convert(a)).ToArray(),

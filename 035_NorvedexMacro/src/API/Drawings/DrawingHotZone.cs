@@ -1,12 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
-using Norvedex.Macro.API.Interfaces;
 
 namespace Norvedex.Macro.API.Drawings
 {
     public class DrawingHotZone : NorvedexCOMObject
     {
-        public DrawingHotZone(dynamic obj):base(obj)
+        public DrawingHotZone(dynamic obj):base((object)obj)
         {
             
         }
@@ -20,7 +19,7 @@ namespace Norvedex.Macro.API.Drawings
 
     public class DrawingHotZoneCollection : NorvedexCOMObject, IEnumerable
     {
-        public DrawingHotZoneCollection(dynamic obj) : base(obj)
+        public DrawingHotZoneCollection(dynamic obj) : base((object)obj)
         {
 
         }

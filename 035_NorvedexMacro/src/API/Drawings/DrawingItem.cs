@@ -109,7 +109,7 @@ namespace Norvedex.Macro.API.Drawings
         /// A null native object maps to null here, so callers must check before use instead of
         /// expecting an empty wrapper.
         /// </summary>
-        public NorvedexObject RepositoryObject => nativeObject.RepositoryObject == null ? null : new NorvedexObject(nativeObject.RepositoryObject);
+        public NorvedexObject RepositoryObject => nativeObject.RepositoryObject == null ? null : NorvedexWrapperObject.Cast<NorvedexObject>(nativeObject.RepositoryObject);
         public string Shape { get => nativeObject.Shape as string; set => nativeObject.Shape = value; }
 
         public object GetCollection(string collection)

@@ -6,7 +6,7 @@ namespace Norvedex.Macro.API.Drawings
     /// </summary>
     public class DrawingLink : NorvedexBaseWrapper
     {
-        public DrawingLink(dynamic obj) : base(obj)
+        public DrawingLink(dynamic obj) : base((object)obj)
         {
         }
         public dynamic DirectLegId { get =>  nativeObject.directLegId; }

@@ -6,7 +6,7 @@ namespace Norvedex.Macro.API.Drawings
     /// </summary>
     public class DrawingObject : NorvedexCOMObject
     {
-        public DrawingObject(dynamic obj) : base(obj)
+        public DrawingObject(dynamic obj) : base((object)obj)
         {
         }
 
@@ -227,7 +227,7 @@ namespace Norvedex.Macro.API.Drawings
                 // missing repository object yields null rather than a wrapper around null.
                 if(nativeObject.RepositoryObject != null)
                 {
-                    return new NorvedexObject(nativeObject.RepositoryObject);
+                    return NorvedexWrapperObject.Cast<NorvedexObject>(nativeObject.RepositoryObject);
                 }
 
                 return null;

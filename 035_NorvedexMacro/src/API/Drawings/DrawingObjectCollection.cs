@@ -7,7 +7,7 @@ namespace Norvedex.Macro.API.Drawings
     /// </summary>
     public class DrawingObjectCollection : NorvedexCOMObject, IEnumerable
     {
-        public DrawingObjectCollection(dynamic obj) : base(obj)
+        public DrawingObjectCollection(dynamic obj) : base((object)obj)
         {
         }
 

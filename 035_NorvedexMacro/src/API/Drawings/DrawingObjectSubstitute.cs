@@ -2,7 +2,7 @@ namespace Norvedex.Macro.API.Drawings
 {
     public class DrawingObjectSubstitute : NorvedexBaseWrapper
     {
-        public DrawingObjectSubstitute(dynamic obj) : base(obj)
+        public DrawingObjectSubstitute(dynamic obj) : base((object)obj)
         {
         }
 
@@ -11,7 +11,7 @@ namespace Norvedex.Macro.API.Drawings
             // The native substitute call runs twice, once for the null test and once for the
             // result, so any side effect it has happens twice.
             if (!(nativeObject.substitute(toSubstitute.NativeObject) == null))
-                return new NorvedexObject(nativeObject.substitute(toSubstitute.NativeObject));
+                return NorvedexWrapperObject.Cast<NorvedexObject>(nativeObject.substitute(toSubstitute.NativeObject));
             else
                 return null;
         }

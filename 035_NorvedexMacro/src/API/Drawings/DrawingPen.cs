@@ -5,7 +5,7 @@ namespace Norvedex.Macro.API.Drawings
     /// </summary>
     public class DrawingPen : NorvedexCOMObject
     {
-        public DrawingPen(dynamic obj) : base(obj)
+        public DrawingPen(dynamic obj) : base((object)obj)
         {
         }
 

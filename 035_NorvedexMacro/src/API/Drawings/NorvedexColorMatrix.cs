@@ -1,6 +1,5 @@
 using Norvedex.Macro.API.Drawings;
 using Norvedex.Macro.API.Enums;
-using Norvedex.Macro.API.Exceptions;
 using Norvedex.Macro.API.Utils;
 using System.Diagnostics.CodeAnalysis;
 
@@ -19,12 +18,12 @@ namespace Norvedex.Macro.API.Drawings
         /// </summary>
         public float GetMatrix(short row, short col)
         {
-            return NativeColorMatrix.m[row, col];
+            return NativeColorMatrix.get_m(row, col);
         }
 
         public void SetMatrix(short row, short col, float value)
         {
-            NativeColorMatrix.m[row, col] = value;
+            NativeColorMatrix.set_m(row, col, value);
         }
 
         public void Initialize()

@@ -1,5 +1,7 @@
 using Norvedex.Macro.API.Enums;
 using WeldaRen;
+using NorvedexFilePictureFormat = Norvedex.Macro.API.Enums.NorvedexFilePictureFormat;
+using NorvedexDrawingPageOrientation = Norvedex.Macro.API.Enums.NorvedexDrawingPageOrientation;
 using System;
 
 namespace Norvedex.Macro.API.Drawings
@@ -179,7 +181,7 @@ namespace Norvedex.Macro.API.Drawings
         /// </summary>
         public void ArrangeLayout(LayoutType layoutType, LayoutLineStyle layoutLineStyle)
         {
-            NativeDrawing.ArrangeLayout(layoutType: (int)layoutType, lineStyle: (int)layoutLineStyle);
+            NativeDrawing.ArrangeLayout(layoutType: (int)layoutType, LineStyle: (int)layoutLineStyle);
         }
 
         /// <summary>
@@ -212,7 +214,7 @@ namespace Norvedex.Macro.API.Drawings
         public NorvedexObject GetShapesAndDetails()
             => CastIfAny<NorvedexObject>(NativeDrawing.GetShapesAndDetails);
 
-        public T GetPropertyValue<T>(string property) => Cast<T>(NativeDrawing.get_Prop(property));
+        public T GetPropertyValue<T>(string property) => Cast<T>(typeof(T), NativeDrawing.get_Prop(property));
         
         public void SetPropertyValue(string property, object value) => NativeDrawing.set_Prop(property, value);
 

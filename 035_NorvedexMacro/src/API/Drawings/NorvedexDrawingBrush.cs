@@ -1,5 +1,4 @@
 using Norvedex.Macro.API.Enums;
-using Norvedex.Macro.API.Exceptions;
 using Norvedex.Macro.API.Utils;
 using System;
 
@@ -13,10 +12,10 @@ namespace Norvedex.Macro.API.Drawings
         
         public BrushType Type
         {
-            get => (BrushType)NativeNorvedexDrawingBrush.Type;
+            get => (BrushType)NativeNorvedexDrawingBrush.get_Type();
             // Narrowed to short for the native field, so an enum value beyond short range wraps
             // silently.
-            set => NativeNorvedexDrawingBrush.Type = (short)value;
+            set => NativeNorvedexDrawingBrush.set_Type((short)value);
         }
         
         /// <summary>
@@ -25,8 +24,8 @@ namespace Norvedex.Macro.API.Drawings
         /// </summary>
         public int Color
         {
-            get => NativeNorvedexDrawingBrush.Color;
-            set => NativeNorvedexDrawingBrush.Color = value;
+            get => NativeNorvedexDrawingBrush.get_Color();
+            set => NativeNorvedexDrawingBrush.set_Color(value);
         }
 
         /// <summary>
@@ -49,8 +48,8 @@ namespace Norvedex.Macro.API.Drawings
 
         public int ForegroundHatchColor
         {
-            get => NativeNorvedexDrawingBrush.HatchColorFore;
-            set => NativeNorvedexDrawingBrush.HatchColorFore = value;
+            get => NativeNorvedexDrawingBrush.get_HatchColorFore();
+            set => NativeNorvedexDrawingBrush.set_HatchColorFore(value);
         }
 
         public void SetForegroundHatchColor(short alpha, short red, short green, short blue)
@@ -60,8 +59,8 @@ namespace Norvedex.Macro.API.Drawings
         
         public int BackgroundHatchColor
         {
-            get => NativeNorvedexDrawingBrush.HatchColorBack;
-            set => NativeNorvedexDrawingBrush.HatchColorBack = value;
+            get => NativeNorvedexDrawingBrush.get_HatchColorBack();
+            set => NativeNorvedexDrawingBrush.set_HatchColorBack(value);
         }
         
         public void SetBackgroundHatchColor(short alpha, short red, short green, short blue)
@@ -84,14 +83,14 @@ namespace Norvedex.Macro.API.Drawings
         /// </summary>
         public int LinearGradientColor1
         {
-            get => NativeNorvedexDrawingBrush.LinearGradientColor1;
-            set => NativeNorvedexDrawingBrush.LinearGradientColor1 = value;
+            get => NativeNorvedexDrawingBrush.get_LinearGradientColor1();
+            set => NativeNorvedexDrawingBrush.set_LinearGradientColor1(value);
         }
 
         public int LinearGradientColor2
         {
-            get => NativeNorvedexDrawingBrush.LinearGradientColor2;
-            set => NativeNorvedexDrawingBrush.LinearGradientColor2 = value;
+            get => NativeNorvedexDrawingBrush.get_LinearGradientColor2();
+            set => NativeNorvedexDrawingBrush.set_LinearGradientColor2(value);
         }
         
         public void SetLinearGradientColor1(short alpha, short red, short green, short blue)
@@ -110,8 +109,8 @@ namespace Norvedex.Macro.API.Drawings
         /// </summary>
         public int PathGradientColorBoundary
         {
-            get => NativeNorvedexDrawingBrush.PathGradientColorBoundary;
-            set => NativeNorvedexDrawingBrush.PathGradientColorBoundary = value;
+            get => NativeNorvedexDrawingBrush.get_PathGradientColorBoundary();
+            set => NativeNorvedexDrawingBrush.set_PathGradientColorBoundary(value);
         }
         
         public void SetPathGradientColorBoundary(short alpha, short red, short green, short blue)
@@ -121,8 +120,8 @@ namespace Norvedex.Macro.API.Drawings
         
         public int PathGradientColorCenter
         {
-            get => NativeNorvedexDrawingBrush.PathGradientColorCenter;
-            set => NativeNorvedexDrawingBrush.PathGradientColorCenter = value;
+            get => NativeNorvedexDrawingBrush.get_PathGradientColorCenter();
+            set => NativeNorvedexDrawingBrush.set_PathGradientColorCenter(value);
         }
         
         public void SetPathGradientColorCenter(short alpha, short red, short green, short blue)

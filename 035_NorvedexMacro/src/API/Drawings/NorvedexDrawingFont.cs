@@ -1,4 +1,3 @@
-using Norvedex.Macro.API.Exceptions;
 using Norvedex.Macro.API.Enums;
 using Norvedex.Macro.API.Utils;
 
@@ -18,14 +17,14 @@ namespace Norvedex.Macro.API.Drawings
         
         public int TextColor
         {
-            get => NativeNorvedexDrawingFont.TextColor;
-            set => NativeNorvedexDrawingFont.TextColor = value;
+            get => NativeNorvedexDrawingFont.get_TextColor();
+            set => NativeNorvedexDrawingFont.set_TextColor(value);
         }
         
         public int BackgroundColor
         {
-            get => NativeNorvedexDrawingFont.BackgroundColor;
-            set => NativeNorvedexDrawingFont.BackgroundColor = value;
+            get => NativeNorvedexDrawingFont.get_BackgroundColor();
+            set => NativeNorvedexDrawingFont.set_BackgroundColor(value);
         }
         
         /// <summary>
@@ -43,8 +42,8 @@ namespace Norvedex.Macro.API.Drawings
         /// </summary>
         public int Size
         {
-            get => NativeNorvedexDrawingFont.size;
-            set => NativeNorvedexDrawingFont.size = value;
+            get => NativeNorvedexDrawingFont.get_size();
+            set => NativeNorvedexDrawingFont.set_size(value);
         }
         
         /// <summary>

@@ -1,4 +1,3 @@
-using Norvedex.Macro.API.Exceptions;
 using Norvedex.Macro.API.Utils;
 
 namespace Norvedex.Macro.API.Drawings

@@ -1,4 +1,3 @@
-using Norvedex.Macro.API.Exceptions;
 using Norvedex.Macro.API.Utils;
 using System.Collections;
 using System.Collections.Generic;

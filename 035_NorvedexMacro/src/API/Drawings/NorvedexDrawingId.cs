@@ -1,5 +1,4 @@
 using Norvedex.Macro.API.Enums;
-using Norvedex.Macro.API.Exceptions;
 using Norvedex.Macro.API.Utils;
 
 namespace Norvedex.Macro.API.Drawings

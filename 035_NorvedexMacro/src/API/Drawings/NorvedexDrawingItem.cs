@@ -34,88 +34,87 @@ namespace Norvedex.Macro.API.Drawings
 
     public int Width
     {
-      // Coordinates are reached through the get_ and set_ accessor methods of the interop
-      // interface rather than property syntax. The same pattern applies to all the size and
-      // position members below.
-      get { return NativeNorvedexDrawingItem.get_Width(); }
+      // Coordinates are read through the interop properties and written through their set_
+      // accessor methods. The same pattern applies to all the size and position members below.
+      get { return NativeNorvedexDrawingItem.Width; }
       set { NativeNorvedexDrawingItem.set_Width(value); }
     }    
 
     public int Height
     {
-      get { return NativeNorvedexDrawingItem.get_Height(); }
+      get { return NativeNorvedexDrawingItem.Height; }
       set { NativeNorvedexDrawingItem.set_Height(value); }
     }    
 
     public int Abscissa
     {
-      get { return NativeNorvedexDrawingItem.get_Abscissa(); }
+      get { return NativeNorvedexDrawingItem.Abscissa; }
       set { NativeNorvedexDrawingItem.set_Abscissa(value); }
     }    
 
     public int Ordinate
     {
-      get { return NativeNorvedexDrawingItem.get_Ordinate(); }
+      get { return NativeNorvedexDrawingItem.Ordinate; }
       set { NativeNorvedexDrawingItem.set_Ordinate(value); }
     }    
 
     public int Top
     {
-      get { return NativeNorvedexDrawingItem.get_Top(); }
+      get { return NativeNorvedexDrawingItem.Top; }
       set { NativeNorvedexDrawingItem.set_Top(value); }
     }    
 
     public int Left
     {
-      get { return NativeNorvedexDrawingItem.get_Left(); }
+      get { return NativeNorvedexDrawingItem.Left; }
       set { NativeNorvedexDrawingItem.set_Left(value); }
     }    
 
     public int Right
     {
-      get { return NativeNorvedexDrawingItem.get_Right(); }
+      get { return NativeNorvedexDrawingItem.Right; }
       set { NativeNorvedexDrawingItem.set_Right(value); }
     }    
 
     public int Bottom
     {
-      get { return NativeNorvedexDrawingItem.get_Bottom(); }
+      get { return NativeNorvedexDrawingItem.Bottom; }
       set { NativeNorvedexDrawingItem.set_Bottom(value); }
     }    
 
     public int AbscissaRelative
     {
-      get { return NativeNorvedexDrawingItem.get_AbscissaRelative(); }
+      get { return NativeNorvedexDrawingItem.AbscissaRelative; }
       set { NativeNorvedexDrawingItem.set_AbscissaRelative(value); }
     }    
 
     public int OrdinateRelative
     {
-      get { return NativeNorvedexDrawingItem.get_OrdinateRelative(); }
+      get { return NativeNorvedexDrawingItem.OrdinateRelative; }
       set { NativeNorvedexDrawingItem.set_OrdinateRelative(value); }
     }    
 
     public int TopRelative
     {
-      get { return NativeNorvedexDrawingItem.get_TopRelative(); }
+      get { return NativeNorvedexDrawingItem.TopRelative; }
       set { NativeNorvedexDrawingItem.set_TopRelative(value); }
     }    
 
     public int LeftRelative
     {
-      get { return NativeNorvedexDrawingItem.get_LeftRelative(); }
+      get { return NativeNorvedexDrawingItem.LeftRelative; }
       set { NativeNorvedexDrawingItem.set_LeftRelative(value); }
     }    
 
     public int RightRelative
     {
-      get { return NativeNorvedexDrawingItem.get_RightRelative(); }
+      get { return NativeNorvedexDrawingItem.RightRelative; }
       set { NativeNorvedexDrawingItem.set_RightRelative(value); }
     }    
 
     public int BottomRelative
     {
-      get { return NativeNorvedexDrawingItem.get_BottomRelative(); }
+      get { return NativeNorvedexDrawingItem.BottomRelative; }
       set { NativeNorvedexDrawingItem.set_BottomRelative(value); }
     }    
 

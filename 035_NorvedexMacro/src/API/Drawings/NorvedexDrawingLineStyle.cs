@@ -23,14 +23,14 @@ namespace Norvedex.Macro.API.Drawings
         /// The integer is cast straight to LineStyle with no check, so a native value outside the
         /// enum comes back as an unnamed LineStyle value.
         /// </summary>
-        public LineStyle Style { get { return (LineStyle) NativeNorvedexDrawingLineStyle.Style; } set { NativeNorvedexDrawingLineStyle.Style = (int) value; } }
+        public LineStyle Style { get { return (LineStyle) NativeNorvedexDrawingLineStyle.get_Style(); } set { NativeNorvedexDrawingLineStyle.set_Style((int) value); } }
 
         /// <summary>
         /// Start and end styles pass through as raw integers with no enum mapping.
         /// </summary>
-        public int StartStyle { get { return NativeNorvedexDrawingLineStyle.StartStyle; } set { NativeNorvedexDrawingLineStyle.StartStyle = value; } }
+        public int StartStyle { get { return NativeNorvedexDrawingLineStyle.get_StartStyle(); } set { NativeNorvedexDrawingLineStyle.set_StartStyle(value); } }
 
-        public int EndStyle { get { return NativeNorvedexDrawingLineStyle.EndStyle; } set { NativeNorvedexDrawingLineStyle.EndStyle = value; } }
+        public int EndStyle { get { return NativeNorvedexDrawingLineStyle.get_EndStyle(); } set { NativeNorvedexDrawingLineStyle.set_EndStyle(value); } }
 
         public bool StartOnFrame { get { return NativeNorvedexDrawingLineStyle.StartOnFrame == 1; } set { NativeNorvedexDrawingLineStyle.StartOnFrame = value ? 1 : 0; } }
 

@@ -17,14 +17,14 @@ namespace Norvedex.Macro.API.Drawings
         {
             // The native dash style is a short; the enum and the native value must keep the same
             // numbers for this cast to round-trip.
-            get { return (DashStyle)NativeNorvedexDrawingPen.DashStyle; }
-            set { NativeNorvedexDrawingPen.DashStyle = (short)value; }
+            get { return (DashStyle)NativeNorvedexDrawingPen.get_DashStyle(); }
+            set { NativeNorvedexDrawingPen.set_DashStyle((short)value); }
         }
 
         public int Color
         {
-            get { return NativeNorvedexDrawingPen.Color; }
-            set { NativeNorvedexDrawingPen.Color = value; }
+            get { return NativeNorvedexDrawingPen.get_Color(); }
+            set { NativeNorvedexDrawingPen.set_Color(value); }
         }
         /// <summary>
         /// Sets all four channels in one native call, unlike the packed int taken by Color.
@@ -35,8 +35,8 @@ namespace Norvedex.Macro.API.Drawings
         }
         public int Width
         {
-            get { return NativeNorvedexDrawingPen.Width; }
-            set { NativeNorvedexDrawingPen.Width = value; }
+            get { return NativeNorvedexDrawingPen.get_Width(); }
+            set { NativeNorvedexDrawingPen.set_Width(value); }
         }
     }
 }

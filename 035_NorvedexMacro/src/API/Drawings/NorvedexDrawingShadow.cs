@@ -19,15 +19,15 @@ namespace Norvedex.Macro.API.Drawings
         {
             // Casts between the enum and the native short, so ShadowStyle values must match the
             // native codes.
-            get { return (ShadowStyle)NativeNorvedexDrawingShadow.Style; }
-            set { NativeNorvedexDrawingShadow.Style = (short)value; }
+            get { return (ShadowStyle)NativeNorvedexDrawingShadow.get_Style(); }
+            set { NativeNorvedexDrawingShadow.set_Style((short)value); }
         }
         
 
         public int Color
         {
-            get { return NativeNorvedexDrawingShadow.Color; }
-            set { NativeNorvedexDrawingShadow.Color = value; }
+            get { return NativeNorvedexDrawingShadow.get_Color(); }
+            set { NativeNorvedexDrawingShadow.set_Color(value); }
         }
         /// <summary>
         /// Takes each channel as a short in one native call, as an alternative to setting the
@@ -43,13 +43,13 @@ namespace Norvedex.Macro.API.Drawings
         /// </summary>
         public int SizeCx
         {
-            get { return NativeNorvedexDrawingShadow.SizeCx; }
-            set { NativeNorvedexDrawingShadow.SizeCx = value; }
+            get { return NativeNorvedexDrawingShadow.get_SizeCx(); }
+            set { NativeNorvedexDrawingShadow.set_SizeCx(value); }
         }
         public int SizeCy
         {
-            get { return NativeNorvedexDrawingShadow.SizeCy; }
-            set { NativeNorvedexDrawingShadow.SizeCy = value; }
+            get { return NativeNorvedexDrawingShadow.get_SizeCy(); }
+            set { NativeNorvedexDrawingShadow.set_SizeCy(value); }
         }
     }
 }

@@ -1,4 +1,3 @@
-using Norvedex.Macro.Interop;
 
 namespace Norvedex.Macro.API.Utils
 {
@@ -168,7 +167,7 @@ namespace Norvedex.Macro.API.Utils
         public NorvedexCollection GetDiffResultCollection()
         {
             // CastIfAny wraps the native result as a NorvedexCollection.
-            return this.CastIfAny<NorvedexCollection>(NativeObject.GetDiffResultCollection());
+            return CastIfAny<NorvedexCollection>(NativeObject.GetDiffResultCollection());
         }
 
         /// <summary>
@@ -248,7 +247,7 @@ namespace Norvedex.Macro.API.Utils
 
             public NorvedexCollection MetaClassComparedCollection
             {
-                get { return this.CastIfAny<NorvedexCollection>(NativeObject.GetMetaClassComparedCollection()); }
+                get { return CastIfAny<NorvedexCollection>(NativeObject.GetMetaClassComparedCollection()); }
             }
 
             #endregion

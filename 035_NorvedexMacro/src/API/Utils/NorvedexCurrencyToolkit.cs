@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using Norvedex.Macro.API.Core;
 
 namespace Norvedex.Macro.API.Utils
 {

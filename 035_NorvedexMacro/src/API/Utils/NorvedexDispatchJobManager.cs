@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using Norvedex.Macro.API.Core;
 
 namespace Norvedex.Macro.API.Utils
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Security.Cryptography;
-using Norvedex.Macro.API.Core;
 
 namespace Norvedex.Macro.API.Utils
 {

@@ -1,5 +1,4 @@
 using System;
-using Norvedex.Macro.API.Engine;
 
 namespace Norvedex.Macro.API.Utils
 {

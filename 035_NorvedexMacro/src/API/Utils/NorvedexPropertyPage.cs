@@ -1,9 +1,4 @@
-using Norvedex.Macro.API.Core;
 using Norvedex.Macro.API.Enums;
-using Norvedex.Macro.API.Events;
-using Norvedex.Macro.API.UiAction;
-using Norvedex.Macro.API.Viewport;
-using Norvedex.Macro.API.Components;
 
 namespace Norvedex.Macro.API.Utils
 {

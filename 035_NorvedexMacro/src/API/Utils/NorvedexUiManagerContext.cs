@@ -1,4 +1,3 @@
-using Mascot.Runtime.InternalObjects;
 
 namespace Norvedex.Macro.API.Utils
 {

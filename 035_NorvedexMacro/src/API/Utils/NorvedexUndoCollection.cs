@@ -1,4 +1,3 @@
-using Mascot.Runtime;
 
 namespace Norvedex.Macro.API.Utils
 {

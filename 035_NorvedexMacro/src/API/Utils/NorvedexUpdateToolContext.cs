@@ -1,4 +1,3 @@
-using Norvedex.Macro.Utils;
 
 namespace Norvedex.Macro.API.Utils
 {

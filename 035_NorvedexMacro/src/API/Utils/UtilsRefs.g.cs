@@ -2,7 +2,7 @@ namespace Norvedex.Macro.API.Utils {
     /// <summary>
     /// Represent a collection of <see cref="NorvedexSynchronization"/>
     /// </summary>
-    public class NorvedexSynchronizations : Norvedex.Macro.API.NorvedexWrapperObject, Norvedex.Macro.API.INorvedexCollectionOfElementsWithId<NorvedexSynchronization> {
+    public class NorvedexSynchronizations : Norvedex.Macro.API.NorvedexWrapperObject, Norvedex.Macro.API.Utils.INorvedexCollectionOfElementsWithId<NorvedexSynchronization> {
         /// <summary>
         /// Item at index
         /// </summary>
