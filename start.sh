@@ -19,5 +19,5 @@ for p in "${programs[@]}"; do
   [ -d "out/$p" ] || { echo "unknown program $p (not in out/)" >&2; exit 1; }
   apps+=("/$p=out/$p")
 done
-mono stubs/WebHost/bin/Debug/net48/WebHost.exe --port 8800 "${apps[@]}" 2>&1 | tee out/logs/webhost.log & pids+=($!)
+mono stubs/WebHost/bin/Debug/net48/WebHost.exe --port 8800 "${apps[@]}" > >(tee out/logs/webhost.log) 2>&1 & pids+=($!)
 wait

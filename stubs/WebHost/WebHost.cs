@@ -66,7 +66,7 @@ namespace WebHost
             var response = context.Response;
             try
             {
-                string path = context.Request.Url.AbsolutePath;
+                string path = context.Request.Url.LocalPath;
                 var app = apps.FirstOrDefault(a => path.Equals(a.Key, StringComparison.OrdinalIgnoreCase)
                     || path.StartsWith(a.Key + "/", StringComparison.OrdinalIgnoreCase));
                 if (app.Value == null)

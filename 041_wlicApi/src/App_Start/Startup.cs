@@ -1,4 +1,5 @@
 using Owin;
+using System.Web.Http;
 
 namespace wlic.Api.App_Start
 {
@@ -6,6 +7,9 @@ namespace wlic.Api.App_Start
     {
         public void Configuration(IAppBuilder app)
         {
+            var config = new HttpConfiguration();
+            config.MapHttpAttributeRoutes();
+            app.UseWebApi(config);
         }
     }
 }
