@@ -22,5 +22,21 @@ namespace StackExchange.Redis.Extensions.Core
         bool Add<T>(string key, T value, TimeSpan expiresIn);
 
         IEnumerable<string> SearchKeys(string pattern);
+
+        bool SetAdd(string memberName, string key);
+
+        string[] SetMember(string memberName);
+
+        bool SetRemove(string memberName, string key);
+
+        bool HashSet<T>(string hashKey, string key, T value);
+
+        T HashGet<T>(string hashKey, string key);
+
+        Dictionary<string, T> HashGet<T>(string hashKey, IEnumerable<string> keys);
+
+        Dictionary<string, T> HashGetAll<T>(string hashKey);
+
+        bool HashDelete(string hashKey, string key);
     }
 }

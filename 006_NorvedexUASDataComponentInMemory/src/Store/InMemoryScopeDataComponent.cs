@@ -19,7 +19,7 @@ namespace Norvedex.UAS.DataComponent.InMemory.Store
         /// </summary>
         public Task<IEnumerable<Scope>> FindScopesAsync(IEnumerable<string> scopeNames)
         {
-            return Task.FromResult(Cache.GetValues(scopeNames).Values.Cast<Scope>());
+            return Task.FromResult(Cache.GetValues(scopeNames)?.Values.Cast<Scope>() ?? Enumerable.Empty<Scope>());
         }
 
         public Task<IEnumerable<Scope>> GetScopesAsync(bool publicOnly)

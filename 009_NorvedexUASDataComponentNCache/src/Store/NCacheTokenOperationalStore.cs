@@ -62,7 +62,7 @@ namespace Norvedex.UAS.DataComponent.NCache.Store
             // them later.
             if (item.Expiry.ToUniversalTime() > DateTimeOffset.UtcNow)
             {
-                _cache.Insert(BuildKey(item), item);
+                _cache.Insert(BuildKey(item), item, new[] { new Tag(BuildSubjectKey(item.SubjectId)) });
                 // The subject key holds only the last token written for that subject.
                 _cache.Insert(BuildSubjectKey(item.SubjectId), item);
             }
@@ -75,8 +75,8 @@ namespace Norvedex.UAS.DataComponent.NCache.Store
 
         public IEnumerable<Token> GetAll(string subject)
         {
-            // Looks up by a tag named after the subject, and Insert here sets no tags.
-            var items = _cache.GetByTag(new Tag(subject));
+            // Looks up by the subject tag Insert gives each token.
+            var items = _cache.GetByTag(new Tag(BuildSubjectKey(subject)));
            
             if (items == null)
             {
