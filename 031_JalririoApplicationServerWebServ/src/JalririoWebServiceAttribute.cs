@@ -14,19 +14,19 @@ namespace Jalririo.ApplicationServer.WebServices
             // A null or empty route is rejected before any lowercasing or trimming.
             if (string.IsNullOrEmpty(route)) throw new ArgumentNullException(nameof(route) + " is required");
 
-            // Lowercased so that routes differ only by letters, not by case.
-            route = route.ToLowerInvariant();
-            // Route is stored here with leading and trailing slashes removed.
-            Route = route.Trim('/');
+            // Lowercased so that routes differ only by letters, not by case, with leading and
+            // trailing slashes removed.
+            route = route.ToLowerInvariant().Trim('/');
 
-            // This check uses the lowercased value as passed in, without trimming slashes.
+            // Route is stored without its "api/" prefix.
             if (route.StartsWith("api/")) route = route.Substring(4);
             if (string.IsNullOrEmpty(route)) throw new ArgumentNullException(nameof(route) + " is require and does not start with /api/ or api/.");
+            Route = route;
 
             // A null profile list is stored as null; the default "*" goes through the split.
             if (authorizedProfiles != null)
             {
-                authorizedProfiles = string.Concat(
+                authorizedProfiles = string.Join(",",
                     authorizedProfiles
                         .Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                         .Select(s => s.Trim())

@@ -19,7 +19,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
         public override Task<JalririoResponse> Execute(QuestionnaireInfo questionnaireInfo)
         {
             Macro mac = new Macro();
-            INorvedexRoot root = new RealNorvedexRoot(JalririoContext.NativeRoot.Cast<Norvedex.Macro.API.NorvedexRoot>());
+            INorvedexRoot root = new RealNorvedexRoot(NorvedexWrapperObject.Cast<Norvedex.Macro.API.NorvedexRoot>(JalririoContext.NativeRoot));
             string result;
             mac.CallMacro(root, questionnaireInfo, out result);
 

@@ -25,7 +25,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
             // The macro fills result through an out parameter, and FormatResult turns that string
             // into the HTTP response.
             Macro mac = new Macro();
-            INorvedexRoot root = new RealNorvedexRoot(JalririoContext.NativeRoot.Cast<Norvedex.Macro.API.NorvedexRoot>());
+            INorvedexRoot root = new RealNorvedexRoot(NorvedexWrapperObject.Cast<Norvedex.Macro.API.NorvedexRoot>(JalririoContext.NativeRoot));
             string result;
             mac.CallMacro(root, questionnaireInfo, out result);
 

@@ -7,7 +7,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
     /// Adapts the native enumerator by casting each element to NorvedexObject and wrapping it. A new
     /// wrapper is built on every read of Current.
     /// </summary>
-    internal class NativeCollectionEnumerator : IEnumerator
+    internal class NativeCollectionEnumerator : System.Collections.Generic.IEnumerator<INorvedexObject>
     {
         private IEnumerator _Enumerator;
 
@@ -23,6 +23,8 @@ namespace Jalririo.Service.Questionnaire.Mapping
                 return new RealNorvedexObject(NorvedexWrapperObject.Cast<NorvedexObject>(_Enumerator.Current));
             }
         }
+
+        INorvedexObject System.Collections.Generic.IEnumerator<INorvedexObject>.Current => this.Current;
 
         object IEnumerator.Current
         {

@@ -3,7 +3,7 @@ using Norvedex.Macro.API;
 
 namespace Jalririo.Service.Questionnaire.Mapping
 {
-    public interface INorvedexCollection : INorvedexItem, System.Collections.IEnumerable
+    public interface INorvedexCollection : INorvedexItem, System.Collections.Generic.IEnumerable<INorvedexObject>
     {
         int Count { get; }
         INorvedexObject Item(int index);
@@ -53,7 +53,9 @@ namespace Jalririo.Service.Questionnaire.Mapping
             return new RealNorvedexCollection(this.RealCollection.Filter(filter));
         }
 
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+
+        public System.Collections.Generic.IEnumerator<INorvedexObject> GetEnumerator()
         {
             // foreach yields RealNorvedexObject wrappers, so each element can be cast to INorvedexObject.
             return new NativeCollectionEnumerator(this.RealCollection.GetEnumerator());

@@ -69,6 +69,7 @@ namespace CoreServer
             Data = CoreData.Load(dataFile);
             webAccess = new WebAccessServer(Data);
             BridgeMacro.Register(webAccess);
+            QuestionnaireMacro.Register(webAccess);
             siteProvider = new SiteProvider(Data, webAccess);
             supervisor = new Supervisor(Data, webAccess);
 
@@ -148,6 +149,7 @@ namespace CoreServer
             {
                 return CheckKey(call) ?? webAccess.Handle(service, call);
             }
+            if (ApplicationServer.Routes(path)) return ApplicationServer.Handle(call, webAccess);
             return Reply.Text("Not found: " + path, "text/plain", 404);
         }
 

@@ -42,24 +42,29 @@ namespace CoreServer.RepositoryObjects
 
         public bool SameID(object id) => Data != null && Ids.Key(Data.Id) == Ids.Key(id);
 
-        /// <summary>The object's name; with format NONAME, its id when it has no name.</summary>
+        /// <summary>The object's name, or its id ("~" and its key) when it has no name; with format NONAME, its id.</summary>
         public string NorvedexField(object format = null)
         {
             var name = Value(NameProperty);
-            return !string.IsNullOrEmpty(name) || !string.Equals(format as string, "NONAME", StringComparison.OrdinalIgnoreCase)
-                ? name : "~" + Ids.Key(Data?.Id);
+            return string.IsNullOrEmpty(name) || string.Equals(format as string, "NONAME", StringComparison.OrdinalIgnoreCase)
+                ? "~" + Ids.Key(Data?.Id) : name;
         }
 
         const string NameProperty = "~210000000900[Name]";
+
+        const string IdAbsProperty = "310000000D00";
 
         public object GetPropID(object name) => Store.Metamodel.Properties.FirstOrDefault(p => Ids.Same(p.Id, name))?.Id;
 
         public object GetCollectionID(object name) => Store.Metamodel.Links.FirstOrDefault(l => Ids.Same(l.Id, name))?.Id;
 
-        /// <summary>A property value: as stored in the internal and physical formats, as text in the others.</summary>
+        /// <summary>
+        /// A property value: as stored in the internal and physical formats, as text in the others; the
+        /// property _idAbs is the object's key.
+        /// </summary>
         public object GetProp(object propertyId, string format = null)
         {
-            var value = Property(propertyId);
+            var value = Ids.Key(propertyId) == IdAbsProperty ? Ids.Key(Data?.Id) : Property(propertyId);
             if (value == null || value.Type == JTokenType.Null)
                 return "";
             if (IsInternal(format))
@@ -73,6 +78,8 @@ namespace CoreServer.RepositoryObjects
                 throw new InvalidOperationException("The object does not exist.");
             var key = Data.Properties.Keys.FirstOrDefault(k => Ids.Same(k, propertyId))
                 ?? Store.Metamodel.Properties.FirstOrDefault(p => Ids.Same(p.Id, propertyId))?.Id
+                // A repository object may serve as a property: a questionnaire's answer holds its value on the node.
+                ?? Root.GetObjectFromID(propertyId).Data?.Id
                 ?? throw new ArgumentException(propertyId + " is not a property of the metamodel.");
             Data.Properties[key] = value == null ? JValue.CreateNull() : JToken.FromObject(IsInternal(format) ? value : value.ToString());
         }
@@ -113,8 +120,12 @@ namespace CoreServer.RepositoryObjects
 
         public NativeObject GetTypeObject() => GetClassObject();
 
-        /// <summary>The physical type: the description of the object's class, or of the given metaclass.</summary>
-        public NativeObject GetType(object metaclassId = null) => Root.GetClassDescription(metaclassId ?? Data?.Class);
+        /// <summary>
+        /// The object as its physical type (an object of the stand-in has one class): itself, or with a
+        /// metaclass, itself when it is of that class and no object otherwise.
+        /// </summary>
+        public NativeObject GetType(object metaclassId = null) =>
+            metaclassId == null || Ids.Same(Data?.Class, metaclassId) ? this : new NativeObject(Root, null);
 
         public void Delete(string options = null)
         {
@@ -167,6 +178,9 @@ namespace CoreServer.RepositoryObjects
         public NativeObject GetObjectFromID(object id) =>
             new NativeObject(this, Objects.FirstOrDefault(o => Ids.Key(o.Id) == Ids.Key(id)));
 
+        /// <summary>An object by its path; the stand-in's paths are absolute ids.</summary>
+        public NativeObject GetObjectFromPath(object path) => GetObjectFromID(path);
+
         /// <summary>
         /// A selection query: "Select Class [Where Property = "value"]" (Like compares with * as wildcard),
         /// the class and property by absolute id, [Name] or name. An empty query gives an empty selection.
@@ -199,7 +213,7 @@ namespace CoreServer.RepositoryObjects
             @"^\s*select\s+(?<class>\[[^\]]+\]|~.{12}(\[[^\]]*\])?|\w+)(\s+where\s+(?<property>\[[^\]]+\]|~.{12}(\[[^\]]*\])?|\w+)\s*(?<op>=|like)\s*""(?<value>[^""]*)"")?\s*$",
             RegexOptions.IgnoreCase);
 
-        static string Unbracket(string reference) => reference.StartsWith("[") ? reference.Substring(1, reference.Length - 2) : reference;
+        internal static string Unbracket(string reference) => reference.StartsWith("[") ? reference.Substring(1, reference.Length - 2) : reference;
 
         /// <summary>On the root, a metaclass id gives all objects of that class; a link, the root's own collection.</summary>
         public override NativeCollection GetCollection2(object linkId, object sort1 = null, object sort2 = null, object sort3 = null,
@@ -232,6 +246,9 @@ namespace CoreServer.RepositoryObjects
         public void NorvedexCommit() => Store.Save();
 
         public void NorvedexRollback() => Store.Reload();
+
+        /// <summary>The undo collection of a series of updates (Start, Stop, Abort).</summary>
+        public NativeUndo CreateUndoCollection() => new NativeUndo(this);
 
         /// <summary>Enters a privileged (updating) context; LeavePrivilege leaves it.</summary>
         public object EnterPrivilege(string description) => ++privileges;
@@ -275,6 +292,8 @@ namespace CoreServer.RepositoryObjects
         internal readonly List<string> Members;
         internal readonly NativeObject Owner;
         readonly string defaultClass;
+        /// <summary>The collection a typed part of a collection (GetType) belongs to: what joins or leaves it does too.</summary>
+        NativeCollection whole;
 
         internal NativeCollection(NativeRoot root, List<string> ids, NativeObject owner, string defaultClass)
         {
@@ -307,36 +326,50 @@ namespace CoreServer.RepositoryObjects
         /// <summary>The items of the given class (or whose name matches a filter "Class" or "[Class]").</summary>
         public NativeCollection GetType(object filter)
         {
-            var reference = filter?.ToString().Trim('[', ']');
+            var reference = NativeRoot.Unbracket(filter?.ToString() ?? "");
             var ids = Members.Where(id => Ids.Same(At(id).Data?.Class, reference)).ToList();
-            return new NativeCollection(Root, ids, null, reference);
+            return new NativeCollection(Root, ids, Owner, reference) { whole = this };
+        }
+
+        void Join(string id)
+        {
+            if (!Members.Contains(id))
+                Members.Add(id);
+            whole?.Join(id);
         }
 
         public NativeCollection GetType2(object typeId) => GetType(typeId);
 
-        /// <summary>Adds an existing object, by id, to the collection.</summary>
+        /// <summary>Adds an existing object, by id or by its field (its name), to the collection.</summary>
         public NativeObject Add2(object objectId, object propertyId = null)
         {
             var item = Root.GetObjectFromID(objectId);
             if (item.Data == null)
+                item = new NativeObject(Root, Root.Objects.FirstOrDefault(o => new NativeObject(Root, o).NorvedexField() == objectId?.ToString()));
+            if (item.Data == null)
                 throw new ArgumentException(objectId + " is not an object of the repository.");
-            if (!Members.Contains(item.Data.Id))
-                Members.Add(item.Data.Id);
+            Join(item.Data.Id);
             item.Source = this;
             return item;
         }
 
         public NativeObject Add(object objectId, object propertyId = null) => Add2(objectId, propertyId);
 
-        /// <summary>Creates an object of the given class (the collection's by default) with (property, value) pairs, and adds it.</summary>
-        public NativeObject Create2(object classId = null, object property1 = null, object value1 = null, object property2 = null,
+        /// <summary>
+        /// Creates an object of the collection's class, given its id ("~" and its key) or its name, with
+        /// (property, value) pairs, and adds it.
+        /// </summary>
+        public NativeObject Create2(object idOrName = null, object property1 = null, object value1 = null, object property2 = null,
             object value2 = null, object parameter6 = null)
         {
-            var metaclass = Root.Store.Metamodel.Classes.FirstOrDefault(c => Ids.Same(c.Id, classId ?? defaultClass))
-                ?? throw new ArgumentException((classId ?? defaultClass) + " is not a class of the metamodel.");
-            var data = new StoredObject { Id = Ids.Generate(), Class = metaclass.Id };
+            var metaclass = Root.Store.Metamodel.Classes.FirstOrDefault(c => Ids.Same(c.Id, defaultClass))
+                ?? throw new ArgumentException(defaultClass + " is not a class of the metamodel.");
+            var given = idOrName?.ToString() ?? "";
+            var data = new StoredObject { Id = given.StartsWith("~") ? Ids.Key(given) : Ids.Generate(), Class = metaclass.Id };
+            if (given != "" && !given.StartsWith("~"))
+                data.Properties["~210000000900[Name]"] = given;
             Root.Objects.Add(data);
-            Members.Add(data.Id);
+            Join(data.Id);
             var created = At(data.Id);
             if (property1 != null)
                 created.SetProp(property1, value1, "ASCII");
@@ -345,8 +378,17 @@ namespace CoreServer.RepositoryObjects
             return created;
         }
 
-        public NativeObject Create(object classId = null, object property1 = null, object value1 = null, object property2 = null,
-            object value2 = null, object parameter6 = null) => Create2(classId, property1, value1, property2, value2, parameter6);
+        public NativeObject Create(object idOrName = null, object property1 = null, object value1 = null, object property2 = null,
+            object value2 = null, object parameter6 = null) => Create2(idOrName, property1, value1, property2, value2, parameter6);
+
+        /// <summary>Calls a function of the collection by its method id, that is by the function's name.</summary>
+        public object CallFunction(object methodId, object argument1 = null, object argument2 = null, object argument3 = null,
+            object argument4 = null, object argument5 = null, object argument6 = null) =>
+            Dispatch(Ids.Name(methodId), DispatchKind.Method, new[] { argument1, argument2, argument3, argument4, argument5, argument6 }
+                .Select(a => a ?? System.Reflection.Missing.Value).ToArray());
+
+        /// <summary>The wizard that creates an object of the collection's class.</summary>
+        public NativeWizard InstanceCreator() => NativeWizard.For(this);
 
         /// <summary>Inserts an object, or every object of a collection.</summary>
         public void Insert(object toInsert)
@@ -360,6 +402,7 @@ namespace CoreServer.RepositoryObjects
         {
             var key = Ids.Key(item is NativeObject o ? o.Data?.Id : item);
             Members.RemoveAll(id => Ids.Key(id) == key);
+            whole?.Remove(item);
         }
 
         /// <summary>Sorts by (direction, property) pairs: direction 1 ascending, -1 descending.</summary>

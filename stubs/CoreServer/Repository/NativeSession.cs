@@ -32,6 +32,10 @@ namespace CoreServer.RepositoryObjects
 
         public string GetUserOption(string sectionName, string keyName) =>
             Data.UserOptions.TryGetValue(sectionName, out var section) && section.TryGetValue(keyName, out var value) ? value : "";
+
+        /// <summary>A macro of the repository by its id; null when there is none.</summary>
+        public object GetMacro(string macroName) =>
+            Ids.Same(QuestionnaireObjectsMacro.Id, macroName) ? new QuestionnaireObjectsMacro() : null;
     }
 
     public class NativeSite : Automation

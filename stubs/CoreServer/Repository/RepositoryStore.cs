@@ -143,12 +143,12 @@ namespace CoreServer.RepositoryObjects
             return match.Success ? match.Groups["name"].Value : id?.ToString();
         }
 
-        /// <summary>True when a reference (an absolute id, a key or a name) names the item with this id.</summary>
+        /// <summary>True when a reference (an absolute id, a key or a name) names the item with this id; an absolute id names it by its key alone.</summary>
         public static bool Same(string id, object reference)
         {
             if (reference == null || id == null)
                 return false;
-            return Key(id) == Key(reference) || string.Equals(Name(id), Name(reference), StringComparison.OrdinalIgnoreCase);
+            return Key(id) == Key(reference) || !Absolute.IsMatch(reference.ToString()) && string.Equals(Name(id), Name(reference), StringComparison.OrdinalIgnoreCase);
         }
 
         static readonly Random random = new Random();
@@ -158,6 +158,13 @@ namespace CoreServer.RepositoryObjects
         {
             lock (random)
                 return new string(Enumerable.Range(0, 12).Select(_ => Alphabet[random.Next(Alphabet.Length)]).ToArray());
+        }
+
+        /// <summary>A key of twelve digits, the same as the id's numeric form.</summary>
+        public static string GenerateNumeric()
+        {
+            lock (random)
+                return random.Next(100000, 1000000).ToString() + random.Next(0, 1000000).ToString("D6");
         }
     }
 }
