@@ -31,14 +31,14 @@ public class Settings
 	public String declaredAuthority = "";
 
 	/// <summary>
-	/// Reads genctx.xml from sPath. A backslash is added to sPath if missing. An empty sPath would
+	/// Reads genctx.xml from sPath. A directory separator is added to sPath if missing. An empty sPath would
 	/// throw at the index check.
 	/// </summary>
 	public Settings(string sPath)
 	{
 		// define genctx path
-		if(sPath.LastIndexOf('\\') < sPath.Length - 1)
-			sPath += '\\';
+		if(sPath.LastIndexOf(Path.DirectorySeparatorChar) < sPath.Length - 1)
+			sPath += Path.DirectorySeparatorChar;
 		
 		sPath += "genctx.xml";
 		

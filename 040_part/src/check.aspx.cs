@@ -58,7 +58,7 @@ public partial class check : System.Web.UI.Page
                         {
                             // Consecutive shortages are counted per session and reset to zero by
                             // the first check with enough resources.
-                            Session["checkRessourcesFailures"] = (int)Session["checkRessourcesFailures"] + 1;
+                            Session["checkRessourcesFailures"] = (int)(Session["checkRessourcesFailures"] ?? 0) + 1;
                         }
                         else
                         {
@@ -67,7 +67,7 @@ public partial class check : System.Web.UI.Page
                     }
                     else 
                     {
-                        Session["checkRessourcesFailures"] = (int)Session["checkRessourcesFailures"] + 1;
+                        Session["checkRessourcesFailures"] = (int)(Session["checkRessourcesFailures"] ?? 0) + 1;
                     }
                     if ((int)Session["checkRessourcesFailures"] >= maxFailures)
                         Response.Write("FAIL - Not enough ressources " + (int)Session["checkRessourcesFailures"] + " times in a row.");

@@ -64,6 +64,9 @@ namespace CoreServer
     {
         public string Id { get; set; }
         public string Name { get; set; }
+        /// <summary>Languages of the repository's data and of the interface (language ids).</summary>
+        public string DataLanguage { get; set; }
+        public string GuiLanguage { get; set; }
         public List<RepositoryObject> Objects { get; set; } = new List<RepositoryObject>();
     }
 
@@ -72,6 +75,8 @@ namespace CoreServer
         public string Id { get; set; }
         public string Type { get; set; }
         public string Name { get; set; }
+        /// <summary>The desktop an application opens on.</summary>
+        public string Desktop { get; set; }
     }
 
     public class Profile
@@ -79,6 +84,8 @@ namespace CoreServer
         public string Id { get; set; }
         public string Name { get; set; }
         public bool Testable { get; set; }
+        /// <summary>Access mode of the profile's sessions: RW (read-write) or RO (read-only).</summary>
+        public string AccessMode { get; set; } = "RW";
     }
 
     public class User
@@ -89,6 +96,11 @@ namespace CoreServer
         public string Person { get; set; }
         public string PersonName { get; set; }
         public bool PasswordExpired { get; set; }
+        /// <summary>Token of the activation link of an account to activate (or whose password was recovered).</summary>
+        public string ActivationToken { get; set; }
+        public string SecurityQuestion { get; set; }
+        public string SecurityAnswer { get; set; }
+        public bool AcceptedPolicy { get; set; }
         public List<string> Environments { get; set; } = new List<string>();
         public List<string> Profiles { get; set; } = new List<string>();
     }

@@ -51,6 +51,7 @@ namespace CoreServer
         public static CoreData Data;
         public static int Port;
         public static string BaseUrl => "http://127.0.0.1:" + Port;
+        public static string Version => typeof(Program).Assembly.GetName().Version.ToString();
 
         static SiteProvider siteProvider;
         static WebAccessServer webAccess;
@@ -70,6 +71,7 @@ namespace CoreServer
             webAccess = new WebAccessServer(Data);
             BridgeMacro.Register(webAccess);
             QuestionnaireMacro.Register(webAccess);
+            SiteGenerators.Register(webAccess, Data);
             siteProvider = new SiteProvider(Data, webAccess);
             supervisor = new Supervisor(Data, webAccess);
 

@@ -1,6 +1,7 @@
 // Stand-in for the core product's site provider (/NorvedexSSP/{service}.mgsp): environments,
-// repositories, macros (sign-in, testable profiles), site options, the web access node, session
-// lookup, supervision events, service commands (checks, UAS certificate, performance test results),
+// repositories, macros (sign-in, testable profiles, the web user's mapping, privacy policy, account
+// and password check), site options, the web access node, session lookup and closing, supervision
+// events, service commands (checks, version, UAS certificate, performance test results),
 // diagnostics and jobs (performance tests).
 using System;
 using System.Collections.Generic;
@@ -21,6 +22,10 @@ namespace CoreServer
         const string SignInMacro = "7426764A4DC10C5E";
         const string TestableProfilesMacro = "zzVyBCVHMDRG";
         const string PerformanceTestMacro = "5NnPNVs6M92U";
+        const string MappingMacro = "7CF97DDE4E0D22F8";
+        const string PrivacyMacro = "7FF183FF4F211A5F";
+        const string AccountMacro = "0A26344F4FCEF856";
+        const string PasswordCheckMacro = "0A4F0BB14F904E13";
 
         readonly CoreData data;
         readonly WebAccessServer webAccess;
@@ -52,7 +57,13 @@ namespace CoreServer
                 [SignInMacro] = SignIn,
                 [TestableProfilesMacro] = (c, env, body) => Reply.Text(JsonConvert.SerializeObject(
                     env.Profiles.Where(p => p.Testable).Select(p => new { id = p.Id, name = p.Name })), "application/json"),
+                [MappingMacro] = Mapping,
+                [PrivacyMacro] = (c, env, body) => Privacy(body),
+                [AccountMacro] = (c, env, body) => Account(c, env, body, null),
+                [PasswordCheckMacro] = (c, env, body) => CheckPassword(c, body),
             };
+            // The account macro also runs in a web access session, for the session's user.
+            webAccess.Generators[AccountMacro] = (sc, generator, dataObject) => Account(sc.Call, sc.Session.Environment, sc.User, sc.Session.User);
             JobMacros = new Dictionary<string, Func<Job, JObject, string>>
             {
                 [PerformanceTestMacro] = PerformanceTest,
@@ -101,7 +112,13 @@ namespace CoreServer
                     }
                 case "findsession":
                     {
-                        Session s = webAccess.FindSession(call["prm"], call["env"]);
+                        // prm=person;CloseAllUsrSess closes the person's sessions, person;FindAnyUsrSess finds any of them.
+                        string[] prm = (call["prm"] ?? "").Split(';');
+                        if (prm.Length == 2 && prm[1] == "CloseAllUsrSess")
+                        {
+                            return Reply.Text(webAccess.CloseSessions(prm[0], call["env"]) + " session(s) closed", "application/text");
+                        }
+                        Session s = webAccess.FindSession(prm.Length == 2 && prm[1] == "FindAnyUsrSess" ? prm[0] : call["prm"], call["env"]);
                         return s == null ? Reply.Text("", "application/text") : Reply.Text("findsession##INFOS##" + webAccess.Infos(s), "application/text");
                     }
                 case "sprvs":
@@ -117,14 +134,17 @@ namespace CoreServer
         Reply UnknownEnvironment(Call call, string env = null) =>
             Reply.Error("Environment", "Unknown environment " + (env ?? call["env"]), 404, call);
 
-        /// <summary>The sign-in macro: checks the login and password (or a sign-in token) of the JSON body against the users.</summary>
+        /// <summary>
+        /// The sign-in macro: checks the login and password (or, without a login, a sign-in token) of the
+        /// JSON body against the users. An expired password signs in, saying so, for it to be changed.
+        /// </summary>
         Reply SignIn(Call call, Environment env, string body)
         {
             JObject p = JObject.Parse(string.IsNullOrEmpty(body) ? "{}" : body);
             string login = (string)p["WebUserName"], password = (string)p["WebUserPwd"], token = (string)p["AuthToken"];
             User user;
             string error = null;
-            if (!string.IsNullOrEmpty(token))
+            if (string.IsNullOrEmpty(login) && !string.IsNullOrEmpty(token))
             {
                 AuthTicket known = webAccess.FindTicket(token);
                 user = known?.User;
@@ -133,8 +153,8 @@ namespace CoreServer
             else
             {
                 user = data.FindUser(login);
-                if (user == null || user.Password != password) error = "Invalid login name or password";
-                else if (user.PasswordExpired) error = "Password expired";
+                if (user != null && string.IsNullOrEmpty(user.Password)) error = "Account not activated";
+                else if (user == null || user.Password != password) error = "Invalid login name or password";
             }
             if (error == null && user.Environments.Count > 0 && !user.Environments.Contains(env.Id))
             {
@@ -148,13 +168,131 @@ namespace CoreServer
                     IsAuthenticated = false, PasswdIsExpired = user != null && user.PasswordExpired, Error = error
                 }), "application/json");
             }
-            AuthTicket ticket = string.IsNullOrEmpty(token) ? webAccess.IssueTicket(user, env) : webAccess.FindTicket(token);
+            AuthTicket ticket = string.IsNullOrEmpty(login) ? webAccess.FindTicket(token) : webAccess.IssueTicket(user, env);
             return Reply.Text(JsonConvert.SerializeObject(new
             {
                 AuthenticatedPerson = user.Person, AuthenticatedWebUser = user.WebUser, AuthenticatedLogin = user.Login, AuthToken = ticket.Token,
-                IsAuthenticated = true, PasswdIsExpired = false, Error = ""
+                IsAuthenticated = true, PasswdIsExpired = user.PasswordExpired, Error = ""
             }), "application/json");
         }
+
+        static Reply Json(object value) => Reply.Text(JsonConvert.SerializeObject(value), "application/json");
+
+        /// <summary>
+        /// The mapping macro: the person a web user (or a Windows account named as a login) is, and
+        /// what the person may connect to in the environment: each repository with its languages, the
+        /// workspaces kept there, and the user's profiles with the repository's applications and their desktops.
+        /// </summary>
+        Reply Mapping(Call call, Environment env, string body)
+        {
+            JObject p = JObject.Parse(string.IsNullOrEmpty(body) ? "{}" : body);
+            string webUser = (string)p["WebUser"] ?? "";
+            User user = data.Users.FirstOrDefault(u => u.WebUser == webUser) ?? data.FindUser(webUser);
+            if (user == null || (user.Environments.Count > 0 && !user.Environments.Contains(env.Id)))
+            {
+                return Json(new { Error = "NoMappedUser" });
+            }
+            return Json(new
+            {
+                Error = "", AuthenticatedUser = user.Person, ConnectionRole = "P", HasAcceptedPolicy = user.AcceptedPolicy,
+                Bases = env.Repositories.Select(r => new
+                {
+                    BaseId = r.Id, BaseName = r.Name,
+                    Languages = new { Data = r.DataLanguage, Ihm = r.GuiLanguage },
+                    Workspaces = webAccess.KeptWorkspaces(user, r).Select(w => new { id = w, Name = w }),
+                    roles = env.Profiles.Where(profile => user.Profiles.Contains(profile.Id)).Select(profile => new
+                    {
+                        ProfilId = profile.Id, ProfilName = profile.Name, baselines = "",
+                        Applications = r.Objects.Where(o => o.Type == "Application").Select(o => new
+                        {
+                            id = o.Id, Name = o.Name,
+                            Desktops = new { available = o.Desktop == null ? new object[0] : new object[] { new { id = o.Desktop, access = "W", @default = true, AccessMode = profile.AccessMode, SessionMode = "MS" } } }
+                        }),
+                        WETs = new object[0]
+                    })
+                })
+            });
+        }
+
+        /// <summary>The privacy macro: the user of the login has accepted the privacy policy.</summary>
+        Reply Privacy(string body)
+        {
+            User user = data.FindUser((string)JObject.Parse(body)["PrivacyLogin"]);
+            if (user == null) return Json(new { Error = "UnknownLogin" });
+            lock (data) user.AcceptedPolicy = true;
+            return Json(new { Error = "" });
+        }
+
+        int PasswordMinLength => int.TryParse(data.Option("Password", "MinLength"), out int length) ? length : 8;
+
+        User UserOfActivationToken(string token) =>
+            string.IsNullOrEmpty(token) ? null : data.Users.FirstOrDefault(u => u.ActivationToken == token);
+
+        /// <summary>
+        /// The account macro's commands: CheckTok and GetSecInfo (an activation link's token, the
+        /// password rules), ExecAccountInit (sets the password and security question of the account of
+        /// an activation token, a sign-in token or the session's user; done from a session, it locks
+        /// that session's account until the user signs in again), GetUserQuest and ExecPasswdRecovery
+        /// (a new activation link for a lost password, given the answer to the security question).
+        /// </summary>
+        Reply Account(Call call, Environment env, string body, User sessionUser)
+        {
+            JObject p = JObject.Parse(string.IsNullOrEmpty(body) ? "{}" : body);
+            string cmd = (string)p["cmd"];
+            User user;
+            switch (cmd)
+            {
+                case "CheckTok":
+                    return Json(new { Error = UserOfActivationToken((string)p["InitTok"]) == null ? "InvalidToken" : "" });
+                case "GetSecInfo":
+                    return Json(new { Error = "", PasswdInfo = "PasswordRules", MinLength = PasswordMinLength });
+                case "ExecAccountInit":
+                    {
+                        user = sessionUser ?? UserOfActivationToken((string)p["InitTok"]) ?? webAccess.FindTicket((string)p["AuthToken"])?.User;
+                        string password = (string)p["Password"] ?? "";
+                        string error = user == null ? "InvalidToken" : password.Length < PasswordMinLength ? "PasswordTooShort" : password == user.Password ? "PasswordUnchanged" : "";
+                        if (error != "") return Json(new { Error = error, AccountLocked = 0 });
+                        lock (data)
+                        {
+                            user.Password = password;
+                            user.PasswordExpired = false;
+                            user.ActivationToken = null;
+                            if (!string.IsNullOrEmpty((string)p["SecQuest"]))
+                            {
+                                user.SecurityQuestion = (string)p["SecQuest"];
+                                user.SecurityAnswer = (string)p["SecAns"];
+                            }
+                        }
+                        return Json(new { Error = "", AuthToken = webAccess.IssueTicket(user, env).Token, AccountLocked = sessionUser != null ? 1 : 0 });
+                    }
+                case "GetUserQuest":
+                    user = data.FindUser((string)p["Login"]);
+                    if (user == null) return Json(new { Error = "UnknownLogin", SecQuest = "" });
+                    if (string.IsNullOrEmpty(user.SecurityQuestion)) return Json(new { Error = "NoSecurityQuestion", SecQuest = "" });
+                    return Json(new { Error = "", SecQuest = "<label for=\"answer\">" + SecurityElement.Escape(user.SecurityQuestion) + "</label>" });
+                case "ExecPasswdRecovery":
+                    user = data.FindUser((string)p["Login"]);
+                    if (user == null || string.IsNullOrEmpty(user.SecurityAnswer) || !string.Equals(user.SecurityAnswer, (string)p["SecAnswer"], StringComparison.OrdinalIgnoreCase))
+                    {
+                        return Json(new { Error = "WrongAnswer" });
+                    }
+                    lock (data) user.ActivationToken = Guid.NewGuid().ToString("N").Substring(0, 12);
+                    return Json(new { Error = "" });
+                default:
+                    return Reply.Error("Macro", "Unknown account command " + cmd, 400, call);
+            }
+        }
+
+        /// <summary>The password check before a session: whether a password keeps the rules, for the account of an activation token.</summary>
+        Reply CheckPassword(Call call, string body)
+        {
+            JObject p = JObject.Parse(string.IsNullOrEmpty(body) ? "{}" : body);
+            if ((string)p["cmd"] != "CheckPwd") return Reply.Error("Macro", "Unknown password command " + p["cmd"], 400, call);
+            if (UserOfActivationToken((string)p["InitTok"]) == null) return Json(new { Error = "InvalidToken", Valid = false });
+            bool valid = ((string)p["Password"] ?? "").Length >= PasswordMinLength;
+            return Json(new { Error = valid ? "" : "PasswordTooShort", Valid = valid });
+        }
+
 
         Reply Service(Call call)
         {
@@ -167,6 +305,7 @@ namespace CoreServer
                         var sc = new ServiceCall { Token = "check", Data = call["prm"], Call = call };
                         return webAccess.Tokens["check"](sc);
                     }
+                case "version": return Reply.Text(Program.Version);
                 case "CheckUASCertificate": return CheckUasCertificate();
                 case "RDBMSTests-LoadFile":
                 case "NORVEDEXTests-LoadFile":

@@ -1,7 +1,7 @@
 // Stand-in for the core product's web access server (MWAS, /mwas/{Method}.mwas): the sessions it
-// opens for users the site provider authenticated, the settings pushed to it, and CallService with
-// its system tokens; any other token is a session token whose call runs a generator macro from the
-// Generators table.
+// opens for users the site provider authenticated, the settings pushed to it, the workspaces of the
+// transactions kept at a session's close, and CallService with its system tokens; any other token is
+// a session token whose call runs a generator macro from the Generators table.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -24,9 +24,14 @@ namespace CoreServer
         public DateTime Opened;
     }
 
-    /// <summary>A sign-in the site provider granted: the token a session may then be opened with.</summary>
+    /// <summary>
+    /// A sign-in the site provider granted: the token a session may then be opened with. The token
+    /// carries a 4-character type prefix, which callers may drop.
+    /// </summary>
     public class AuthTicket
     {
+        public const string Prefix = "t_A4";
+
         public string Token;
         public User User;
         public Environment Environment;
@@ -39,6 +44,8 @@ namespace CoreServer
         public string Token, Context, Data, User;
         public Call Call;
         public Session Session;
+        /// <summary>The data's "name-value" parts by name, any case (generationtype, generator, object, metaclass ...).</summary>
+        public Dictionary<string, string> Parts = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
     }
 
     public class WebAccessServer
@@ -48,6 +55,7 @@ namespace CoreServer
         readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
         readonly Dictionary<string, AuthTicket> tickets = new Dictionary<string, AuthTicket>();
         readonly Dictionary<string, string> settings = new Dictionary<string, string>();
+        readonly List<KeptWorkspace> keptWorkspaces = new List<KeptWorkspace>();
         string registeredNodeUrl;
         int executionMode;
 
@@ -56,6 +64,9 @@ namespace CoreServer
 
         /// <summary>Generator macros run by CallService on a session, by macro id (data "generationType-standard|generator-ID[|object-ID]").</summary>
         public readonly Dictionary<string, Func<ServiceCall, string, string, Reply>> Generators = new Dictionary<string, Func<ServiceCall, string, string, Reply>>();
+
+        /// <summary>What CallService generates, by generation type, for data naming no generator ("generationType-resource|object-x.gif").</summary>
+        public readonly Dictionary<string, Func<ServiceCall, string, Reply>> GenerationTypes = new Dictionary<string, Func<ServiceCall, string, Reply>>(StringComparer.OrdinalIgnoreCase);
 
         public WebAccessServer(CoreData data)
         {
@@ -90,9 +101,16 @@ namespace CoreServer
                 case "CloseUpdateSession":
                     lock (sync)
                     {
-                        if (!sessions.Remove(call.Body.Trim()))
+                        if (!sessions.TryGetValue(call.Body.Trim(), out Session closed))
                         {
                             return Reply.Error("Session", "Unknown session token", 404, call);
+                        }
+                        sessions.Remove(closed.Token);
+                        // A kept transaction keeps its workspace for a later session of the person in the repository.
+                        if (call["close"] == "KeepTransaction")
+                        {
+                            keptWorkspaces.Add(new KeptWorkspace { Person = closed.User.Person, Repository = closed.Repository,
+                                Id = string.IsNullOrEmpty(closed.Workspace) ? "WS-" + closed.Token.Substring(0, 8) : closed.Workspace });
                         }
                     }
                     return Reply.Text(call["close"] ?? "");
@@ -139,14 +157,18 @@ namespace CoreServer
 
         public AuthTicket IssueTicket(User user, Environment environment)
         {
-            var ticket = new AuthTicket { Token = Guid.NewGuid().ToString("N").ToUpperInvariant(), User = user, Environment = environment, Issued = DateTime.Now };
+            var ticket = new AuthTicket { Token = AuthTicket.Prefix + Guid.NewGuid().ToString("N").ToUpperInvariant(), User = user, Environment = environment, Issued = DateTime.Now };
             lock (sync) tickets[ticket.Token] = ticket;
             return ticket;
         }
 
+        /// <summary>A ticket by its token, with or without the token's prefix.</summary>
         public AuthTicket FindTicket(string token)
         {
-            lock (sync) return token != null && tickets.TryGetValue(token, out var t) ? t : null;
+            lock (sync)
+            {
+                return token != null && (tickets.TryGetValue(token, out var t) || tickets.TryGetValue(AuthTicket.Prefix + token, out t)) ? t : null;
+            }
         }
 
         /// <summary>Opens a session for a user the site provider signed in (the body is the sign-in token).</summary>
@@ -154,6 +176,7 @@ namespace CoreServer
         {
             AuthTicket ticket = FindTicket(call.Body.Trim());
             if (ticket == null) return Reply.Text("Session refused: unknown authentication token.");
+            if (ticket.User.PasswordExpired) return Reply.Text("Session refused: the password of " + ticket.User.Login + " has expired.");
             string login = string.IsNullOrEmpty(call["login"]) ? ticket.User.Login : call["login"];
             if (!string.Equals(login, ticket.User.Login, StringComparison.OrdinalIgnoreCase))
                 return Reply.Text("Session refused: the authentication token was not issued to " + login + ".");
@@ -165,7 +188,10 @@ namespace CoreServer
             Profile profile = env.FindProfile(call["profil"]);
             if (profile == null || !ticket.User.Profiles.Contains(profile.Id))
                 return Reply.Text("Session refused: profile " + call["profil"] + " is not granted to " + login + ".");
-            if (!string.IsNullOrEmpty(call["person"]) && call["person"] != ticket.User.Person)
+            // The person may come with its type letter: P (a person) before its id.
+            string person = call["person"] ?? "";
+            if (person.Length == ticket.User.Person.Length + 1 && person[0] == 'P') person = person.Substring(1);
+            if (person != "" && person != ticket.User.Person)
                 return Reply.Text("Session refused: person " + call["person"] + " does not match " + login + ".");
 
             var session = new Session
@@ -191,6 +217,30 @@ namespace CoreServer
                     && (p.Length < 2 || p[1] == "" || s.Profile.Id == p[1])
                     && (p.Length < 3 || p[2] == "" || s.AccessMode == p[2]));
             }
+        }
+
+        /// <summary>Closes the sessions of a person in an environment; answers how many.</summary>
+        public int CloseSessions(string person, string environment)
+        {
+            Environment env = data.FindEnvironment(environment);
+            lock (sync)
+            {
+                var gone = sessions.Values.Where(s => s.User.Person == person && s.Environment == env).Select(s => s.Token).ToList();
+                gone.ForEach(t => sessions.Remove(t));
+                return gone.Count;
+            }
+        }
+
+        class KeptWorkspace
+        {
+            public string Person, Id;
+            public Repository Repository;
+        }
+
+        /// <summary>The workspaces kept for a user in a repository.</summary>
+        public List<string> KeptWorkspaces(User user, Repository repository)
+        {
+            lock (sync) return keptWorkspaces.Where(w => w.Person == user.Person && w.Repository == repository).Select(w => w.Id).ToList();
         }
 
         /// <summary>A session's '#'-separated infos: the session token is field 12, the person's name field 16, the node URL the last.</summary>
@@ -219,7 +269,8 @@ namespace CoreServer
             {
                 return handler(sc);
             }
-            lock (sync) sessions.TryGetValue(sc.Token, out sc.Session);
+            // A "!" before the token asks for a fresh generation; nothing is cached here.
+            lock (sync) sessions.TryGetValue(sc.Token.TrimStart('!'), out sc.Session);
             if (sc.Session == null)
             {
                 return Reply.Error("Session", "Unknown session token " + sc.Token, 404, call);
@@ -230,10 +281,16 @@ namespace CoreServer
             {
                 if (part.StartsWith("generator-", StringComparison.Ordinal)) generator = part.Substring("generator-".Length);
                 else if (part.StartsWith("object-", StringComparison.Ordinal)) dataObject = part.Substring("object-".Length);
+                int dash = part.IndexOf('-');
+                if (dash > 0) sc.Parts[part.Substring(0, dash)] = part.Substring(dash + 1);
             }
             if (generator != null && Generators.TryGetValue(generator, out var run))
             {
                 return run(sc, generator, dataObject);
+            }
+            if (generator == null && sc.Parts.TryGetValue("generationType", out string type) && GenerationTypes.TryGetValue(type, out var generate))
+            {
+                return generate(sc, dataObject);
             }
             return Reply.Error("Macro", "Unknown generator macro " + generator, 404, call);
         }

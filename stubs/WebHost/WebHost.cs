@@ -118,6 +118,11 @@ namespace WebHost
     /// <summary>Lives in the application's domain and runs each request through HttpRuntime.</summary>
     public class AppHost : MarshalByRefObject
     {
+        public AppHost()
+        {
+            if (WorkerRequest.WindowsAuthentication) HttpApplication.RegisterModule(typeof(WindowsUserModule));
+        }
+
         public override object InitializeLifetimeService() => null;
 
         public Response Process(Request request)
@@ -130,19 +135,33 @@ namespace WebHost
         }
     }
 
+    /// <summary>Windows authentication, which Mono's System.Web lacks: the request user is the process user.</summary>
+    public class WindowsUserModule : IHttpModule
+    {
+        public void Init(HttpApplication app) => app.AuthenticateRequest += (s, e) =>
+            ((HttpApplication)s).Context.User = new System.Security.Principal.WindowsPrincipal(System.Security.Principal.WindowsIdentity.GetCurrent());
+
+        public void Dispose() { }
+    }
+
     public class WorkerRequest : SimpleWorkerRequest
     {
         private readonly Request _request;
+        private readonly string _filePath, _pathInfo;
         public readonly Response Result = new Response();
         public readonly MemoryStream Output = new MemoryStream();
         public readonly ManualResetEvent Done = new ManualResetEvent(false);
-        private static readonly bool WindowsAuthentication = IsWindowsAuthentication();
+        internal static readonly bool WindowsAuthentication = IsWindowsAuthentication();
 
         public WorkerRequest(Request request)
             : base(request.Path.Substring(Math.Min(request.Path.Length, HttpRuntime.AppDomainAppVirtualPath.TrimEnd('/').Length + 1)),
                    request.Query, TextWriter.Null)
         {
             _request = request;
+            // The file path ends at the first segment with an extension; what follows is path info.
+            var match = System.Text.RegularExpressions.Regex.Match(request.Path, @"^(.*?/[^/]*\.[^/]*)(/.*)?$");
+            _filePath = match.Success ? match.Groups[1].Value : request.Path;
+            _pathInfo = match.Success ? match.Groups[2].Value : "";
         }
 
         private static bool IsWindowsAuthentication()
@@ -155,6 +174,9 @@ namespace WebHost
 
         public override string GetHttpVerbName() => _request.Verb;
         public override string GetUriPath() => _request.Path;
+        public override string GetFilePath() => _filePath;
+        public override string GetPathInfo() => _pathInfo;
+        public override string GetFilePathTranslated() => MapPath(_filePath);
         public override string GetRawUrl() => _request.Path + (string.IsNullOrEmpty(_request.Query) ? "" : "?" + _request.Query);
         public override string GetQueryString() => _request.Query;
         public override byte[] GetQueryStringRawBytes() => System.Text.Encoding.UTF8.GetBytes(_request.Query ?? "");

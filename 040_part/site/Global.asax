@@ -1,0 +1,1 @@
+<%@ Application Inherits="JalririoApplication" Language="C#" %>
