@@ -7,6 +7,8 @@ namespace IdentityServer3.Core
         /// <summary>Name given to users signed in with the framework's own (local) login.</summary>
         public const string BuiltInIdentityProvider = "idsrv";
         public const string PrimaryAuthenticationType = "idsrv";
+        /// <summary>Sign-in type the external providers' middleware sign their users in as.</summary>
+        public const string ExternalAuthenticationType = "idsrv.external";
         public const int SignInMessageThreshold = 3;
 
         public static class ClaimTypes

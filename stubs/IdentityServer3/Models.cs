@@ -291,6 +291,13 @@ namespace IdentityServer3.Core.Models
         public IEnumerable<string> AcrValues { get; set; }
     }
 
+    /// <summary>What a sign-out was asked for: by which client, and where to go back to.</summary>
+    public class SignOutMessage : Message
+    {
+        public string ClientId { get; set; }
+        public string ReturnUrl { get; set; }
+    }
+
     /// <summary>A user service's answer: the signed-in user, or the error to show.</summary>
     public class AuthenticateResult
     {

@@ -42,7 +42,7 @@ namespace ServiceLayer.Tests
             var options = new OptionBridge();
 
             Assert.Equal("FR", options.GetDataLanguage().Result);
-            Assert.Equal("http://127.0.0.1:8800/uas", options.GetAuthenticationServiceUrl().Result);
+            Assert.Equal("http://127.0.0.1:8794/uas", options.GetAuthenticationServiceUrl().Result);
             Assert.Equal("cache", options.GetCacheFileRootPath().Result);
         }
 
@@ -72,7 +72,7 @@ namespace ServiceLayer.Tests
             var webServices = JObject.Parse(result.Result)["WebServices"];
             Assert.Equal(JTokenType.Integer, webServices["Logger"]["Level"].Type);
             Assert.Equal(5, (int)webServices["Logger"]["Level"]);
-            Assert.Equal("http://127.0.0.1:8800/uas", (string)webServices["Authentication"]["AuthenticationServerUrl"]);
+            Assert.Equal("http://127.0.0.1:8794/uas", (string)webServices["Authentication"]["AuthenticationServerUrl"]);
             Assert.False((bool)webServices["Package"]["IsInstallerEnabled"]);
         }
 

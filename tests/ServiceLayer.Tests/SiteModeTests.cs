@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using Norvedex.Bridge;
 using Norvedex.Bridge.Core;
 using Norvedex.Bridge.Interfaces;
 using Norvedex.Bridge.Models;
 using Norvedex.Configuration;
+using Norvedex.Tests;
 using Norvedex.UAS.Client;
 using Norvedex.WebServiceFactory.Extensions.Core;
 using Norvedex.WebServiceFactory.Providers.Logging;
@@ -41,7 +43,7 @@ namespace ServiceLayer.Tests
             var service = StartFromSite();
 
             var configuration = PluginContainer.GetService<ConfigurationElement>().WebServicesElement;
-            Assert.Equal("http://127.0.0.1:8800/uas", configuration.AuthenticationInformation.AuthenticationServerUrl);
+            Assert.Equal("http://127.0.0.1:8794/uas", configuration.AuthenticationInformation.AuthenticationServerUrl);
             Assert.Equal(EventLevel.Debug, configuration.LoggerInformation.Level);
             Assert.IsType<Log4NetLoggingProvider>(service.Logger);
             Assert.Equal(EventLevel.Debug, service.Logger.Level);
@@ -94,9 +96,16 @@ namespace ServiceLayer.Tests
             Assert.Contains("/KA=1", information);
         }
 
-        [Fact(Skip = "Needs the sign-in server (UAS) at [WebServices]Authentication.AuthenticationServerUrl: BeginSession validates the token and reads the JALRIRIO_AUTH_* claims there.")]
+        /// <summary>BeginSession validates the token at the sign-in server of [WebServices]Authentication.AuthenticationServerUrl and reads the JALRIRIO_AUTH_* claims there.</summary>
+        [Fact]
         public void MacroSession_IsOpenedAndClosed()
         {
+            using var uas = HostedProgram.Web("uas", new Dictionary<string, string>
+            {
+                ["NorvedexSiteProvider"] = ConfigurationManager.AppSettings["NorvedexSiteProvider"],
+                ["NorvedexWebAccessProvider"] = ConfigurationManager.AppSettings["NorvedexWebAccessProvider"],
+                ["SecurityKey"] = ConfigurationManager.AppSettings["SecurityKey"]
+            }, 8794);
             var options = new OptionBridge();
             var token = new UasClient(options.GetAuthenticationServiceUrl().Result, "Ev1Prod00001")
                 .AuthenticateRessourceOwnerAsync(ConfigurationManager.AppSettings["ClientId"], ConfigurationManager.AppSettings["ClientSecret"], "openid jalririo", "mary", "Spring-2024").Result;

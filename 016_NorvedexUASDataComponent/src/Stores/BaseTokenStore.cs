@@ -45,14 +45,17 @@ namespace Norvedex.UAS.DataComponent.Stores
 
         protected T ConvertFromJson(string json) => JsonConvert.DeserializeObject<T>(json, GetJsonSerializerSettings());
 
-        /// <summary>Stores the grant under the key until its lifetime (seconds from now) ends.</summary>
+        /// <summary>
+        /// Stores the grant under the key until its lifetime (seconds from now) ends. The data components keep every
+        /// grant under a subject: a client's own grant (client credentials: no user) is kept under the client's id.
+        /// </summary>
         protected Task Store(string key, T value, int lifetime)
         {
             return OperationalDataComponent.AddToken(new Entities.Token
             {
                 Key = key,
                 ClientId = value.ClientId,
-                SubjectId = value.SubjectId,
+                SubjectId = value.SubjectId ?? value.ClientId,
                 Expiry = DateTimeOffset.UtcNow.AddSeconds(lifetime),
                 JsonCode = ConvertToJson(value),
                 TokenType = TokenType
