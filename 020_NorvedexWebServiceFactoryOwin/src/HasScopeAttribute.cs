@@ -58,7 +58,7 @@ namespace Norvedex.WebServiceFactory.Owin
             var principal = new ClaimsPrincipal(identity);
             var id = new ClaimsIdentity(principal.Claims, "password");
 
-            if (!id.IsAuthenticated)
+            if (!id.IsAuthenticated || !id.Claims.Any(c => !string.IsNullOrEmpty(c.Value)))
             {
                 return false;
             }

@@ -15,7 +15,7 @@ namespace Norvedex.WebServiceFactory.Owin
     using Interfaces;
     using Newtonsoft.Json;
     using ConfigurationElement = Models.ConfigurationElement;
-    using IServiceProvider = Interfaces.IServiceProvider;
+    using IServiceProvider = Norvedex.WebServiceFactory.Interfaces.IServiceProvider;
 
     public class SecureAuthenticationFilter : ActionFilterAttribute, IAuthenticationFilter
     {
@@ -83,7 +83,7 @@ namespace Norvedex.WebServiceFactory.Owin
             {
                 var url = uasUrl + "?token=" + token + "&expectedScopes=" + Scopes;
 
-                string responseString = await client.GetStringAsync(url);
+                string responseString = await (await client.GetAsync(url)).Content.ReadAsStringAsync();
 
                 ValidationTokenResponse response = JsonConvert.DeserializeObject<ValidationTokenResponse>(responseString);
 
@@ -134,7 +134,8 @@ namespace Norvedex.WebServiceFactory.Owin
 
                     if (result.IsError)
                     {
-                        throw new UnauthorizedAccessException();
+                        context.ErrorResult = new AuthenticationFailureResult(result.Error, request);
+                        return;
                     }
 
                     using (var userInfo = new UserInfoClient(uasInfoUrl))
@@ -157,7 +158,7 @@ namespace Norvedex.WebServiceFactory.Owin
 
         private static Tuple<string, string> ExtractUserNameAndPassword(string parameter)
         {
-            string[] credentials = parameter.Split(new[] { ':' }, 2);
+            string[] credentials = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(parameter)).Split(new[] { ':' }, 2);
 
             if (credentials.Length < 2)
             {

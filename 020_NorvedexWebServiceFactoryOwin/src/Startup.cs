@@ -29,7 +29,7 @@ namespace Norvedex.WebServiceFactory.Owin
             // Steps below depend on order: UseConfiguration must run before the
             // ConfigurationElement lookup, and all handlers, filters and routes are added before
             // EnsureInitialized.
-            using (HttpConfiguration config = new HttpConfiguration())
+            HttpConfiguration config = new HttpConfiguration();
             {
                 RegisterServices(config);
                 config.MapHttpAttributeRoutes();
@@ -160,7 +160,7 @@ namespace Norvedex.WebServiceFactory.Owin
                         // The secure key is masked in the logged URL.
                         svc.Logger.Debug(typeof(Startup), $"MWAS DISCARD url: {provider}/Discard.mwas?skey=***&scope=-1&title=");
                         using (HttpClient client = new HttpClient())
-                            await client.GetAsync(url, token);
+                            await client.GetAsync(url);
                         svc.Logger.Debug(typeof(Startup), $"DiscardMwasOnAppDisposing done");
                     }
                     catch (Exception ex)

@@ -26,7 +26,7 @@ namespace Norvedex.WebServices.Common
         /// <summary>
         /// The macro bridge
         /// </summary>
-        protected readonly IMacroBridge MacroBridge;
+        protected readonly IMacroBridge MacroBridge = PluginContainer.GetService<IMacroBridge>();
 
         /// <summary>
         /// SignalR HubContext factory. The concreted controller must provide the proper factory.

@@ -7,6 +7,7 @@ using Norvedex.WebServiceFactory.Extensions.Core;
 using Norvedex.WebServiceFactory.Interfaces;
 using Norvedex.WebServiceFactory.Models;
 using IServiceProvider = Norvedex.WebServiceFactory.Interfaces.IServiceProvider;
+using EventLevel = System.Diagnostics.Tracing.EventLevel;
 
 namespace Norvedex.WebServices.JalririoApi.Controllers
 {

@@ -7,6 +7,7 @@ using Norvedex.WebServices.ImportExport.Controllers.Models;
 using log4net;
 using Norvedex.WebServices.ImportExport.Controllers.EventSources;
 using Norvedex.WebServices.ImportExport.Controllers.Helpers;
+using Norvedex.WebServices.ImportExport.Controllers.Processes;
 
 namespace Norvedex.WebServices.ImportExport.Controllers
 {

@@ -68,6 +68,15 @@ namespace CoreServer
         public string DataLanguage { get; set; }
         public string GuiLanguage { get; set; }
         public List<RepositoryObject> Objects { get; set; } = new List<RepositoryObject>();
+        /// <summary>The datasets the dataset job generates: each the repository's objects of a type.</summary>
+        public List<Dataset> Datasets { get; set; } = new List<Dataset>();
+    }
+
+    public class Dataset
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string ObjectType { get; set; }
     }
 
     public class RepositoryObject

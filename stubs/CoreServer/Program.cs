@@ -72,6 +72,7 @@ namespace CoreServer
             BridgeMacro.Register(webAccess);
             QuestionnaireMacro.Register(webAccess);
             SiteGenerators.Register(webAccess, Data);
+            JobMacros.Register(webAccess, Data);
             siteProvider = new SiteProvider(Data, webAccess);
             supervisor = new Supervisor(Data, webAccess);
 

@@ -86,7 +86,8 @@ namespace CoreServer
                     }
                 case "macro":
                     {
-                        Environment env = data.FindEnvironment(call["env"]);
+                        // A macro naming no environment runs in the site's default one ([Jalririo]DefaultEnvironment).
+                        Environment env = data.FindEnvironment(string.IsNullOrEmpty(call["env"]) ? data.Option("Jalririo", "DefaultEnvironment") : call["env"]);
                         if (env == null) return UnknownEnvironment(call);
                         return Macros.TryGetValue(call["macro"] ?? "", out var macro)
                             ? macro(call, env, call.Body)
