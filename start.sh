@@ -9,7 +9,8 @@ programs=("$@")
 [ ${#programs[@]} -gt 0 ] || programs=($(ls out | grep -v '^logs$'))
 mkdir -p out/logs
 pids=()
-trap 'kill ${pids[@]} 2>/dev/null' EXIT INT TERM
+# The web host goes first, so that its programs reach the core stand-in while they stop.
+trap 'kill ${pids[1]} 2>/dev/null; wait ${pids[1]} 2>/dev/null; kill ${pids[0]} 2>/dev/null' EXIT INT TERM
 wait_port() { for _ in $(seq 100); do (echo >/dev/tcp/127.0.0.1/$1) 2>/dev/null && return; sleep 0.1; done; }
 core=stubs/CoreServer/bin/Debug/net48/CoreServer.exe
 mono "$core" --port 8700 > out/logs/core.log 2>&1 & pids+=($!)

@@ -9,6 +9,8 @@ using System.Net;
 using System.Threading;
 using System.Web;
 using System.Web.Hosting;
+using Mono.Unix;
+using Mono.Unix.Native;
 
 namespace WebHost
 {
@@ -54,6 +56,21 @@ namespace WebHost
             listener.Start();
             foreach (var app in apps)
                 Console.WriteLine("http://127.0.0.1:" + port + app.Key);
+            // As IIS does when it stops, each application is shut down (its end and disposal run) before the host exits.
+            new Thread(() =>
+            {
+                UnixSignal.WaitAny(new[] { new UnixSignal(Signum.SIGINT), new UnixSignal(Signum.SIGTERM) });
+                foreach (var app in apps)
+                {
+                    try
+                    {
+                        app.Value.Stop();
+                        for (int i = 0; i < 100 && app.Value.Alive; i++) Thread.Sleep(100);
+                    }
+                    catch (Exception) { }
+                }
+                Environment.Exit(0);
+            }) { IsBackground = true }.Start();
             while (true)
             {
                 var context = listener.GetContext();
@@ -124,6 +141,11 @@ namespace WebHost
         }
 
         public override object InitializeLifetimeService() => null;
+
+        /// <summary>Starts the application's shutdown; once its domain is unloaded, a call throws.</summary>
+        public void Stop() => HttpRuntime.UnloadAppDomain();
+
+        public bool Alive => true;
 
         public Response Process(Request request)
         {
