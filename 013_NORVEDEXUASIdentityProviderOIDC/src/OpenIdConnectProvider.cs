@@ -14,6 +14,8 @@ namespace NORVEDEX.UAS.IdentityProvider.OIDC
     /// </summary>
     public class OpenIdConnectProvider : IIdentityProvider
     {
+        public string EnvironmentName { get; set; }
+
         public string Namespace { get; set; } = "OIDC";
 
         IServiceProvider _serviceProvider;

@@ -80,9 +80,9 @@ namespace Norvedex.Uas.WindowsAuthenticationService
                     _log.Info(response);
                     return Ok(response);
                 }
-                else if (!string.IsNullOrEmpty(owinContext.Request.Query["redirectUri"]))
+                else if (!string.IsNullOrEmpty(owinContext.Request.Query["redirect_uri"]))
                 {
-                    var redirectUrl = owinContext.Request.Query["redirectUri"] +
+                    var redirectUrl = owinContext.Request.Query["redirect_uri"] +
                                      "?error=access_denied" +
                                       (!string.IsNullOrEmpty(owinContext.Request.Query["state"])
                                           ? "&state=" + owinContext.Request.Query["state"]
@@ -117,7 +117,8 @@ namespace Norvedex.Uas.WindowsAuthenticationService
             {
                 var user = UserPrincipal.FindByIdentity(pc, wi.Name);
 
-                var lstUserGroup = wi.Groups?
+                // Mono's WindowsIdentity has no Groups: the user's groups are the directory's, by account name.
+                var lstUserGroup = user?.GetAuthorizationGroups().Select(group => (IdentityReference)new NTAccount(group.SamAccountName))
                     .Where(IsInGroup)
                     .Select(gr => gr.Value + ":" + UserNameConverter.Convert(gr.Translate(typeof(NTAccount)).ToString()));
 
@@ -130,7 +131,8 @@ namespace Norvedex.Uas.WindowsAuthenticationService
                 var claims = new WindowsUserInfo
                 {
                     Subject = UserNameConverter.Convert(identity.Name),
-                    AccessToken = wi.AccessToken.DangerousGetHandle().ToString(),
+                    // Mono's WindowsIdentity has no AccessToken: Token is the same handle.
+                    AccessToken = wi.Token.ToString(),
                     ExpiresIn = 1800,
                     Scope = "",
                     State = state,

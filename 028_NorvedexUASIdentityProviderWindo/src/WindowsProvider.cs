@@ -35,6 +35,7 @@ namespace Norvedex.UAS.IdentityProvider.Windows
 
             appBuilder.UseWindowsAuthentication(new WindowsAuthenticationOptions
             {
+                ServerUrl = config.ServerUrl,
                 ClientId = "windows",
                 ClientSecret = "windows",
                 Caption = config.Caption,

@@ -14,7 +14,7 @@ using Norvedex.Bridge.Standalone;
 using Norvedex.Configuration;
 using Norvedex.UAS.Extensions.Core.Configuration;
 
-using Microsoft.IdentityModel.Protocols;
+using Microsoft.IdentityModel.Protocols.OpenIdConnect;
 using Microsoft.Owin.Extensions;
 using Microsoft.Owin.Security;
 using Microsoft.Owin.Security.Cookies;
@@ -153,14 +153,14 @@ namespace Norvedex.UAS.Client.Owin
                         RedirectToIdentityProvider = ctx =>
                         {
                             // Check End_Session
-                            if (ctx.ProtocolMessage.RequestType.Equals(OpenIdConnectRequestType.LogoutRequest))
+                            if (ctx.ProtocolMessage.RequestType.Equals(OpenIdConnectRequestType.Logout))
                             {
                                 var logoutRequest = ctx.OwinContext.Authentication.User.FindFirst("id_token")?.Value;
 
                                 ctx.ProtocolMessage.IdTokenHint = logoutRequest;
                             }
 
-                            if (ctx.ProtocolMessage.RequestType.Equals(OpenIdConnectRequestType.AuthenticationRequest))
+                            if (ctx.ProtocolMessage.RequestType.Equals(OpenIdConnectRequestType.Authentication))
                             {
                                 foreach (var uri in redirectUris)
                                 {

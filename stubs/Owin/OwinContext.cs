@@ -26,7 +26,7 @@ namespace Microsoft.Owin
         {
             Request = new OwinRequest(environment);
             Response = new OwinResponse(environment);
-            Authentication = new AuthenticationManager(Request);
+            Authentication = new AuthenticationManager(Request, environment);
         }
 
         public IOwinRequest Request { get; }
@@ -176,22 +176,45 @@ namespace Microsoft.Owin.Security
     public interface IAuthenticationManager
     {
         ClaimsPrincipal User { get; set; }
+
+        /// <summary>The authentication middleware of the pipeline (what a login page lists): type and caption.</summary>
+        IEnumerable<AuthenticationDescription> GetAuthenticationTypes();
+
+        /// <summary>Answers 401 and asks the middleware of these types to challenge (with these properties).</summary>
+        void Challenge(AuthenticationProperties properties, params string[] authenticationTypes);
     }
 
-    /// <summary>The request's user, as a ClaimsPrincipal.</summary>
+    /// <summary>The request's user (as a ClaimsPrincipal), the pipeline's authentication middleware and the challenges to them.</summary>
     internal class AuthenticationManager : IAuthenticationManager
     {
         private readonly IOwinRequest _request;
+        private readonly IDictionary<string, object> _environment;
 
-        public AuthenticationManager(IOwinRequest request)
+        public AuthenticationManager(IOwinRequest request, IDictionary<string, object> environment)
         {
             _request = request;
+            _environment = environment;
         }
 
         public ClaimsPrincipal User
         {
             get => _request.User as ClaimsPrincipal ?? (_request.User == null ? null : new ClaimsPrincipal(_request.User));
             set => _request.User = value;
+        }
+
+        public IEnumerable<AuthenticationDescription> GetAuthenticationTypes()
+        {
+            var descriptions = new List<AuthenticationDescription>();
+            if (_environment.TryGetValue(Infrastructure.SecurityKeys.Authenticate, out var authenticate))
+                ((Func<string[], Action<IIdentity, IDictionary<string, string>, IDictionary<string, object>, object>, object, Task>)authenticate)(
+                    null, (identity, properties, description, state) => descriptions.Add(new AuthenticationDescription(description)), null).Wait();
+            return descriptions;
+        }
+
+        public void Challenge(AuthenticationProperties properties, params string[] authenticationTypes)
+        {
+            _environment["owin.ResponseStatusCode"] = 401;
+            _environment[Infrastructure.SecurityKeys.Challenge] = Tuple.Create(authenticationTypes, (properties ?? new AuthenticationProperties()).Dictionary);
         }
     }
 }

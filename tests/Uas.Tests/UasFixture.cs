@@ -72,7 +72,7 @@ namespace Uas.Tests
             {
                 ["ClientId"] = "retired", ["ClientSecret"] = "secret", ["Enabled"] = false, ["Flow"] = 4, ["Scopes"] = "openid;jalririo"
             };
-            authentication["Provider"]["Saml2"] = new JObject { ["Enabled"] = 1, ["Caption"] = "ADFS" };
+            authentication["Provider"]["Microsoft"] = new JObject { ["Enabled"] = 1, ["Caption"] = "Microsoft account", ["ClientId"] = "ms-id", ["ClientSecret"] = "ms-secret", ["CallbackPath"] = "signin-microsoft" };
         }
     }
 

@@ -198,7 +198,7 @@ namespace Uas.Tests
         {
             var unknownEnvironment = Client("Zz9Unknown00").AuthenticateRessourceOwner("JalririoAPI", "secret", "openid", "mary", "Spring-2024").Result;
             var disabled = Client().AuthenticateRessourceOwner("retired", "secret", "openid", "mary", "Spring-2024").Result;
-            // One provider (Saml2) is enabled: the user service would send the sign-in there, but the certificate gate comes first.
+            // One provider (Microsoft) is enabled: the user service would send the sign-in there, but the certificate gate comes first.
             string login = Http.GetAsync(Url("connect/authorize?client_id=dtpx&response_type=" + Uri.EscapeDataString("id_token token") + "&scope=openid&nonce=n1"
                 + "&redirect_uri=" + Uri.EscapeDataString("http://127.0.0.1:8800/jalririo/uaslogin.ashx"))).Result.Headers.Location.ToString();
             var page = Http.GetAsync(login).Result;
