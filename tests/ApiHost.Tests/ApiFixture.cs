@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Norvedex.Tests;
 using Xunit;
@@ -27,25 +24,18 @@ namespace ApiHost.Tests
         public const string CoreKey = "7F3A9C21B4D84E6A";
         public readonly string CoreUrl, UasUrl;
         public readonly HostedProgram Uas, Api;
-        private readonly Process _core;
+        private readonly HostedProgram _core;
         private readonly string _coreData = Path.Combine(Path.GetTempPath(), "norvedex-apicore-" + Guid.NewGuid().ToString("N"));
 
         public ApiFixture()
         {
             int corePort = HostedProgram.FreePort(), uasPort = HostedProgram.FreePort();
-            CoreUrl = "http://127.0.0.1:" + corePort;
             UasUrl = "http://127.0.0.1:" + uasPort + "/uas";
             Directory.CreateDirectory(_coreData);
             string data = File.ReadAllText(Path.Combine(HostedProgram.Root, "stubs", "CoreServer", "bin", "Debug", "net48", "data", "core.json"));
             File.WriteAllText(Path.Combine(_coreData, "core.json"), data.Replace("http://127.0.0.1:8800/uas", UasUrl));
-            string exe = Path.Combine(HostedProgram.Root, "stubs", "CoreServer", "bin", "Debug", "net48", "CoreServer.exe");
-            _core = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + corePort + " --data \"" + Path.Combine(_coreData, "core.json") + "\"")
-            {
-                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
-            });
-            _core.BeginOutputReadLine();
-            _core.BeginErrorReadLine();
-            for (int i = 0; i < 300 && !Listening(corePort); i++) Thread.Sleep(100);
+            _core = HostedProgram.Core(corePort, Path.Combine(_coreData, "core.json"));
+            CoreUrl = _core.Url;
             Uas = HostedProgram.Web("uas", CoreSettings(), uasPort);
             Api = StartApi("File");
         }
@@ -67,12 +57,6 @@ namespace ApiHost.Tests
             config["WebServices"]["Authentication"]["AuthenticationServerUrl"] = UasUrl;
             File.WriteAllText(file, config.ToString());
             return api;
-        }
-
-        private static bool Listening(int port)
-        {
-            try { using (new TcpClient("127.0.0.1", port)) return true; }
-            catch (SocketException) { return false; }
         }
 
         /// <summary>An access token of mary in Production for these scopes, from the sign-in server.</summary>
@@ -113,7 +97,7 @@ namespace ApiHost.Tests
         {
             Api.Dispose();
             Uas.Dispose();
-            try { _core.Kill(); _core.WaitForExit(5000); } catch (InvalidOperationException) { }
+            _core.Dispose();
             try { Directory.Delete(_coreData, true); } catch (IOException) { }
         }
     }

@@ -1,10 +1,7 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Norvedex.Tests;
 
@@ -21,13 +18,15 @@ namespace CoreJobs.Tests
         public readonly HostedProgram Monitor, Consoles;
         public readonly JObject Data = JObject.Parse(File.ReadAllText(Path.Combine(HostedProgram.Root, "stubs", "CoreServer", "data", "core.json")));
         public readonly int CorePid;
-        private readonly Process _core, _otherCore;
+        private readonly HostedProgram _core, _otherCore;
 
         public CoreFixture()
         {
-            _core = StartCore(null, out CoreUrl);
-            _otherCore = StartCore(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "otherkey.json"), out OtherCoreUrl);
-            CorePid = _core.Id;
+            _core = HostedProgram.Core();
+            _otherCore = HostedProgram.Core(dataFile: Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "otherkey.json"));
+            CoreUrl = _core.Url;
+            OtherCoreUrl = _otherCore.Url;
+            CorePid = _core.ProcessId;
             Monitor = HostedProgram.Web("wmon", new System.Collections.Generic.Dictionary<string, string>
             {
                 ["NorvedexSiteProvider"] = CoreUrl + "/NorvedexSSP",
@@ -37,29 +36,6 @@ namespace CoreJobs.Tests
                 ["NorvedexSiteProvider"] = CoreUrl + "/NorvedexSSP",
             });
             OpenSession("mary", "Spring-2024", "Kq8v1Hn2Pz0E", "Rb3mA9cT1qW0", "P1gWy4Ec8Ah6");
-        }
-
-        private static Process StartCore(string data, out string url)
-        {
-            int port = HostedProgram.FreePort();
-            url = "http://127.0.0.1:" + port;
-            string exe = Path.Combine(HostedProgram.Root, "stubs", "CoreServer", "bin", "Debug", "net48", "CoreServer.exe");
-            var process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + port + (data == null ? "" : " --data \"" + data + "\""))
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            });
-            process.OutputDataReceived += (s, e) => { };
-            process.ErrorDataReceived += (s, e) => { };
-            process.BeginOutputReadLine();
-            process.BeginErrorReadLine();
-            for (int i = 0; i < 300; i++)
-            {
-                try { using (new TcpClient("127.0.0.1", port)) return process; }
-                catch (SocketException) { Thread.Sleep(100); }
-            }
-            throw new TimeoutException("the core stand-in did not start");
         }
 
         /// <summary>Signs in through the site provider's sign-in macro and opens a web access session with its token.</summary>
@@ -80,10 +56,8 @@ namespace CoreJobs.Tests
         {
             Monitor.Dispose();
             Consoles.Dispose();
-            foreach (var p in new[] { _core, _otherCore })
-            {
-                try { p.Kill(); p.WaitForExit(5000); } catch (InvalidOperationException) { }
-            }
+            _core.Dispose();
+            _otherCore.Dispose();
         }
     }
 }

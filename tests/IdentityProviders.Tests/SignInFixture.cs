@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Threading;
 using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
 using Norvedex.Tests;
@@ -26,17 +23,12 @@ namespace IdentityProviders.Tests
 
         public readonly string CoreUrl;
         public readonly HostedProgram Windows, Uas;
-        private readonly Process _core;
+        private readonly HostedProgram _core;
 
         public SignInFixture()
         {
-            int corePort = HostedProgram.FreePort();
-            CoreUrl = "http://127.0.0.1:" + corePort;
-            string exe = Path.Combine(HostedProgram.Root, "stubs", "CoreServer", "bin", "Debug", "net48", "CoreServer.exe");
-            _core = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + corePort) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-            _core.BeginOutputReadLine();
-            _core.BeginErrorReadLine();
-            for (int i = 0; i < 300 && !Listening(corePort); i++) Thread.Sleep(100);
+            _core = HostedProgram.Core();
+            CoreUrl = _core.Url;
 
             Windows = WindowsService();
             Uas = SignInServer(uas => new JObject
@@ -50,12 +42,6 @@ namespace IdentityProviders.Tests
                 ["Windows"] = new JObject { ["Enabled"] = true, ["Caption"] = "Windows account", ["ServerUrl"] = Windows.Url.TrimEnd('/') },
                 ["Microsoft"] = new JObject { ["Enabled"] = true, ["ClientId"] = "ms-id", ["ClientSecret"] = "ms-secret", ["Caption"] = "Microsoft account", ["CallbackPath"] = "signin-microsoft" },
             });
-        }
-
-        private static bool Listening(int port)
-        {
-            try { using (new TcpClient("127.0.0.1", port)) return true; }
-            catch (SocketException) { return false; }
         }
 
         private Dictionary<string, string> CoreSettings(IDictionary<string, string> settings = null)
@@ -96,7 +82,7 @@ namespace IdentityProviders.Tests
         {
             Uas.Dispose();
             Windows.Dispose();
-            try { _core.Kill(); _core.WaitForExit(5000); } catch (InvalidOperationException) { }
+            _core.Dispose();
         }
     }
 

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Norvedex.Tests;
 using Xunit;
@@ -16,28 +12,19 @@ namespace Licence.Tests
     /// <summary>The licence administration API (041) on the web host, its licence server the core stand-in's, on free ports.</summary>
     public sealed class Programs : IDisposable
     {
-        private readonly Process _core;
+        private readonly HostedProgram _core;
         public readonly HostedProgram Licences;
 
         public Programs()
         {
-            int port = HostedProgram.FreePort();
-            string exe = Path.Combine(HostedProgram.Root, "stubs", "CoreServer", "bin", "Debug", "net48", "CoreServer.exe");
-            _core = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + port) { UseShellExecute = false, RedirectStandardOutput = true });
-            _core.OutputDataReceived += (s, e) => { };
-            _core.BeginOutputReadLine();
-            for (int i = 0; i < 300; i++)
-            {
-                try { using (new TcpClient("127.0.0.1", port)) break; }
-                catch (SocketException) { Thread.Sleep(100); }
-            }
-            Licences = HostedProgram.Web("wlic", new Dictionary<string, string> { ["LicenceServer"] = "http://127.0.0.1:" + port + "/licence" });
+            _core = HostedProgram.Core();
+            Licences = HostedProgram.Web("wlic", new Dictionary<string, string> { ["LicenceServer"] = _core.Url + "/licence" });
         }
 
         public void Dispose()
         {
             Licences.Dispose();
-            try { _core.Kill(); _core.WaitForExit(5000); } catch (InvalidOperationException) { }
+            _core.Dispose();
         }
     }
 

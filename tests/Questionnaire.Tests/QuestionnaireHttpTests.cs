@@ -1,10 +1,6 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Norvedex.Tests;
 using Xunit;
@@ -16,34 +12,17 @@ namespace Questionnaire.Tests
     {
         public const string Key = "7F3A9C21B4D84E6A";
         public readonly string Url, Token;
-        private readonly Process _core;
+        private readonly HostedProgram _core;
 
         public CoreServerFixture()
         {
-            int port = HostedProgram.FreePort();
-            Url = "http://127.0.0.1:" + port;
-            _core = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(HostedProgram.Root, "stubs", "CoreServer", "bin", "Debug", "net48", "CoreServer.exe") + "\" --port " + port)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            });
-            _core.OutputDataReceived += (s, e) => { };
-            _core.ErrorDataReceived += (s, e) => { };
-            _core.BeginOutputReadLine();
-            _core.BeginErrorReadLine();
-            for (int i = 0; i < 300 && !Listening(port); i++) Thread.Sleep(100);
+            _core = HostedProgram.Core();
+            Url = _core.Url;
             var signIn = JObject.Parse(Post("/NorvedexSSP/macro.mgsp?skey=" + Key + "&env=Kq8v1Hn2Pz0E&macro=7426764A4DC10C5E",
                 "{\"WebUserName\":\"mary\",\"WebUserPwd\":\"Spring-2024\",\"AuthToken\":\"\"}").Content.ReadAsStringAsync().Result);
             string session = Post("/mwas/SessionToken.mwas?skey=" + Key + "&env=Kq8v1Hn2Pz0E&db=Rb3mA9cT1qW0&login=mary&profil=P1gWy4Ec8Ah6",
                 (string)signIn["AuthToken"]).Content.ReadAsStringAsync().Result;
             Token = session.Substring(session.IndexOf("##TOKEN##") + 9);
-        }
-
-        private static bool Listening(int port)
-        {
-            try { using (new TcpClient("127.0.0.1", port)) return true; }
-            catch (SocketException) { return false; }
         }
 
         public HttpResponseMessage Post(string path, string body)
@@ -52,10 +31,7 @@ namespace Questionnaire.Tests
                 return client.PostAsync(Url + path, new StringContent(body, Encoding.UTF8)).Result;
         }
 
-        public void Dispose()
-        {
-            try { _core.Kill(); _core.WaitForExit(5000); } catch (InvalidOperationException) { }
-        }
+        public void Dispose() => _core.Dispose();
     }
 
     // The jobs as the SurveyJS client and the web site call them: the services at /assessment/... of

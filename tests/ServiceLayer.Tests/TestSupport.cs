@@ -1,46 +1,31 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Configuration;
-using System.Diagnostics;
 using System.Diagnostics.Tracing;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using log4net;
 using log4net.Appender;
 using Newtonsoft.Json.Linq;
 using Norvedex.Bridge.Core;
+using Norvedex.Tests;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ServiceLayer.Tests
 {
-    /// <summary>Starts the core stand-in (CoreServer.exe beside the tests) on the port of the NorvedexSiteProvider setting, over core.json.</summary>
+    /// <summary>Starts the core stand-in on the port of the NorvedexSiteProvider setting, over core.json.</summary>
     public class CoreServerFixture : IDisposable
     {
-        private readonly Process _process;
+        private readonly HostedProgram _core;
 
         public CoreServerFixture()
         {
             TestSupport.Init();
             var site = new Uri(ConfigurationManager.AppSettings["NorvedexSiteProvider"]);
-            var dir = AppDomain.CurrentDomain.BaseDirectory;
-            var args = $"--port {site.Port} --data \"{Path.Combine(dir, "core.json")}\"";
-            var exe = Path.Combine(dir, "CoreServer.exe");
-            var onMono = Type.GetType("Mono.Runtime") != null;
-            _process = Process.Start(new ProcessStartInfo(onMono ? "mono" : exe, onMono ? $"\"{exe}\" {args}" : args)
-            {
-                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
-            });
-            for (var i = 0; i < 100; i++)
-            {
-                try { using (new TcpClient(site.Host, site.Port)) return; }
-                catch (SocketException) { Thread.Sleep(100); }
-            }
-            throw new InvalidOperationException("The core stand-in did not start on " + site);
+            _core = HostedProgram.Core(site.Port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "core.json"));
         }
 
         /// <summary>Number of supervision events the site provider has received, read from its diagnostics.</summary>
@@ -51,11 +36,7 @@ namespace ServiceLayer.Tests
             return int.Parse(message.Split(' ')[0]);
         }
 
-        public void Dispose()
-        {
-            if (!_process.HasExited) _process.Kill();
-            _process.Dispose();
-        }
+        public void Dispose() => _core.Dispose();
     }
 
     [CollectionDefinition("core")]
@@ -65,18 +46,8 @@ namespace ServiceLayer.Tests
 
     public static class TestSupport
     {
-        /// <summary>
-        /// The tests run un-hosted. Mono's System.Web, once touched (HostingEnvironment, WebConfigurationManager),
-        /// makes ConfigurationManager read the web configuration of a hosted application, so an un-hosted process
-        /// loses its own .config; the tests keep theirs.
-        /// </summary>
-        static TestSupport()
-        {
-            var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
-            var own = configSystem?.GetValue(null);
-            var hosted = System.Web.Hosting.HostingEnvironment.IsHosted; // loads System.Web's configuration system
-            if (own != null && !hosted) configSystem.SetValue(null, own);
-        }
+        /// <summary>The tests run un-hosted and keep their own .config.</summary>
+        static TestSupport() => OwnConfiguration.Keep();
 
         public static void Init()
         {

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Net.Sockets;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Norvedex.Tests;
 using Xunit;
@@ -23,17 +20,12 @@ namespace Uas.Tests
 
         public readonly string CoreUrl;
         public readonly HostedProgram Uas;
-        private readonly Process _core;
+        private readonly HostedProgram _core;
 
         protected UasFixture()
         {
-            int port = HostedProgram.FreePort();
-            CoreUrl = "http://127.0.0.1:" + port;
-            string exe = Path.Combine(HostedProgram.Root, "stubs", "CoreServer", "bin", "Debug", "net48", "CoreServer.exe");
-            _core = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + port) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-            _core.BeginOutputReadLine();
-            _core.BeginErrorReadLine();
-            for (int i = 0; i < 300 && !Listening(port); i++) Thread.Sleep(100);
+            _core = HostedProgram.Core();
+            CoreUrl = _core.Url;
 
             Uas = HostedProgram.Web("uas", new Dictionary<string, string>
             {
@@ -46,12 +38,6 @@ namespace Uas.Tests
             File.WriteAllText(file, config.ToString());
         }
 
-        private static bool Listening(int port)
-        {
-            try { using (new TcpClient("127.0.0.1", port)) return true; }
-            catch (SocketException) { return false; }
-        }
-
         protected abstract void Configure(JObject authentication);
 
         public string Log => File.ReadAllText(Path.Combine(Uas.Folder, "logs", "uas.log"));
@@ -59,7 +45,7 @@ namespace Uas.Tests
         public void Dispose()
         {
             Uas.Dispose();
-            try { _core.Kill(); _core.WaitForExit(5000); } catch (InvalidOperationException) { }
+            _core.Dispose();
         }
     }
 

@@ -1,16 +1,14 @@
 using System;
 using System.Configuration;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using log4net;
 using log4net.Appender;
 using Newtonsoft.Json.Linq;
 using Norvedex.Bridge.Authentication;
 using Norvedex.Configuration;
+using Norvedex.Tests;
 using Norvedex.UAS.Extensions.Core.Configuration;
 using Norvedex.UAS.Web.Configuration.Abstractions.Interfaces;
 using Norvedex.UAS.Web.Configuration.Abstractions.Models;
@@ -22,36 +20,19 @@ using Xunit;
 
 namespace UasData.Tests
 {
-    /// <summary>Starts the core stand-in (CoreServer.exe beside the tests) on the port of the NorvedexSiteProvider setting, over core.json.</summary>
+    /// <summary>Starts the core stand-in on the port of the NorvedexSiteProvider setting, over core.json.</summary>
     public class CoreServerFixture : IDisposable
     {
-        private readonly Process _process;
+        private readonly HostedProgram _core;
 
         public CoreServerFixture()
         {
             Uas.Init();
             var site = new Uri(ConfigurationManager.AppSettings["NorvedexSiteProvider"]);
-            var dir = AppDomain.CurrentDomain.BaseDirectory;
-            var args = $"--port {site.Port} --data \"{Path.Combine(dir, "core.json")}\"";
-            var exe = Path.Combine(dir, "CoreServer.exe");
-            var onMono = Type.GetType("Mono.Runtime") != null;
-            _process = Process.Start(new ProcessStartInfo(onMono ? "mono" : exe, onMono ? $"\"{exe}\" {args}" : args)
-            {
-                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
-            });
-            for (var i = 0; i < 100; i++)
-            {
-                try { using (new TcpClient(site.Host, site.Port)) return; }
-                catch (SocketException) { Thread.Sleep(100); }
-            }
-            throw new InvalidOperationException("The core stand-in did not start on " + site);
+            _core = HostedProgram.Core(site.Port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "core.json"));
         }
 
-        public void Dispose()
-        {
-            if (!_process.HasExited) _process.Kill();
-            _process.Dispose();
-        }
+        public void Dispose() => _core.Dispose();
     }
 
     [CollectionDefinition("core")]
@@ -62,18 +43,8 @@ namespace UasData.Tests
     /// <summary>The sign-in server's configuration as the configuration site publishes it, and the services it starts with.</summary>
     public static class Uas
     {
-        /// <summary>
-        /// The tests run un-hosted. Mono's System.Web, once touched (HostingEnvironment), makes ConfigurationManager
-        /// read the web configuration of a hosted application, so an un-hosted process loses its own .config; the
-        /// tests keep theirs.
-        /// </summary>
-        static Uas()
-        {
-            var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
-            var own = configSystem?.GetValue(null);
-            var hosted = System.Web.Hosting.HostingEnvironment.IsHosted;
-            if (own != null && !hosted) configSystem.SetValue(null, own);
-        }
+        /// <summary>The tests run un-hosted and keep their own .config.</summary>
+        static Uas() => OwnConfiguration.Keep();
 
         public static void Init()
         {

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Threading;
 using Norvedex.Tests;
 
 namespace WebSite.Tests
@@ -15,23 +11,12 @@ namespace WebSite.Tests
     {
         public readonly string CoreUrl;
         public readonly HostedProgram Site;
-        private readonly Process _core;
+        private readonly HostedProgram _core;
 
         public SiteFixture()
         {
-            int port = HostedProgram.FreePort();
-            CoreUrl = "http://127.0.0.1:" + port;
-            string exe = Path.Combine(HostedProgram.Root, "stubs", "CoreServer", "bin", "Debug", "net48", "CoreServer.exe");
-            _core = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + port) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-            _core.OutputDataReceived += (s, e) => { };
-            _core.ErrorDataReceived += (s, e) => { };
-            _core.BeginOutputReadLine();
-            _core.BeginErrorReadLine();
-            for (int i = 0; i < 300; i++)
-            {
-                try { using (new TcpClient("127.0.0.1", port)) break; }
-                catch (SocketException) { Thread.Sleep(100); }
-            }
+            _core = HostedProgram.Core();
+            CoreUrl = _core.Url;
             Site = Start(null);
         }
 
@@ -46,7 +31,7 @@ namespace WebSite.Tests
         public void Dispose()
         {
             Site.Dispose();
-            try { _core.Kill(); _core.WaitForExit(5000); } catch (InvalidOperationException) { }
+            _core.Dispose();
         }
     }
 
