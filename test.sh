@@ -4,7 +4,8 @@ set -uo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build Norvedex.sln -nologo -v q -clp:ErrorsOnly || { echo "build failed"; echo "0 passed, 1 failed"; exit 1; }
-runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+packages=$(dotnet nuget locals global-packages -l | sed -E 's/^global-packages: //')
+runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 passed=0; failed=0
 for proj in $(grep -oE 'tests[\\/][^"]+\.csproj' Norvedex.sln | tr '\\' /); do
   name=$(basename "$proj" .csproj); dll="$(dirname "$proj")/bin/Debug/net48/$name.dll"
