@@ -55,20 +55,8 @@ namespace UasData.Tests
         /// <summary>The config.json the configuration site's publisher writes for a standalone front server with these CORS items.</summary>
         public static JObject Published(params (string Url, string Client)[] cors)
         {
-            var settings = JObject.Parse(@"{
-  general: { jalririoVersion: 'V2', topology: 'Standalone',
-    frontserver: { useHttps: false, frontUrl: 'http://127.0.0.1:8800', sspUrl: 'http://127.0.0.1:8793/NorvedexSSP', securityKey: '5D2E8B71C0A94F36' },
-    signingCertificate: { certificateName: 'UAS signing', certificatePassword: 'pfx-secret' } },
-  provider: {
-    saml2: { isEnabled: false, caption: 'ADFS', metadataCacheDuration: '1.00:00:00', validDuration: '00:10:00', metadataLocation: 'https://adfs.example/metadata.xml',
-             entityId: 'urn:adfs', wantAssertionSigned: true, contactPerson: { contactEmail: 'it@example.com', contactType: 'Technical' },
-             organization: { Language: 'en', DisplayName: 'Example', Name: 'Example', Url: 'https://example.com' } },
-    Jalririo: { isEnabled: true },
-    Microsoft: { isEnabled: false, caption: 'Microsoft', clientId: 'ms-id', clientSecret: 'ms-secret' },
-    SalesForce: { isEnabled: false }, Google: { isEnabled: false },
-    Windows: { isEnabled: false, caption: 'Windows' } },
-  cors: { corsItems: [] }
-}");
+            var settings = UasConfiguration.Tests.Settings.Standalone("http://127.0.0.1:8800", "http://127.0.0.1:8793/NorvedexSSP", "5D2E8B71C0A94F36");
+            settings["general"]["signingCertificate"] = new JObject { ["certificateName"] = "UAS signing", ["certificatePassword"] = "pfx-secret" };
             settings["cors"]["corsItems"] = new JArray(cors.Select(c => new JObject { ["url"] = c.Url, ["client"] = c.Client }));
             var file = Path.GetTempFileName();
             try
