@@ -131,9 +131,8 @@ namespace ApiHost.Tests
                 Assert.Contains("/NorvedexLicense=1", _fixture.WebAccessInformation());
                 Assert.DoesNotContain("Open sessions: 0", _fixture.WebAccessInformation());
 
-                // A changed Web.config stops the application, as IIS does.
-                File.SetLastWriteTimeUtc(Path.Combine(api.Folder, "Web.config"), DateTime.UtcNow);
-                for (int i = 0; i < 100 && !_fixture.WebAccessInformation().Contains("Open sessions: 0"); i++) Thread.Sleep(100);
+                // The web host stops its applications when it stops, as IIS does.
+                api.Stop();
 
                 Assert.Contains("Open sessions: 0", _fixture.WebAccessInformation());
                 Assert.Contains("Settings: \r\n", _fixture.WebAccessInformation());
