@@ -31,6 +31,7 @@ namespace CoreServer
         public string ContentType = "text/plain";
         public byte[] Content = new byte[0];
         public string FileName;
+        public string Location;
 
         public static Reply Text(string text, string contentType = "text/plain", int status = 200) =>
             new Reply { Status = status, ContentType = contentType, Content = Encoding.UTF8.GetBytes(text ?? "") };
@@ -119,6 +120,7 @@ namespace CoreServer
                 {
                     response.AddHeader("Content-Disposition", "attachment; filename=\"" + reply.FileName + "\"");
                 }
+                if (reply.Location != null) response.RedirectLocation = reply.Location;
                 response.ContentLength64 = reply.Content.Length;
                 response.OutputStream.Write(reply.Content, 0, reply.Content.Length);
                 response.OutputStream.Close();
@@ -143,7 +145,12 @@ namespace CoreServer
                 return Reply.Text("{\"result\":\"refused\",\"message\":\"The licence server refuses the request " + call.Method + " "
                     + path.Substring("/licence".Length) + ": no licence can be granted by this server.\"}", "application/json", 403);
             }
+            // As IIS does for a site's folder: the bare name is redirected to the folder, which has no default document.
+            if (lower == "/norvedexssp" || lower == "/mwas") return new Reply { Status = 301, Location = path + "/" };
+            if (lower == "/norvedexssp/" || lower == "/mwas/") return Reply.Text("Forbidden: directory listing denied", "text/plain", 403);
             string service = System.IO.Path.GetFileNameWithoutExtension(path);
+            // The diagnostic reports a wrong key as its failed first step.
+            if (lower == "/norvedexssp/diag.mgsp") return siteProvider.Handle(service, call);
             if (lower.StartsWith("/norvedexssp/") && lower.EndsWith(".mgsp"))
             {
                 return CheckKey(call) ?? siteProvider.Handle(service, call);

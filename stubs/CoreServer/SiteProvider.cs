@@ -126,7 +126,7 @@ namespace CoreServer
                     lock (sync) supervisionEvents.Add(call.Body);
                     return Reply.Text("");
                 case "service": return Service(call);
-                case "diag": return Diagnostic();
+                case "diag": return Diagnostic(call);
                 case "job": return NewJob(call);
                 default: return Reply.Error("Service", "Unknown site provider service " + service, 404, call);
             }
@@ -351,9 +351,12 @@ namespace CoreServer
             return Reply.Text("valid certificate");
         }
 
-        Reply Diagnostic()
+        Reply Diagnostic(Call call)
         {
-            var steps = new List<object> { WebAccessServer.Step("Security key", "Security key accepted.", 1) };
+            bool keyAccepted = call["skey"] == data.SecurityKey;
+            var steps = new List<object> { WebAccessServer.Step("Security key", keyAccepted ? "Security key accepted." : "Invalid security key", keyAccepted ? 1 : 0) };
+            // With a wrong key the diagnostic stops at its first step.
+            if (!keyAccepted) return Reply.Text(JsonConvert.SerializeObject(new { Steps = steps }), "application/json");
             foreach (Environment env in data.Environments)
             {
                 steps.Add(WebAccessServer.Step("Environment " + env.Name, env.Repositories.Count + " repositories, " + env.Profiles.Count(p => p.Testable) + " testable profiles",

@@ -31,6 +31,21 @@ namespace Microsoft.Owin.Host.SystemWeb
         }
     }
 
+    /// <summary>Counts the async void work started under it; its continuations run on the thread pool.</summary>
+    internal sealed class DisposalContext : SynchronizationContext
+    {
+        private int _pending;
+        public bool Idle => Volatile.Read(ref _pending) == 0;
+        public override void OperationStarted() => Interlocked.Increment(ref _pending);
+        public override void OperationCompleted() => Interlocked.Decrement(ref _pending);
+
+        public override void Post(SendOrPostCallback callback, object state) => ThreadPool.QueueUserWorkItem(_ =>
+        {
+            SetSynchronizationContext(this);
+            callback(state);
+        });
+    }
+
     public sealed class OwinHttpModule : IHttpModule
     {
         internal const string EnvironmentKey = "owin.Environment";
@@ -73,7 +88,15 @@ namespace Microsoft.Owin.Host.SystemWeb
                 ?? throw new EntryPointNotFoundException("The owin:AppStartup class " + name + " was not found.");
             var builder = new AppBuilder();
             builder.Properties["host.OnAppDisposing"] = AppDisposing.Token;
-            AppDomain.CurrentDomain.DomainUnload += (s, e) => AppDisposing.Cancel();
+            // As IIS lets a stopping application finish its disposal work, the domain waits (10 s at most)
+            // for the async work the OnAppDisposing callbacks start.
+            AppDomain.CurrentDomain.DomainUnload += (s, e) =>
+            {
+                var disposal = new DisposalContext();
+                SynchronizationContext.SetSynchronizationContext(disposal);
+                AppDisposing.Cancel();
+                SpinWait.SpinUntil(() => disposal.Idle, 10000);
+            };
             var configuration = (Action<IAppBuilder>)Delegate.CreateDelegate(typeof(Action<IAppBuilder>), Activator.CreateInstance(startup), "Configuration");
             configuration(builder);
             return builder.Build(environment =>

@@ -34,6 +34,8 @@ namespace WebHost
 
     public static class Program
     {
+        private static readonly string[] DefaultDocuments = { "Default.htm", "Default.asp", "index.htm", "index.html", "iisstart.htm", "default.aspx" };
+
         public static int Main(string[] args)
         {
             int port = 8800;
@@ -88,8 +90,23 @@ namespace WebHost
                     || path.StartsWith(a.Key + "/", StringComparison.OrdinalIgnoreCase));
                 if (app.Value == null)
                 {
-                    response.StatusCode = 404;
+                    // The host's own root has no default document and no directory listing.
+                    response.StatusCode = path == "/" ? 403 : 404;
                     return;
+                }
+                // As IIS does: an application's bare name is redirected to its folder, and a folder is
+                // served by its first default document.
+                if (path.Length == app.Key.Length)
+                {
+                    response.StatusCode = 301;
+                    response.RedirectLocation = path + "/" + context.Request.Url.Query;
+                    return;
+                }
+                bool folder = path.EndsWith("/");
+                if (folder)
+                {
+                    string dir = Path.Combine(app.Value.Folder, path.Substring(app.Key.Length + 1));
+                    path += DefaultDocuments.FirstOrDefault(d => File.Exists(Path.Combine(dir, d))) ?? "";
                 }
                 var request = context.Request;
                 var body = new MemoryStream();
@@ -106,6 +123,8 @@ namespace WebHost
                     LocalAddress = request.LocalEndPoint.Address.ToString(),
                     LocalPort = request.LocalEndPoint.Port,
                 });
+                // A folder with no default document that the application doesn't answer: no directory listing.
+                if (folder && path.EndsWith("/") && result.Status == 404) { result.Status = 403; result.StatusText = "Forbidden"; }
                 response.StatusCode = result.Status;
                 response.StatusDescription = result.StatusText ?? "";
                 foreach (var header in result.Headers)
@@ -146,6 +165,8 @@ namespace WebHost
         public void Stop() => HttpRuntime.UnloadAppDomain();
 
         public bool Alive => true;
+
+        public string Folder => HttpRuntime.AppDomainAppPath;
 
         public Response Process(Request request)
         {

@@ -94,6 +94,9 @@ namespace CoreJobs.Tests
             {
                 Assert.Contains(reply["checkings"], c => (string)c["name"] == "Environment " + (string)env["name"]);
             }
+            var node = new { name = "n2", sspurl = _f.OtherCoreUrl + "/NorvedexSSP" };
+            var wrongKey = Post("checkings/ssp", new { servernodesEncoded = Nodes(node) });
+            Assert.Equal(("Security key", "Invalid security key", 0), ((string)wrongKey["checkings"].Single()["name"], (string)wrongKey["checkings"].Single()["message"], (int)wrongKey["checkings"].Single()["result"]));
         }
 
         [Fact]
@@ -216,7 +219,6 @@ namespace CoreJobs.Tests
         [Theory]
         [InlineData("activeprofiles")]
         [InlineData("checkings/mwas")]
-        [InlineData("checkings/ssp")]
         public void AWrongSecurityKeyTakesTheErrorPath(string route)
         {
             var node = new { name = "n2", mwasurl = _f.OtherCoreUrl + "/mwas", sspurl = _f.OtherCoreUrl + "/NorvedexSSP" };

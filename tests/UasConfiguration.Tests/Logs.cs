@@ -24,9 +24,9 @@ namespace UasConfiguration.Tests
             return file;
         }
 
-        public static string ServerLog(string frontUrl)
+        public static string ServerLog(string frontUrl, string sspUrl)
         {
-            var settings = Settings.Standalone(frontUrl, frontUrl + "/NorvedexSSP", FrontServer.GoodKey).ToObject<UasSetting>();
+            var settings = Settings.Standalone(frontUrl, sspUrl, FrontServer.GoodKey).ToObject<UasSetting>();
             var file = Path.GetTempFileName();
             var authentication = (JObject)JObject.Parse(File.ReadAllText(Published(settings, PublishVersion.V770, file)))["Authentication"];
             File.Delete(file);
@@ -34,7 +34,7 @@ namespace UasConfiguration.Tests
                          .Where(p => p.Name.Contains("Password") || p.Name.Contains("Secret")).ToList())
                 secret.Remove();
             return "2026-05-02 10:15:00,101 [1] INFO Norvedex.UAS - UAS - Server - Startup - Sign-in server starting\n"
-                   + "2026-05-02 10:15:00,201 [1] DEBUG Norvedex.UAS - UAS - Server - Configuration - SSP : \"" + frontUrl + "/NorvedexSSP\"\n"
+                   + "2026-05-02 10:15:00,201 [1] DEBUG Norvedex.UAS - UAS - Server - Configuration - SSP : \"" + sspUrl + "\"\n"
                    + "2026-05-02 10:15:00,202 [1] DEBUG Norvedex.UAS - UAS - Server - Configuration - SecurityKey : \"" + FrontServer.GoodKey + "\"\n"
                    + "2026-05-02 10:16:00,401 [7] ERROR Norvedex.UAS - UAS - Server - UAS Error - Cannot find any instance of type Norvedex.UAS.Foo {\"detail\": \"a-b\"}\n"
                    + "2026-05-02 10:16:05,000 [1] DEBUG Norvedex.UAS.Extensions.Core.Configuration.UasConfigurationService - UAS - Server - Configuration - Authentication configuration : "

@@ -82,7 +82,7 @@ namespace UasConfiguration.Tests
         [InlineData("500-500", false)]
         public void AnAddressIsReachableOn2xxOr403WithGetTriedAfterAHead500Or405(string statuses, bool reachable)
         {
-            var settings = Settings.Standalone(_front.Url + "/" + statuses, _front.Url + "/NorvedexSSP", FrontServer.GoodKey).ToObject<UasSetting>();
+            var settings = Settings.Standalone(_front.Url + "/" + statuses, _front.Core.Url + "/NorvedexSSP", FrontServer.GoodKey).ToObject<UasSetting>();
             dynamic result = new JObject();
 
             Assert.Equal(reachable, (bool)new UasValidator().CheckGeneral(settings, result));
@@ -93,7 +93,7 @@ namespace UasConfiguration.Tests
         public void LogRecordsGiveTheConfigurationAndTheErrorsWithTheirFixes()
         {
             var log = Path.Combine(_folder, "uas.log");
-            File.WriteAllText(log, Logs.ServerLog(_front.Url));
+            File.WriteAllText(log, Logs.ServerLog(_front.Url, _front.Core.Url + "/NorvedexSSP"));
 
             var sections = new LoggingDiagnostic(log, Path.Combine(Logs.SiteData, "errorDefinition.json")).Analyze().ToList();
 
