@@ -116,7 +116,7 @@ public class JalririoApplication : HttpApplication
         }
         else
         {
-            AuthenticationFlow = JsonConvert.DeserializeObject<AuthenticationFlow>(File.ReadAllText(HttpContext.Current.Server.MapPath("authenticationflow.json")));
+            AuthenticationFlow = JsonConvert.DeserializeObject<AuthenticationFlow>(File.ReadAllText(HttpContext.Current.Server.MapPath("~/authenticationflow.json")));
         }
     }
 

@@ -312,7 +312,10 @@ public static class Utilities
 
     public static void InitializePage(Page page, out NorvedexWebAccess mwa, out Settings settings)
     {
-        mwa = MwasManager.GetSessionMwasInstance(page.Session);
+        // A visitor with no connected session gets the web access server the site provider assigns.
+        HttpSessionState session = page.Session;
+        mwa = MwasManager.GetSessionMwasInstance(session) ?? MwasManager.GetMwasInstance(new Ssp().GetMwasNode(
+            session["Env"] as string, session["DataLanguage"] as string, session["GUILanguage"] as string, session["Profile"] as string));
         settings = (Settings)page.Application["SETTINGS"];
     }
 

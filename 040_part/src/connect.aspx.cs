@@ -17,7 +17,7 @@ public class connect : System.Web.UI.Page {
 	protected void Page_Load(object sender, EventArgs e) {
 		if (Utilities.isCSRFcheckOK(Page)) {
             // alreadyConnected stops the final error redirect when an existing session was found,
-            // so the page then simply ends without redirecting anywhere.
+            // so the page then shows its markup (already connected) without redirecting anywhere.
             bool alreadyConnected = false;
             bool cnxSearchSucceed = false;
 

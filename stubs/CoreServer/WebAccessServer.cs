@@ -174,30 +174,35 @@ namespace CoreServer
         /// <summary>Opens a session for a user the site provider signed in (the body is the sign-in token).</summary>
         Reply OpenSession(Call call)
         {
-            AuthTicket ticket = FindTicket(call.Body.Trim());
-            if (ticket == null) return Reply.Text("Session refused: unknown authentication token.");
-            if (ticket.User.PasswordExpired) return Reply.Text("Session refused: the password of " + ticket.User.Login + " has expired.");
-            string login = string.IsNullOrEmpty(call["login"]) ? ticket.User.Login : call["login"];
-            if (!string.Equals(login, ticket.User.Login, StringComparison.OrdinalIgnoreCase))
+            string token = call.Body.Trim();
+            AuthTicket ticket = FindTicket(token);
+            // The person may come with its type letter: P (a person) before its 12-character id.
+            string person = call["person"] ?? "";
+            if (person.Length == 13 && person[0] == 'P') person = person.Substring(1);
+            // A delegated login has no sign-in ticket: the web server authenticated the user, and the site
+            // (whose key was checked) names the person to open the session for.
+            User user = ticket?.User ?? (token == "" && person != "" ? data.Users.FirstOrDefault(u => u.Person == person) : null);
+            if (user == null) return Reply.Text("Session refused: unknown authentication token.");
+            if (ticket != null && user.PasswordExpired) return Reply.Text("Session refused: the password of " + user.Login + " has expired.");
+            string login = string.IsNullOrEmpty(call["login"]) ? user.Login : call["login"];
+            if (!string.Equals(login, user.Login, StringComparison.OrdinalIgnoreCase))
                 return Reply.Text("Session refused: the authentication token was not issued to " + login + ".");
             Environment env = data.FindEnvironment(call["env"]);
             if (env == null) return Reply.Text("Session refused: unknown environment " + call["env"] + ".");
-            if (env != ticket.Environment) return Reply.Text("Session refused: the authentication token is for environment " + ticket.Environment.Name + ".");
+            if (ticket != null && env != ticket.Environment) return Reply.Text("Session refused: the authentication token is for environment " + ticket.Environment.Name + ".");
+            if (user.Environments.Count > 0 && !user.Environments.Contains(env.Id)) return Reply.Text("Session refused: " + login + " has no access to " + env.Name + ".");
             Repository repository = env.FindRepository(call["db"]);
             if (repository == null) return Reply.Text("Session refused: unknown repository " + call["db"] + " in " + env.Name + ".");
             Profile profile = env.FindProfile(call["profil"]);
-            if (profile == null || !ticket.User.Profiles.Contains(profile.Id))
+            if (profile == null || !user.Profiles.Contains(profile.Id))
                 return Reply.Text("Session refused: profile " + call["profil"] + " is not granted to " + login + ".");
-            // The person may come with its type letter: P (a person) before its id.
-            string person = call["person"] ?? "";
-            if (person.Length == ticket.User.Person.Length + 1 && person[0] == 'P') person = person.Substring(1);
-            if (person != "" && person != ticket.User.Person)
+            if (person != "" && person != user.Person)
                 return Reply.Text("Session refused: person " + call["person"] + " does not match " + login + ".");
 
             var session = new Session
             {
                 Token = Guid.NewGuid().ToString("N").ToUpperInvariant(),
-                User = ticket.User, Environment = env, Repository = repository, Profile = profile,
+                User = user, Environment = env, Repository = repository, Profile = profile,
                 DataLanguage = call["lngdata"], GuiLanguage = call["lngitf"], Desktop = call["desk"], Application = call["app"],
                 SessionMode = call["smode"], AccessMode = call["amode"], Baselines = call["baselines"], Workspace = call["workspace"],
                 ProcessId = Process.GetCurrentProcess().Id, Opened = DateTime.Now

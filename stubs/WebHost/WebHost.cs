@@ -130,7 +130,8 @@ namespace WebHost
                 foreach (var header in result.Headers)
                 {
                     if (header[0].Equals("Content-Length", StringComparison.OrdinalIgnoreCase)
-                        || header[0].Equals("Transfer-Encoding", StringComparison.OrdinalIgnoreCase))
+                        || header[0].Equals("Transfer-Encoding", StringComparison.OrdinalIgnoreCase)
+                        || header[0].Equals("Connection", StringComparison.OrdinalIgnoreCase))
                         continue;
                     if (header[0].Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) response.ContentType = header[1];
                     else if (header[0].Equals("Location", StringComparison.OrdinalIgnoreCase)) response.RedirectLocation = header[1];
@@ -290,5 +291,8 @@ namespace WebHost
         public override void FlushResponse(bool finalFlush) { }
 
         public override void EndOfRequest() => Done.Set();
+
+        // An application whose start throws is answered with its error page and this call, not EndOfRequest.
+        public override void CloseConnection() => Done.Set();
     }
 }

@@ -203,6 +203,17 @@ namespace WebSite.Tests
         }
 
         [Fact]
+        public void ASitesFirstRequestInASubFolderWithoutSessionGetsTheSystemInformationReport()
+        {
+            using (var site = _f.Start(null))
+            {
+                var report = new Browser(site).Get("norvedex_sys_info/index.aspx?complete=1");
+                Assert.Equal(HttpStatusCode.OK, report.StatusCode);
+                Assert.Contains("Environment Production (Kq8v1Hn2Pz0E): Adoc [4 objects]", Browser.Text(report));
+            }
+        }
+
+        [Fact]
         public void UploadSizeBandwidthAndTheWebServiceAnswerWithoutSession()
         {
             var browser = new Browser(_f.Site);

@@ -132,17 +132,57 @@ namespace WebSite.Tests
         }
 
         [Fact]
-        public void DelegatedLoginTakesTheHostsWindowsUserToTheEnvironmentChoice()
+        public void DelegatedLoginTakesTheHostsWindowsUserThroughTheEnvironmentChoiceToTheDesktop()
         {
-            using (var site = _f.Start(new Dictionary<string, string> { ["DelegatedLogin"] = "1" }))
+            // The core stand-in maps the web host's user (the process user) to mary, as its README says.
+            var data = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(HostedProgram.Root, "stubs", "CoreServer", "data", "core.json")));
+            data["users"][0]["webUser"] = Environment.UserName;
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, data.ToString());
+            using (var core = HostedProgram.Core(dataFile: file))
+            using (var site = HostedProgram.Web("jalririo", new Dictionary<string, string> { ["NorvedexSiteProvider"] = core.Url + "/NorvedexSSP", ["DelegatedLogin"] = "1" }))
             {
                 var browser = new Browser(site);
                 var choice = browser.Get("index.aspx", follow: true);
                 Assert.Equal(site.Url + "delegatedenv.aspx", choice.RequestMessage.RequestUri.ToString());
                 Assert.Contains("<select name=\"Env\"", Browser.Text(choice));
-                string chosen = Browser.Text(browser.Get("index.aspx?Env=Tf5wC7eV3sY2", follow: true));
+                string chosen = Browser.Text(browser.Get("index.aspx?Env=Kq8v1Hn2Pz0E", follow: true));
                 Assert.Contains("content=\"0;url=" + site.Url + "mapping.aspx\"", chosen);
+                Assert.Contains(">Billing<", Browser.Text(browser.Get("mapping.aspx")));
+                Assert.Equal(site.Url + "index.aspx", Browser.Location(browser.Post("connect.aspx", "Db=Rb3mA9cT1qW0&Profile=P1gWy4Ec8Ah6&App=O1aPq2Lm3Nb0")));
+                Assert.Contains("<title>JALRIRIO (Mary Brennan)</title>", Browser.Text(browser.Get("index.aspx")));
             }
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void AUserConnectedElsewhereIsToldSoAndMayConnectHereClosingTheOtherSession()
+        {
+            var other = NewBrowser();
+            other.Connect();
+            var browser = NewBrowser();
+            browser.SignIn("mary", "Spring-2024");
+            browser.Get("mapping.aspx");
+            var told = browser.Post("connect.aspx", "Db=Rb3mA9cT1qW0&Profile=P1gWy4Ec8Ah6&App=O1aPq2Lm3Nb0");
+            Assert.Equal(HttpStatusCode.OK, told.StatusCode);
+            Assert.Contains("You are already connected from another browser", Browser.Text(told));
+            Assert.Contains("<a href=\"connect.aspx?CloseExisting=true\">", Browser.Text(told));
+
+            var again = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, _f.Site.Url + "connect.aspx?CloseExisting=true");
+            again.Headers.Referrer = new Uri(_f.Site.Url + "connect.aspx");
+            Assert.Equal(_f.Site.Url + "index.aspx", Browser.Location(browser.Send(again)));
+            Assert.Contains("<title>JALRIRIO (Mary Brennan)</title>", Browser.Text(browser.Get("index.aspx")));
+            Assert.Equal("ErrSession:text/xml", Browser.ContentType(other.Get("service.aspx?data=generationType-standard|generator-vlX4EQX)OvC1")));
+        }
+
+        [Fact]
+        public void TheDefaultDocumentStartsTheSignInAndThePagesFilesAreServed()
+        {
+            var browser = NewBrowser();
+            Assert.Equal(_f.Site.Url + "login.aspx", Browser.Location(browser.Get("")));
+            Assert.Equal(_f.Site.Url + "login.aspx", Browser.Location(browser.Get("default.aspx")));
+            Assert.Equal("image/png", Browser.ContentType(browser.Get("resources/login/img/logo-H.png")));
+            Assert.Contains("getElementById('desktop')", Browser.Text(browser.Get("script/desktop.js")));
         }
 
         [Fact]
