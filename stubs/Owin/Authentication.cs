@@ -6,7 +6,8 @@
 // IAuthenticationManager.GetAuthenticationTypes (what a login page lists) finds them; a challenge to one,
 // or a request to the path the sign-in service would return to, is answered with 401 and a
 // WWW-Authenticate header naming its authentication type and caption (the cookies middleware, which has no
-// login page to send a challenge to, answers none).
+// login page to send a challenge to, answers none). OpenID Connect's sign-in service is the project's own
+// sign-in server: a challenge to it redirects there, as the middleware does.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -181,7 +182,9 @@ namespace Microsoft.Owin.Security.Infrastructure
     /// <summary>The plain middleware of a sign-in service that can't be had (see the file's top).</summary>
     internal static class PlainAuthentication
     {
-        public static global::Owin.IAppBuilder UsePlain(global::Owin.IAppBuilder app, AuthenticationOptions options, string returnPath)
+        /// <summary>challenge, if given, answers a challenge in place of the plain 401.</summary>
+        public static global::Owin.IAppBuilder UsePlain(global::Owin.IAppBuilder app, AuthenticationOptions options, string returnPath,
+            Func<IDictionary<string, object>, Task> challenge = null)
         {
             return app.Use(new Func<AppFunc, AppFunc>(next => async environment =>
             {
@@ -193,6 +196,11 @@ namespace Microsoft.Owin.Security.Infrastructure
                     await next(environment);
                     if (!SecurityKeys.Challenges(environment, options, out _))
                         return;
+                    if (challenge != null)
+                    {
+                        await challenge(environment);
+                        return;
+                    }
                 }
                 environment["owin.ResponseStatusCode"] = 401;
                 ((IDictionary<string, string[]>)environment["owin.ResponseHeaders"])["WWW-Authenticate"] =
@@ -475,10 +483,40 @@ namespace Owin
 
     public static class OpenIdConnectAuthenticationExtensions
     {
+        /// <summary>
+        /// A challenge redirects to the authority's authorize endpoint, as the middleware does: the options' client id,
+        /// redirect uri, response type and scope, a nonce (also kept in an "OpenIdConnect.nonce." cookie) and a state,
+        /// the answer posted back (form_post); the RedirectToIdentityProvider notification may change or answer it.
+        /// The answer coming back to the redirect uri is plain (see the file's top).
+        /// </summary>
         public static IAppBuilder UseOpenIdConnectAuthentication(this IAppBuilder app, OpenIdConnectAuthenticationOptions options)
         {
             options.SignInAsAuthenticationType = PlainAuthentication.SignInAs(app, options.SignInAsAuthenticationType);
-            return PlainAuthentication.UsePlain(app, options, PlainAuthentication.PathOf(options.RedirectUri));
+            return PlainAuthentication.UsePlain(app, options, PlainAuthentication.PathOf(options.RedirectUri), async environment =>
+            {
+                var context = new OwinContext(environment);
+                string nonce = Guid.NewGuid().ToString("N");
+                var notification = new RedirectToIdentityProviderNotification<OpenIdConnectMessage, OpenIdConnectAuthenticationOptions>(context, options)
+                {
+                    ProtocolMessage = new OpenIdConnectMessage
+                    {
+                        IssuerAddress = options.Authority.TrimEnd('/') + "/connect/authorize",
+                        RequestType = OpenIdConnectRequestType.Authentication,
+                        ClientId = options.ClientId,
+                        RedirectUri = options.RedirectUri,
+                        ResponseType = options.ResponseType,
+                        ResponseMode = OpenIdConnectResponseMode.FormPost,
+                        Scope = options.Scope,
+                        Nonce = nonce,
+                        State = Guid.NewGuid().ToString("N"),
+                    }
+                };
+                await options.Notifications.RedirectToIdentityProvider(notification);
+                if (notification.HandledResponse)
+                    return;
+                ((IDictionary<string, string[]>)environment["owin.ResponseHeaders"])["Set-Cookie"] = new[] { "OpenIdConnect.nonce." + nonce + "=N; path=/; HttpOnly" };
+                context.Response.Redirect(notification.ProtocolMessage.CreateAuthenticationRequestUrl());
+            });
         }
     }
 

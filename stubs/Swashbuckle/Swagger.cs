@@ -1,7 +1,8 @@
 // Stand-in for Swashbuckle.Core 5.x: HttpConfiguration.EnableSwagger(...) maps swagger/docs/{apiVersion},
 // which answers the Swagger 2.0 document of the API as Web API's ApiExplorer describes it (each action's
 // path, verb and parameters, the OAuth2 scheme, then the operation filters applied to each operation);
-// EnableSwaggerUi(...) maps swagger and swagger/ui/{*assetPath}, a plain page listing the operations.
+// EnableSwaggerUi(...) maps swagger and swagger/ui/{*assetPath}, a plain page listing the operations (index) and the
+// page a sign-in returns to (o2c-html).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -271,6 +272,16 @@ namespace Swashbuckle.Application
         protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             string asset = (string)request.GetRouteData().Values["assetPath"];
+            if (asset == "o2c-html")
+            {
+                // The page a sign-in returns to: it hands the answer in its query to the UI page that opened the sign-in.
+                return Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK)
+                {
+                    Content = new StringContent("<!DOCTYPE html><html><head><title>Swagger UI</title></head><body><script>var qp = {};"
+                        + "location.search.substring(1).split('&').forEach(function (p) { var kv = p.split('='); qp[decodeURIComponent(kv[0])] = decodeURIComponent(kv[1] || ''); });"
+                        + "if (window.opener && window.opener.onOAuthComplete) { window.opener.onOAuthComplete(qp); window.close(); }</script></body></html>", Encoding.UTF8, "text/html")
+                });
+            }
             if (asset != "index")
             {
                 return Task.FromResult(request.CreateErrorResponse(HttpStatusCode.NotFound, "No Swagger UI asset " + asset));
@@ -285,7 +296,8 @@ namespace Swashbuckle.Application
             if (_ui.ClientId != null)
             {
                 html.Append("<p>OAuth2: client ").Append(SecurityElement.Escape(_ui.ClientId)).Append(", realm ").Append(SecurityElement.Escape(_ui.Realm ?? ""))
-                    .Append(", application ").Append(SecurityElement.Escape(_ui.AppName ?? "")).Append("</p>");
+                    .Append(", application ").Append(SecurityElement.Escape(_ui.AppName ?? "")).Append("</p><p id=\"oauth2\"></p><script>function onOAuthComplete(qp) {"
+                    + " document.getElementById('oauth2').textContent = qp.access_token ? 'Signed in (' + qp.state + ')' : 'Sign-in failed: ' + qp.error; }</script>");
             }
             html.Append("<ul>");
             foreach (var description in SwaggerDocsHandler.Describe(request))

@@ -38,6 +38,9 @@ namespace ApiHost.Tests
             CoreUrl = _core.Url;
             Uas = HostedProgram.Web("uas", CoreSettings(), uasPort);
             Api = StartApi("File");
+            // The sign-in server's clients name the API host's addresses; its first request reads them.
+            string uasConfig = Path.Combine(Uas.Folder, "bin", "config.json");
+            File.WriteAllText(uasConfig, File.ReadAllText(uasConfig).Replace("http://127.0.0.1:8800/jalririoapi/", Api.Url));
         }
 
         private Dictionary<string, string> CoreSettings() => new Dictionary<string, string>

@@ -83,6 +83,25 @@ namespace ApiHost.Tests
         }
 
         [Fact]
+        public void SwaggerSignIn_GoesThroughTheProxyToTheLoginPage_AndBackToTheUi()
+        {
+            using (var client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }))
+            {
+                var login = client.GetAsync(_fixture.Api.Url + "api/v1.0/UASProxy?scope=openid").Result;
+                Assert.StartsWith(_fixture.UasUrl + "/login?signin=", login.RequestMessage.RequestUri.ToString());
+                Assert.Contains("Your UAS certificate is out of date", ApiClient.Text(login));
+
+                string proxy = HttpUtility.UrlEncode(_fixture.Api.Url + "api/v1.0/UASProxy");
+                var refused = client.GetStringAsync(_fixture.UasUrl + "/connect/authorize?response_type=id_token%20token&client_id=swagger&nonce=n&response_mode=form_post&scope=openid%20offline_access&redirect_uri=" + proxy).Result;
+                Assert.Contains("name=\"error\" value=\"invalid_scope\"", refused);
+
+                var ui = client.PostAsync(_fixture.Api.Url + "api/v1.0/UASProxy", new StringContent("id_token=abc", System.Text.Encoding.UTF8, "application/x-www-form-urlencoded")).Result;
+                Assert.Equal(_fixture.Api.Url + "swagger/ui/o2c-html?access_token=abc&state=oauth2", ui.RequestMessage.RequestUri.ToString());
+                Assert.Contains("window.opener.onOAuthComplete(qp)", ApiClient.Text(ui));
+            }
+        }
+
+        [Fact]
         public void JalririoBasic_SignsInWithLoginAndPassword()
         {
             using (var valid = new ApiClient(_fixture.Api, "JalririoBasic", "mary:Spring-2024"))

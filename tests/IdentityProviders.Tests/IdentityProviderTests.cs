@@ -143,14 +143,32 @@ namespace IdentityProviders.Tests
         }
 
         [Fact]
-        public void Example_StartsASiteThatSendsItsVisitorsToSignInWithOpenIdConnect()
+        public void Example_SendsItsVisitorsToTheSignInServersLoginPage()
         {
-            using (var site = HostedProgram.Web("uasclientexample", new Dictionary<string, string> { ["UasUrl"] = F.Uas.Url }))
+            int port = HostedProgram.FreePort();
+            string host = "http://127.0.0.1:" + port;
+            var settings = new Dictionary<string, string> { ["UasUrl"] = host + "/uas/", ["RedirectUri"] = host + "/uasclientexample/signin-oidc" };
+            using (var site = HostedProgram.Web("uasclientexample", settings, port, with: new[] { "uas" }))
             {
-                var answer = Get(site.Url);
+                // The sign-in server's dtpx client accepts the example's redirect uri, at this host.
+                string config = System.IO.Path.Combine(site.Folders["uas"], "bin", "config.json");
+                System.IO.File.WriteAllText(config, System.IO.File.ReadAllText(config).Replace("http://127.0.0.1:8800/", host + "/"));
 
-                Assert.Equal(HttpStatusCode.Unauthorized, answer.StatusCode);
-                Assert.Equal("OpenIdConnect realm=\"OpenIdConnect\"", answer.Headers.WwwAuthenticate.Single().ToString());
+                var challenge = Get(site.Url);
+                Assert.Equal(HttpStatusCode.Found, challenge.StatusCode);
+                string location = challenge.Headers.Location.ToString();
+                Assert.StartsWith(host + "/uas/connect/authorize?", location);
+                var query = System.Web.HttpUtility.ParseQueryString(new Uri(location).Query);
+                Assert.Equal(("dtpx", host + "/uasclientexample/signin-oidc", "id_token token", "openid profile jalririo"), (query["client_id"], query["redirect_uri"], query["response_type"], query["scope"]));
+                Assert.NotEmpty(query["state"]);
+                Assert.StartsWith("OpenIdConnect.nonce." + query["nonce"] + "=N; path=/", challenge.Headers.GetValues("Set-Cookie").Single());
+
+                using (var browser = new HttpClient())
+                {
+                    var login = browser.GetAsync(location).Result;
+                    Assert.StartsWith(host + "/uas/login?signin=", login.RequestMessage.RequestUri.ToString());
+                    Assert.Contains("Your UAS certificate is out of date", login.Content.ReadAsStringAsync().Result);
+                }
             }
         }
     }
