@@ -145,9 +145,9 @@ namespace CoreServer
                 return Reply.Text("{\"result\":\"refused\",\"message\":\"The licence server refuses the request " + call.Method + " "
                     + path.Substring("/licence".Length) + ": no licence can be granted by this server.\"}", "application/json", 403);
             }
-            // As IIS does for a site's folder: the bare name is redirected to the folder, which has no default document.
-            if (lower == "/norvedexssp" || lower == "/mwas") return new Reply { Status = 301, Location = path + "/" };
-            if (lower == "/norvedexssp/" || lower == "/mwas/") return Reply.Text("Forbidden: directory listing denied", "text/plain", 403);
+            // As IIS does for the site provider's folder: the bare name is redirected to the folder, which has no default document.
+            if (lower == "/norvedexssp") return new Reply { Status = 301, Location = path + "/" };
+            if (lower == "/norvedexssp/") return Reply.Text("Forbidden: directory listing denied", "text/plain", 403);
             string service = System.IO.Path.GetFileNameWithoutExtension(path);
             // The diagnostic reports a wrong key as its failed first step.
             if (lower == "/norvedexssp/diag.mgsp") return siteProvider.Handle(service, call);

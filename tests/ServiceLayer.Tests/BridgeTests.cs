@@ -80,14 +80,14 @@ namespace ServiceLayer.Tests
         public void SupervisionEvents_ArePostedToTheSiteProvider()
         {
             var bridge = new MessageBridge();
-            var before = CoreServerFixture.SupervisionEventCount();
+            var before = TestSupport.SupervisionEventCount();
 
             bridge.SetError(new JalririoMessage { ServerName = "web01", EventName = "Failure", EventData = "disk full" });
             Assert.Contains("\tE\t\tdisk full", bridge.Message);
             bridge.SetMonitor(new JalririoMessage { ServerName = "web01", EventName = "Request" });
             Assert.Contains("RequestSnapshot", bridge.Message);
 
-            Assert.Equal(before + 2, CoreServerFixture.SupervisionEventCount());
+            Assert.Equal(before + 2, TestSupport.SupervisionEventCount());
         }
 
         [Fact]

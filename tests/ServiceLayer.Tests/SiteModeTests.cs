@@ -54,12 +54,12 @@ namespace ServiceLayer.Tests
         public void BridgeListener_ForwardsEventsAsSupervisionEvents()
         {
             var listener = StartFromSite().Telemetry.InstanceListener;
-            var before = CoreServerFixture.SupervisionEventCount();
+            var before = TestSupport.SupervisionEventCount();
 
             Deliver(listener, ConfigurationEventSource.Instance, "WebserviceFactoryStarted", "Web service factory started.");
 
             Assert.IsType<JalririoEventListener>(listener);
-            Assert.Equal(before + 1, CoreServerFixture.SupervisionEventCount());
+            Assert.Equal(before + 1, TestSupport.SupervisionEventCount());
         }
 
         [Fact]
@@ -71,12 +71,12 @@ namespace ServiceLayer.Tests
                 ""Cache"":{""Type"":""Norvedex.WebServiceFactory.Providers.Cache.CacheProvider""}}}");
             var service = new ConfigurationService(ConfigurationService.ConfigType.File);
             service.Initialize();
-            var before = CoreServerFixture.SupervisionEventCount();
+            var before = TestSupport.SupervisionEventCount();
             var message = "error " + Guid.NewGuid();
 
             Deliver(service.Telemetry.InstanceListener, ErrorEventSource.Instance, "WebserviceFactoryError", "{0}", message);
 
-            Assert.Equal(before + 1, CoreServerFixture.SupervisionEventCount());
+            Assert.Equal(before + 1, TestSupport.SupervisionEventCount());
             using (var redis = ConnectionMultiplexer.Connect(Redis))
             {
                 var key = "Event:" + ErrorEventSource.Instance.Guid;

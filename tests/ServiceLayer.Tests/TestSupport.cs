@@ -16,17 +16,10 @@ using Xunit;
 
 namespace ServiceLayer.Tests
 {
-    /// <summary>Starts the core stand-in on the port of the NorvedexSiteProvider setting, over core.json.</summary>
-    public class CoreServerFixture : IDisposable
+    public static class TestSupport
     {
-        private readonly HostedProgram _core;
-
-        public CoreServerFixture()
-        {
-            TestSupport.Init();
-            var site = new Uri(ConfigurationManager.AppSettings["NorvedexSiteProvider"]);
-            _core = HostedProgram.Core(site.Port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "core.json"));
-        }
+        /// <summary>The tests run un-hosted and keep their own .config.</summary>
+        static TestSupport() => OwnConfiguration.Keep();
 
         /// <summary>Number of supervision events the site provider has received, read from its diagnostics.</summary>
         public static int SupervisionEventCount()
@@ -34,23 +27,6 @@ namespace ServiceLayer.Tests
             var reply = WebUtils.CallUrl(ConfigurationManager.AppSettings["NorvedexSiteProvider"] + "/diag.mgsp?skey=" + ConfigurationManager.AppSettings["SecurityKey"]);
             var message = (string)JObject.Parse(reply)["Steps"].First(s => (string)s["name"] == "Supervision")["message"];
             return int.Parse(message.Split(' ')[0]);
-        }
-
-        public void Dispose() => _core.Dispose();
-    }
-
-    [CollectionDefinition("core")]
-    public class CoreCollection : ICollectionFixture<CoreServerFixture>
-    {
-    }
-
-    public static class TestSupport
-    {
-        /// <summary>The tests run un-hosted and keep their own .config.</summary>
-        static TestSupport() => OwnConfiguration.Keep();
-
-        public static void Init()
-        {
         }
 
         public static string Redis => Environment.GetEnvironmentVariable("RedisConnection") ?? ConfigurationManager.AppSettings["RedisConnection"];

@@ -20,35 +20,11 @@ using Xunit;
 
 namespace UasData.Tests
 {
-    /// <summary>Starts the core stand-in on the port of the NorvedexSiteProvider setting, over core.json.</summary>
-    public class CoreServerFixture : IDisposable
-    {
-        private readonly HostedProgram _core;
-
-        public CoreServerFixture()
-        {
-            Uas.Init();
-            var site = new Uri(ConfigurationManager.AppSettings["NorvedexSiteProvider"]);
-            _core = HostedProgram.Core(site.Port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "core.json"));
-        }
-
-        public void Dispose() => _core.Dispose();
-    }
-
-    [CollectionDefinition("core")]
-    public class CoreCollection : ICollectionFixture<CoreServerFixture>
-    {
-    }
-
     /// <summary>The sign-in server's configuration as the configuration site publishes it, and the services it starts with.</summary>
     public static class Uas
     {
         /// <summary>The tests run un-hosted and keep their own .config.</summary>
         static Uas() => OwnConfiguration.Keep();
-
-        public static void Init()
-        {
-        }
 
         public static string Redis => Environment.GetEnvironmentVariable("RedisConnection") ?? ConfigurationManager.AppSettings["RedisConnection"];
 
