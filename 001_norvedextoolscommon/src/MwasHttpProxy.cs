@@ -141,19 +141,19 @@ namespace norvedex.tools.common
 
             string tokenType = "";
             string tokenResult = CallNorvedexWebAccessProvider("SessionToken",
-                "env=" + connect[0] +
-                "&db=" + connect[1] +
-                "&app=" + connect[12] +
-                "&desk=" + connect[5] +
-                "&person=" + connect[6] +
-                "&login=" + connect[7] +
-                "&profil=" + connect[8] +
-                "&lngdata=" + connect[2] +
-                "&lngitf=" + connect[3] +
-                "&smode=" + connect[10] +
-                "&amode=" + connect[11] +
-                "&baselines=" + connect[13] +
-                "&workspace=" + connect[14],
+                "env=" + HttpUtility.UrlEncode(Convert.ToString(connect[0])) +
+                "&db=" + HttpUtility.UrlEncode(Convert.ToString(connect[1])) +
+                "&app=" + HttpUtility.UrlEncode(Convert.ToString(connect[12])) +
+                "&desk=" + HttpUtility.UrlEncode(Convert.ToString(connect[5])) +
+                "&person=" + HttpUtility.UrlEncode(Convert.ToString(connect[6])) +
+                "&login=" + HttpUtility.UrlEncode(Convert.ToString(connect[7])) +
+                "&profil=" + HttpUtility.UrlEncode(Convert.ToString(connect[8])) +
+                "&lngdata=" + HttpUtility.UrlEncode(Convert.ToString(connect[2])) +
+                "&lngitf=" + HttpUtility.UrlEncode(Convert.ToString(connect[3])) +
+                "&smode=" + HttpUtility.UrlEncode(Convert.ToString(connect[10])) +
+                "&amode=" + HttpUtility.UrlEncode(Convert.ToString(connect[11])) +
+                "&baselines=" + HttpUtility.UrlEncode(Convert.ToString(connect[13])) +
+                "&workspace=" + HttpUtility.UrlEncode(Convert.ToString(connect[14])),
                 (string)connect[9],
                 ref tokenType);
 
