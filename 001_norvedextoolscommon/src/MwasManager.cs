@@ -126,8 +126,11 @@ namespace norvedex.tools.common
             {
                 pMWA = _norvedexWebAccess;
             }
-            // If no settings were ever stored, _settings is null and this loop throws
-            // NullReferenceException.
+            // If no settings were ever stored, _settings is null and there is nothing to apply.
+            if (_settings == null)
+            {
+                return;
+            }
             foreach( var sel in _settings )
             {
                 pMWA.SetConfiguration("/" + sel.Key + "=" + sel.Value);
