@@ -110,7 +110,10 @@ namespace norvedex.tools.common
                 {
                     if (cex.ErrorCode.Equals(-2147023174))
                     {
-                        _NorvedexWebAccessServerInterop = null;
+                        if(Reset())
+                        {
+                            strResult = _NorvedexWebAccessServerInterop.CloseUpdateSession(token, options);
+                        }
                     }
                     else
                     {
