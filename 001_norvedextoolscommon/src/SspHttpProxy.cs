@@ -37,8 +37,8 @@ namespace norvedex.tools.common
                     }
 
                     // The current request scheme is prefixed when the provider URL does not
-                    // contain it anywhere, case-insensitively.
-                    if (providerUrl.IndexOf(HttpContext.Current.Request.Url.Scheme, StringComparison.CurrentCultureIgnoreCase) == -1)
+                    // carry a scheme of its own.
+                    if (providerUrl.IndexOf(Uri.SchemeDelimiter, StringComparison.Ordinal) == -1)
                     {
                         ssUrl.Append(HttpContext.Current.Request.Url.Scheme).Append(Uri.SchemeDelimiter);
                     }
