@@ -341,9 +341,10 @@ namespace Norvedex.UAS.DataComponent.Redis.Store
             {
                 IEnumerable<string> allByKeys = cache.SetMember(BuildSubjectKey(subject));
 
-                // Keys left in the set after their token expired come back with no value, so the
-                // result can contain nulls.
-                return cache.GetAll<Entities.Token>(allByKeys.Select(key => BuildKey(key))).Values;
+                // Keys left in the set after their token expired come back with no value, so those
+                // entries are left out of the result.
+                return cache.GetAll<Entities.Token>(allByKeys.Select(key => BuildKey(key))).Values
+                    .Where(token => token != null).ToList();
             }
         }
         #endregion
