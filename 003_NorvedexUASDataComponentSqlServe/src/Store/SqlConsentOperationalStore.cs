@@ -32,10 +32,11 @@ namespace Norvedex.UAS.DataComponent.SqlServer.Store
 
         public void Remove(Consent item)
         {
-            // Only the subject is used, so all of that subject's consents are deleted.
+            // Only the consent for this client and subject is deleted.
+            item.ClientId = item.ClientId.ToLowerInvariant();
             item.Subject = item.Subject.ToLowerInvariant();
             using var db = new SqlConnection(_parameters);
-            db.Execute("DELETE FROM Consent WHERE Subject = @Subject", new { item.Subject });
+            db.Execute("DELETE FROM Consent WHERE ClientId = @ClientId AND Subject = @Subject", new { item.ClientId, item.Subject });
         }
 
 
