@@ -92,7 +92,8 @@ namespace Norvedex.UAS.DataComponent.SqlServer.Store
             using (var connection = new SqlConnection(_parameters))
             {
 
-                return await connection.QueryFirstOrDefaultAsync<Scope>("SELECT Properties FROM  [dbo].[Scope] WHERE LOWER(Name) = @Name", new { Name = name.ToLowerInvariant() });
+                var properties = await connection.QueryFirstOrDefaultAsync<string>("SELECT Properties FROM  [dbo].[Scope] WHERE LOWER(Name) = @Name", new { Name = name.ToLowerInvariant() });
+                return properties == null ? null : JsonConvert.DeserializeObject<Scope>(properties);
 
             }
         }
