@@ -97,6 +97,7 @@ namespace Norvedex.UAS.DataComponent.InMemory.Store
     internal class InMemoryTokenDataComponent
     {
         private static readonly MemoryCache Cache = new MemoryCache(Guid.NewGuid().ToString());
+        private static readonly object SyncRoot = new object();
 
         private string BuildKey(Token item) => BuildKey(item.Key);
 
@@ -126,20 +127,23 @@ namespace Norvedex.UAS.DataComponent.InMemory.Store
 
         /// <summary>
         /// The token is written first, then its key is added to the subject's set. The
-        /// read-modify-write of the set has no lock.
+        /// read-modify-write of the set is done under a lock.
         /// </summary>
         public void InsertOrUpdate(Token item)
         {
             Cache[BuildKey(item)] = item;
-            var subjectTokens = Cache[BuildSubjectKey(item.SubjectId)] as HashSet<string>;
-            if (subjectTokens == null)
+            lock (SyncRoot)
             {
-                subjectTokens = new HashSet<string>();
-            }
+                var subjectTokens = Cache[BuildSubjectKey(item.SubjectId)] as HashSet<string>;
+                if (subjectTokens == null)
+                {
+                    subjectTokens = new HashSet<string>();
+                }
 
-            // The set holds the raw key. GetAll builds the cache key again with BuildKey.
-            subjectTokens.Add(item.Key);
-            Cache[BuildSubjectKey(item.SubjectId)] = subjectTokens;
+                // The set holds the raw key. GetAll builds the cache key again with BuildKey.
+                subjectTokens.Add(item.Key);
+                Cache[BuildSubjectKey(item.SubjectId)] = subjectTokens;
+            }
         }
 
         public Token? Get(string key)
@@ -149,17 +153,20 @@ namespace Norvedex.UAS.DataComponent.InMemory.Store
 
         public IEnumerable<Token> GetAll(string subject)
         {
-            var keys = Cache[BuildSubjectKey(subject)] as HashSet<string>;
             var items = new List<Token>();
-            if (keys != null)
+            lock (SyncRoot)
             {
-                foreach (var key in keys)
+                var keys = Cache[BuildSubjectKey(subject)] as HashSet<string>;
+                if (keys != null)
                 {
-                    var item = BuildKey(key);
-                    // Skips keys whose token has been removed, so stale set entries do no harm.
-                    if (Cache[item] is Token token)
+                    foreach (var key in keys)
                     {
-                        items.Add(token);
+                        var item = BuildKey(key);
+                        // Skips keys whose token has been removed, so stale set entries do no harm.
+                        if (Cache[item] is Token token)
+                        {
+                            items.Add(token);
+                        }
                     }
                 }
             }
@@ -171,6 +178,7 @@ namespace Norvedex.UAS.DataComponent.InMemory.Store
     internal class InMemoryConsentDataComponent
     {
         private static readonly MemoryCache Cache = new MemoryCache(Guid.NewGuid().ToString());
+        private static readonly object SyncRoot = new object();
 
         /// <summary>
         /// Consents are grouped per subject in one dictionary, keyed by ClientId.
@@ -183,30 +191,39 @@ namespace Norvedex.UAS.DataComponent.InMemory.Store
         {
             // A subject with no stored entry starts with an empty dictionary. Adding the same
             // ClientId again replaces the earlier consent.
-            var consents = Cache[BuildKey(item)] as Dictionary<string, Consent> ?? new Dictionary<string, Consent>();
-            // ClientId keys are compared with case, while the subject key is lower-cased.
-            consents[item.ClientId] = item;
-            Cache[BuildKey(item)] = consents;
+            lock (SyncRoot)
+            {
+                var consents = Cache[BuildKey(item)] as Dictionary<string, Consent> ?? new Dictionary<string, Consent>();
+                // ClientId keys are compared with case, while the subject key is lower-cased.
+                consents[item.ClientId] = item;
+                Cache[BuildKey(item)] = consents;
+            }
         }
 
         public void Remove(Consent item)
         {
-            var consents = Cache[BuildKey(item)] as Dictionary<string, Consent>;
-            if (consents == null)
+            lock (SyncRoot)
             {
-                consents = new Dictionary<string, Consent>();
-            }
+                var consents = Cache[BuildKey(item)] as Dictionary<string, Consent>;
+                if (consents == null)
+                {
+                    consents = new Dictionary<string, Consent>();
+                }
 
-            consents.Remove(item.ClientId);
-            // An entry is written back even when it was missing, leaving an empty dictionary for
-            // that subject.
-            Cache[BuildKey(item)] = consents;
+                consents.Remove(item.ClientId);
+                // An entry is written back even when it was missing, leaving an empty dictionary for
+                // that subject.
+                Cache[BuildKey(item)] = consents;
+            }
         }
 
         public Consent? Get(string clientId, string subject)
         {
-            var consents = Cache[BuildKey(subject)] as Dictionary<string, Consent>;
-            return consents != null && consents.TryGetValue(clientId, out var consent) ? consent : null;
+            lock (SyncRoot)
+            {
+                var consents = Cache[BuildKey(subject)] as Dictionary<string, Consent>;
+                return consents != null && consents.TryGetValue(clientId, out var consent) ? consent : null;
+            }
         }
 
         public IEnumerable<Consent> GetAll(string subject)
@@ -217,11 +234,14 @@ namespace Norvedex.UAS.DataComponent.InMemory.Store
                 return Enumerable.Empty<Consent>();
             }
 
-            var item = Cache[BuildKey(subject)] as Dictionary<string, Consent>;
-            // Returns the live Values view, so later changes to this subject's consents show
-            // through it.
-            var result = item?.Values;
-            return result ?? Enumerable.Empty<Consent>();
+            lock (SyncRoot)
+            {
+                var item = Cache[BuildKey(subject)] as Dictionary<string, Consent>;
+                // Returns a copy of the values, so later changes to this subject's consents do not
+                // show through it.
+                var result = item?.Values.ToList();
+                return result ?? Enumerable.Empty<Consent>();
+            }
         }
     }
 }
