@@ -48,9 +48,9 @@ namespace Norvedex.UAS.IdentityProvider.WSFederation
                 return;
             }
 
-            // The constructor argument sets the sign-in type; it is assigned again here
-            // explicitly. Options left unset below keep the library defaults.
-            var wsFedOptions = new WsFederationAuthenticationOptions(signInAsType)
+            // The sign-in type is assigned here explicitly. Options left unset below keep
+            // the library defaults.
+            var wsFedOptions = new WsFederationAuthenticationOptions()
             {
                 SignInAsAuthenticationType = signInAsType
             };
