@@ -21,13 +21,13 @@ namespace Norvedex.UAS.Client
         private readonly string _environmentId;
 
         public UasClient(log4net.Core.ILogger logger, string address, string environmentId = "",
-            bool validateCertificate = false, HttpMessageHandler messageHandler = null)
+            bool validateCertificate = true, HttpMessageHandler messageHandler = null)
             : this(address, environmentId, validateCertificate, messageHandler)
         {
             this._logger = logger;
         }
         
-        public UasClient(string address, string environmentId = "", bool validateCertificate = false,
+        public UasClient(string address, string environmentId = "", bool validateCertificate = true,
             HttpMessageHandler messageHandler = null)
         {
             _environmentId = environmentId;
@@ -40,8 +40,7 @@ namespace Norvedex.UAS.Client
 
             if (!validateCertificate)
             {
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 |
-                                                       SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
                 ServicePointManager.ServerCertificateValidationCallback =
                     (sender, certificate, chain, sslPolicyErrors) => true;
             }
