@@ -73,7 +73,7 @@ namespace Norvedex.WebServiceFactory.Providers.Redis.Cache
 
                 // Items are read before the client is disposed, and ToList-free AsQueryable only
                 // wraps the values already fetched.
-                return items.Values.Select(x => x.Value).AsQueryable();
+                return items.Values.Select(x => x?.Value).AsQueryable();
             }
         }
 
