@@ -48,8 +48,8 @@ namespace Norvedex.UAS.Web.Configuration.UAS
       // what CheckProvider wrote and not the general section.
       dynamic providerInformation = new JObject();
       providerInformation.provider = new JObject();
-      uasInformation.provider.saml2 = new JObject();
-      uasInformation.provider.saml2.metadataLocation = new JObject();
+      providerInformation.provider.saml2 = new JObject();
+      providerInformation.provider.saml2.metadataLocation = new JObject();
 
       var providerResult = uasValidator.CheckProvider(uasSettings, providerInformation);
 
