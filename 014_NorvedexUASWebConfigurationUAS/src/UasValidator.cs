@@ -269,7 +269,7 @@ namespace Norvedex.UAS.Web.Configuration.UAS
 
                             if (str.Length > 0)
                             {
-                                result.general.frontserver.sspUrl = str;
+                                result.general.frontserver.sspUrl = str.ToString();
                             }
 
                             return false;
