@@ -42,8 +42,8 @@ namespace Norvedex.WebServiceFactory.Providers.Logging
 
             switch (level)
             {
-                // Emerg and Fatal both go to log4net Fatal, though ParseLevel checks Emergency and
-                // Critical for them.
+                // Emerg and Fatal both go to log4net Fatal; ParseLevel checks Emergency and
+                // Fatal for them.
                 case EventLevel.Emerg:
                 case EventLevel.Fatal:
                     _logger.Fatal(currentMessage);
@@ -72,7 +72,7 @@ namespace Norvedex.WebServiceFactory.Providers.Logging
                 case EventLevel.Emerg:
                     return log4net.Core.Level.Emergency;
                 case EventLevel.Fatal:
-                    return log4net.Core.Level.Critical;
+                    return log4net.Core.Level.Fatal;
                 case EventLevel.Error:
                     return log4net.Core.Level.Error;
                 case EventLevel.Warn:
@@ -81,9 +81,9 @@ namespace Norvedex.WebServiceFactory.Providers.Logging
                     return log4net.Core.Level.Info;
                 case EventLevel.Debug:
                 default:
-                    // Debug maps to All, the lowest log4net level, so the enabled check passes
-                    // whenever the logger is enabled at all.
-                    return log4net.Core.Level.All;
+                    // Debug maps to the log4net Debug level, so the enabled check passes
+                    // whenever the logger is enabled at Debug or lower.
+                    return log4net.Core.Level.Debug;
             }
         }
 
