@@ -70,7 +70,7 @@ namespace Norvedex.WebServiceFactory.Owin
             var clientSecret = this._config.ClientSecret;
             var scope = this._config.Scope;
 
-            var credentials = parameter.Split(new [] { ':' });
+            var credentials = (parameter ?? string.Empty).Split(new [] { ':' }, 2);
             if (credentials.Length != 2)
             {
                 throw new ArgumentException(
@@ -93,11 +93,11 @@ namespace Norvedex.WebServiceFactory.Owin
 
                 if (values == null)
                 {
-                    claims.Add(new Claim(item.Key, item.Value.ToString()));
+                    claims.Add(new Claim(item.Key, Convert.ToString(item.Value)));
                 }
                 else
                 {
-                    claims.AddRange(values.Select(value => new Claim(item.Key, value.ToString())));
+                    claims.AddRange(values.Select(value => new Claim(item.Key, Convert.ToString(value))));
                 }
             }
 
