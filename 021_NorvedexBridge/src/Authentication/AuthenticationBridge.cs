@@ -78,7 +78,7 @@ namespace Norvedex.Bridge.Authentication
             try
             {
                 string json = JsonConvert.SerializeObject(authparams);
-                response = _jalririoManager.CallSsp("macro", $"env={authparams.Environment}&macro={MacroIds.Authentication.AuthenticationMacroId}", json);
+                response = _jalririoManager.CallSsp("macro", $"env={Uri.EscapeDataString(authparams.Environment ?? "")}&macro={MacroIds.Authentication.AuthenticationMacroId}", json);
                 if (!string.IsNullOrEmpty(response) && response != "{}")
                 {
                     result =  JsonConvert.DeserializeObject<AuthenticationResult>(response);
