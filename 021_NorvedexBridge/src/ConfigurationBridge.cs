@@ -63,6 +63,11 @@ namespace Norvedex.Bridge
                     result.Result = JsonConvert.SerializeObject(sections);
                 }
             }
+            else
+            {
+                result.IsError = true;
+                result.Result = configurationSection.Result;
+            }
 
             return result;
         }
