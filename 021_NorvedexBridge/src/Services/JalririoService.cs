@@ -114,6 +114,7 @@ namespace Norvedex.Bridge.Services
 				}
 			}
 
+			this.JalririoSessionToken = string.Empty;
 			// Default pause between attempts is one second.
 			durationBeforeRetry = durationBeforeRetry ?? TimeSpan.FromSeconds(1);
 			// The body runs at least once, and with nbRetry 5 up to about seven attempts are made,
@@ -177,7 +178,7 @@ namespace Norvedex.Bridge.Services
 	        }
 			while(nbRetry >= 0);
 
-			// The token may still be left over from an earlier call or the find step.
+			// The token is empty unless one was obtained by the attempts above.
 			if(string.IsNullOrEmpty(this.JalririoSessionToken))
 			{
 				return false;
