@@ -59,6 +59,12 @@ namespace Norvedex.UAS.Web.Configuration
                 liner.AppendLine(line);
             }
 
+            // The last record has no next record to close it.
+            if (liner.Length > 0)
+            {
+                CheckRecord(liner.ToString(), errors);
+            }
+
             var currentDiagnosticSectionResults = new List<DiagnosticSectionResult>(diagnosticResult);
 
             var logResult = new DiagnosticSectionResult
