@@ -49,7 +49,7 @@ namespace Norvedex.Uas.WindowsAuthenticationService
                     JsonCode = JsonConvert.SerializeObject(userIdentity)
                 });
 
-                _log.Info("WindowsUserInfo OK with code " + code + " and Host : " + Dns.GetHostName() + "  and userIdentity :" + JsonConvert.SerializeObject(userIdentity));
+                _log.Info("WindowsUserInfo OK with Host : " + Dns.GetHostName());
             }
             catch (Exception)
             {
@@ -73,7 +73,7 @@ namespace Norvedex.Uas.WindowsAuthenticationService
             }
             else
             {
-                _log.Info("Get WindowsUserInfo OK - Host : " + Dns.GetHostName() + " Code : " + code + ", userIdentity : " + JsonConvert.SerializeObject(identity));
+                _log.Info("Get WindowsUserInfo OK - Host : " + Dns.GetHostName());
             }
 
             return identity;
