@@ -231,9 +231,9 @@ namespace Norvedex.UAS.IdentityProvider.SAML2
 
         private void OnMetadataCreated(ExtendedEntityDescriptor arg1, Sustainsys.Saml2.WebSso.Saml2Urls arg2)
         {
-            // Logger is dereferenced here before the null-conditional calls below, so a null
-            // logger throws in every handler.
-            if (_serviceProvider.Logger.Level == EventLevel.Verbose)
+            // Logger is read null-conditionally here as in the calls below, so a null logger
+            // skips logging in every handler.
+            if (_serviceProvider.Logger?.Level == EventLevel.Verbose)
             {
                 _serviceProvider.Logger?.Info(GetType(), "OnMetadataCreated ExtendedEntityDescriptor => " + JsonConvert.SerializeObject(arg1));
                 _serviceProvider.Logger?.Info(GetType(), "OnMetadataCreated AuthServicesUrls => " + JsonConvert.SerializeObject(arg2));
@@ -243,7 +243,7 @@ namespace Norvedex.UAS.IdentityProvider.SAML2
 
         private void OnMetadataCommandResultCreated(CommandResult obj)
         {
-            if (_serviceProvider.Logger.Level == EventLevel.Verbose)
+            if (_serviceProvider.Logger?.Level == EventLevel.Verbose)
             {
                 _serviceProvider.Logger?.Info(GetType(), "OnMetadataCommandResultCreated => " + JsonConvert.SerializeObject(obj));
             }
@@ -252,7 +252,7 @@ namespace Norvedex.UAS.IdentityProvider.SAML2
 
         private void OnMessageAcsUnbound(UnbindResult obj)
         {
-            if (_serviceProvider.Logger.Level == EventLevel.Verbose)
+            if (_serviceProvider.Logger?.Level == EventLevel.Verbose)
             {
                 _serviceProvider.Logger?.Info(GetType(), "On MessageAcsUnbound UnbindResult => " + JsonConvert.SerializeObject(obj));
             }
@@ -261,7 +261,7 @@ namespace Norvedex.UAS.IdentityProvider.SAML2
 
         private void OnAuthenticationRequestCreated(Saml2AuthenticationRequest arg1, Sustainsys.Saml2.IdentityProvider arg2, System.Collections.Generic.IDictionary<string, string> arg3)
         {
-            if (_serviceProvider.Logger.Level == EventLevel.Verbose)
+            if (_serviceProvider.Logger?.Level == EventLevel.Verbose)
             {
                 _serviceProvider.Logger?.Info(GetType(), "OnAuthenticationRequestCreated Saml2AuthenticationRequest => " + JsonConvert.SerializeObject(arg1));
                 _serviceProvider.Logger?.Info(GetType(), "OnAuthenticationRequestCreated IdentityProvider => " + JsonConvert.SerializeObject(arg2));
@@ -271,7 +271,7 @@ namespace Norvedex.UAS.IdentityProvider.SAML2
 
         private void OnAcsCommandResultCreated(CommandResult arg1, Saml2Response arg2)
         {
-            if (_serviceProvider.Logger.Level == EventLevel.Verbose)
+            if (_serviceProvider.Logger?.Level == EventLevel.Verbose)
             {
                 _serviceProvider.Logger?.Info(GetType(), "OnAuthenticationRequestCreated Saml2Response => " + JsonConvert.SerializeObject(arg2));
             }
@@ -279,7 +279,7 @@ namespace Norvedex.UAS.IdentityProvider.SAML2
 
         private void OnSignInCommandResultCreated(CommandResult arg1, System.Collections.Generic.IDictionary<string, string> arg2)
         {
-            if (_serviceProvider.Logger.Level == EventLevel.Verbose)
+            if (_serviceProvider.Logger?.Level == EventLevel.Verbose)
             {
                 _serviceProvider.Logger?.Info(GetType(), "OnAuthenticationRequestCreated properties => " + JsonConvert.SerializeObject(arg2));
             }
@@ -288,7 +288,7 @@ namespace Norvedex.UAS.IdentityProvider.SAML2
 
         private void OnLogoutCommandResultCreated(CommandResult obj)
         {
-            if (_serviceProvider.Logger.Level == EventLevel.Verbose)
+            if (_serviceProvider.Logger?.Level == EventLevel.Verbose)
             {
                 // Only the response body is logged, not the whole result object.
                 _serviceProvider.Logger?.Info(GetType(), "LogoutCommandResultCreated => " + obj.Content);
