@@ -40,7 +40,14 @@ namespace Norvedex.WebServiceFactory.Extensions.Core
                     {
                         // Calls back into the static PluginContainer, which may itself still be
                         // initializing this container.
-                        PluginContainer.GetService<Norvedex.WebServiceFactory.Interfaces.IServiceProvider>()?.Logger?.Error(ex.GetType(), ex, type.FullName);
+                        try
+                        {
+                            PluginContainer.GetService<Norvedex.WebServiceFactory.Interfaces.IServiceProvider>()?.Logger?.Error(ex.GetType(), ex, type.FullName);
+                        }
+                        catch
+                        {
+                            Console.WriteLine(ex.ToString());
+                        }
                     }
                 }
             }
@@ -51,19 +58,25 @@ namespace Norvedex.WebServiceFactory.Extensions.Core
         }
 
         /// <summary>
-        /// Runs for every assembly loaded afterwards; an exception from a plugin constructor here
-        /// is not caught.
+        /// Runs for every assembly loaded afterwards; exceptions here are written to the console.
         /// </summary>
         private void CurrentDomain_AssemblyLoad(object sender, AssemblyLoadEventArgs args)
         {
-            var autoLoadedTypes = args.LoadedAssembly.DefinedTypes
-                .Where(IsOfType)
-                .ToList();
-            if (!autoLoadedTypes.Any()) return;
-            foreach (var type in autoLoadedTypes)
+            try
             {
-                if (type == null) continue;
-                if (type.FullName != null) _container[type.FullName] = Activator.CreateInstance(type);
+                var autoLoadedTypes = args.LoadedAssembly.DefinedTypes
+                    .Where(IsOfType)
+                    .ToList();
+                if (!autoLoadedTypes.Any()) return;
+                foreach (var type in autoLoadedTypes)
+                {
+                    if (type == null) continue;
+                    if (type.FullName != null) _container[type.FullName] = Activator.CreateInstance(type);
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.ToString());
             }
         }
 
