@@ -498,6 +498,8 @@ namespace Jalririo.Service.Questionnaire.Mapping
             bool priviledgeEntered = root.CallFunctionValue("EnterPrivilege", privilege);
             if (priviledgeEntered)
             {
+                try
+                {
                 var mappingInfo = new MappingInfo
                 {
                     IsMatrix = !(string.IsNullOrEmpty(rowsJson)),
@@ -524,6 +526,8 @@ namespace Jalririo.Service.Questionnaire.Mapping
                         INorvedexItem mgitUndo = root.CallFunction("~oeTN2v5z8z10[CreateUndoCollection]");
                         string undoList = "Update Questionnaire";
                         mgitUndo.InvokeMethod("Start", new object[] { undoList });
+                        try
+                        {
 
                         // Deserialize
                         var serializer = new DeserializeSurveyInstance();
@@ -556,9 +560,19 @@ namespace Jalririo.Service.Questionnaire.Mapping
                             serializer.Deserialize(questions, ss, mappingInfo.Node, false, content);
                         }
 
-                        // This runs inside the undo, so a node status change is rolled back along
-                        // with the answers when IsOK ends up false.
-                        UpdateNodeStatus(mappingInfo, questionnaireInfo, ref content);
+                        // This runs inside the undo, and only while IsOK is true, so a failed
+                        // deserialization is not overwritten.
+                        if (content.IsOK == true)
+                        {
+                            UpdateNodeStatus(mappingInfo, questionnaireInfo, ref content);
+                        }
+                        }
+                        catch
+                        {
+                            // Cancel undo operation
+                            mgitUndo.InvokeMethod("Abort");
+                            throw;
+                        }
 
                         if (content.IsOK == true)
                         {
@@ -576,8 +590,11 @@ namespace Jalririo.Service.Questionnaire.Mapping
                 {
                     UpdateNodeStatus(mappingInfo, questionnaireInfo, ref content);
                 }
-
-                root.CallFunction("LeavePrivilege");
+                }
+                finally
+                {
+                    root.CallFunction("LeavePrivilege");
+                }
             }
             else
             {
@@ -594,8 +611,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
                 // ("I").
                 string nodeProgression = (questionnaireInfo.IsValid == true) ? "C" : "I";
                 mappingInfo.Node.SetPropertyValue(Utilities.MA_Node_Progresssion, nodeProgression);
-                // When there is a node, IsOK is forced to true, even if deserialization had set it
-                // to false before.
+                // When there is a node, IsOK is forced to true.
                 content.IsOK = true;
             }
         }
