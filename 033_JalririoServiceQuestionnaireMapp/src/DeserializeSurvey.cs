@@ -109,7 +109,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
                 Utilities.ReplaceJsonObjectExpression(additionalDataQuestion, questions);
                 Utilities.ReplaceJsonArrayExpression(additionalDataQuestion, questions, "validators");
                 // Looked up by question.IdAbs, which the browse set for newly created questions.
-                UpdateElementSetting(MgobjRoot.GetObjectFromId(question.IdAbs), additionalDataQuestion);
+                UpdateElementSetting(MgobjRoot.GetObjectFromId("~" + question.IdAbs), additionalDataQuestion);
             }
         }
 
@@ -167,7 +167,9 @@ namespace Jalririo.Service.Questionnaire.Mapping
             JToken title = survey.Title;
             JToken description = survey.Description;
 
-            SetName(mgobjQuestTemplate, title.ToString());
+            string templateName = GetDefaultLanguageValue(title);
+            if (templateName != null)
+                SetName(mgobjQuestTemplate, templateName);
             SetPropertyValue(mgobjQuestTemplate, Utilities.MA_Comment, description);
 
             // Only an explicit true stores "Y". Both false and a missing value store "N".
@@ -216,7 +218,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
             if (value is JValue)
                 return value.ToString();
             if (value != null)
-                return value["default"].ToString();
+                return value["default"]?.ToString();
             return null;
         }
 
@@ -243,7 +245,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
                     if (type != QuestionType.panel)
                     {
                         if (title != null)
-                            SetPropertyValue(mgobjQuestion, Utilities.MA_TitleText, title.ToString());
+                            SetPropertyValue(mgobjQuestion, Utilities.MA_TitleText, title);
 
 
                         // Reset per question, because BrowseItems deletes the answers of this
@@ -626,7 +628,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
                     var mgobjAnswer = GetOrCreateAnswer(mgcolAnswers, name, idAbs, false);
                     // The full title then overwrites the short name set at creation, truncated to
                     // 255 characters.
-                    SetName(mgobjAnswer, title.ToString());
+                    SetName(mgobjAnswer, title != null ? title.ToString() : name);
                     SetPropertyValue(mgobjAnswer, Utilities.MA_TitleText, title);
                     if (item.IsRequired == true)
                         mgobjAnswer.SetPropertyValue(Utilities.MA_MandatoryElement, "Y");
@@ -793,7 +795,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
                     selection.Insert(mgobj);
                 else if (toolkit.IsSameId(ownObject.ClassObject().NorvedexUnnammedField(), Utilities.MC_QUESTION_GROUP))
                 {
-                    DeleteUnusedObjects(ownObject.GetCollection(Utilities.MAE_Question), intactObjects);
+                    DeleteUnusedObjects(ownObject.GetCollection(Utilities.MAE_QuestionnaireGroupElement), intactObjects);
                 }
             }
             foreach (var mgobj in selection)
