@@ -39,7 +39,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
                         dynamic obj;
                         if (data.TryGetValue(idQuestion, out obj))
                         {
-                            dynamic answers = JsonConvert.DeserializeObject<Dictionary<string, object>>(obj.ToString());
+                            dynamic answers = JsonConvert.DeserializeObject<Dictionary<string, object>>(obj.ToString(), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
                             foreach (MultipleTextItem i in q.Items)
                             {
                                 // Item properties are addressed by the item id prefixed with "~";
@@ -177,7 +177,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
 
                                         // The old file is deleted only when it differs from the
                                         // new one, so resubmitting the same file keeps it.
-                                        if (fichierItem.Exists() && !Utilities.IsSameId(MgobjRoot, fichierItem.NorvedexUnnammedField(), fichier.NorvedexUnnammedField()))
+                                        if (fichier.Exists() && fichierItem.Exists() && !Utilities.IsSameId(MgobjRoot, fichierItem.NorvedexUnnammedField(), fichier.NorvedexUnnammedField()))
                                         {
                                             fichierItem.Delete();
                                         }
