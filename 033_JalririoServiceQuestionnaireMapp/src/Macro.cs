@@ -526,7 +526,10 @@ namespace Jalririo.Service.Questionnaire.Mapping
                         }
                         // The node status is set inside the undo collection, so an abort also
                         // discards it.
-                        UpdateNodeStatus(mappingInfo, questionnaireInfo, ref content);
+                        if (content.IsOK)
+                        {
+                            UpdateNodeStatus(mappingInfo, questionnaireInfo, ref content);
+                        }
                         if (content.IsOK)
                         {
                             opc.InvokeMethod("Stop");
