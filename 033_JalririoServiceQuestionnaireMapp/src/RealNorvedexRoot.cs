@@ -56,7 +56,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
 
         public INorvedexCollection GetSelection(string str)
         {
-            return new RealNorvedexCollection(this.RealRoot.GetSelection("",1,null,1,null,1,null));
+            return new RealNorvedexCollection(this.RealRoot.GetSelection(str,1,null,1,null,1,null));
         }
 
         public void PrintMessage(string message)
