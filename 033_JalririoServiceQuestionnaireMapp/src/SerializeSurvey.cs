@@ -404,7 +404,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
                 // FormatExpressions can use it safely.
                 question.AdditionalData = new Dictionary<string, JToken>();
             }
-            if (MappingInfo.IsMatrix)
+            if (MappingInfo.IsMatrix && !question.AdditionalData.ContainsKey("width"))
             {
                 question.AdditionalData.Add("width", "300px");
             }
@@ -650,8 +650,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
                 {
                     destination = paige.CreateElement();
                     ListQuestions.Add((Question)destination);
-                    // isSpecific becomes true whenever the Is_Specific value parses as a boolean,
-                    // even when that value is false.
+                    // isSpecific becomes true only when the Is_Specific value parses as true.
                     UpdatePanelProperties(mgobjQuestionGroup, (Question)destination, ref isSpecific);
                 }
                 using (INorvedexCollection colQuestions = mgobjQuestionGroup.GetCollection(Utilities.MAE_Question, 1, Utilities.MA_Order, 1, null))
@@ -730,7 +729,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
             if (bool.TryParse(mgobjQuestionGroup.GetPropertyValue(Utilities.MA_Is_Specific, "internal"), out value))
             {
                 panel.Specific = value;
-                isSpecific = true;
+                isSpecific = value;
             }
             INorvedexObject mgobjMotivation = mgobjQuestionGroup.GetCollection(Utilities.MAE_System_Questionning_Motive, 1, null, 1, null).Item(1);
             if (mgobjMotivation.Exists())
@@ -785,9 +784,9 @@ namespace Jalririo.Service.Questionnaire.Mapping
                 if (mgobjCondition.Exists())
                 {
                     // The condition is evaluated against the node being assessed. A true result
-                    // means the excluded element stays visible, because the caller hides the
-                    // element only when this returns false.
-                    return ((INorvedexItem)MappingInfo.Node).CallFunctionValue("~oWbUFn7B2PI0[ApplyTest]", mgobjCondition.NorvedexUnnammedField(), null, null, null, null, null);
+                    // excludes the element, because the caller hides the element only when this
+                    // returns false.
+                    return !((INorvedexItem)MappingInfo.Node).CallFunctionValue("~oWbUFn7B2PI0[ApplyTest]", mgobjCondition.NorvedexUnnammedField(), null, null, null, null, null);
                 }
             }
             return true;
