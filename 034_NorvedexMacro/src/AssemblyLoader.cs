@@ -25,7 +25,7 @@ namespace Norvedex.Macro {
 		private AssemblyLoader(string baseDirectory = null) {
 			this.baseDirectory = baseDirectory ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "dotnet");
 			// The handler resolves dependencies of loaded macros by name from the same folders,
-			// with no key check.
+			// checking the key token when the request carries one.
 			AppDomain.CurrentDomain.AssemblyResolve += CurrentDomain_AssemblyResolve;
 		}
 
@@ -149,7 +149,9 @@ namespace Norvedex.Macro {
 
 			// The version and culture of the request are ignored; only the simple name is looked
 			// up.
-			return TryLoadAssembly(assemblyName.Name);
+			byte[] token = assemblyName.GetPublicKeyToken();
+			string signKey = (token != null && token.Length > 0) ? BitConverter.ToString(token).Replace("-", "") : null;
+			return TryLoadAssembly(assemblyName.Name, signKey);
 		}
 
 		public void Dispose() {
