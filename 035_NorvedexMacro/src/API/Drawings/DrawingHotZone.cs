@@ -58,7 +58,7 @@ namespace Norvedex.Macro.API.Drawings
 
             public bool MoveNext()
             {
-                return _pos++ < _size;
+                return ++_pos < _size;
             }
 
             public void Reset()
