@@ -14,8 +14,8 @@ namespace Norvedex.Macro.API.Drawings
         public DrawingItem Item(object item)
         {
             var tmp = nativeObject.Item(item);
-            // A native result that tests false comes back as null, not as a wrapper.
-            return tmp ? new DrawingItem(tmp) : null;
+            // A null native result comes back as null, not as a wrapper.
+            return tmp != null ? new DrawingItem(tmp) : null;
         }
 
         public int Count => nativeObject.Count;
@@ -46,7 +46,7 @@ namespace Norvedex.Macro.API.Drawings
 
             public bool MoveNext()
             {
-                return _pos++ < _size;
+                return ++_pos < _size;
             }
 
             public void Reset()
