@@ -138,9 +138,9 @@ namespace Norvedex.Macro.API.Drawings
       // Two link-leg property names are routed through typed NorvedexDrawingLink lookups. All other
       // names read the native indexer directly.
       if(property.Equals("ModeLink_DirectLegId"))
-        return CastIfAny<T>(ItemProperty<NorvedexDrawingLink>("ModeLink_DirectLegId"));
+        return CastIfAny<T>(CastIfAny<NorvedexDrawingLink>(NativeNorvedexDrawingItem[property]));
       else if (property.Equals("ModeLink_OppositeLegId"))
-        return CastIfAny<T>(ItemProperty<NorvedexDrawingLink>("ModeLink_OppositeLegId").OppositeLegId);
+        return CastIfAny<T>(CastIfAny<NorvedexDrawingLink>(NativeNorvedexDrawingItem[property]).OppositeLegId);
       else
         return CastIfAny<T>(NativeNorvedexDrawingItem[property]);
     }
