@@ -95,14 +95,14 @@ namespace Norvedex.Macro.API
 
         public void Remove(NorvedexId id)
         {
-            // Remove passes the wrapper itself rather than its Value to the native call through
+            // Remove passes the identifier's Value to the native call through
             // NativeObject.
-            NativeObject.Remove(id);
+            NativeObject.Remove(id?.Value);
         }
 
         public void Remove(NorvedexObject item)
         {
-            NativeObject.Remove(item);
+            NativeObject.Remove(item.NativeObject);
         }
 
         #endregion
@@ -139,7 +139,7 @@ namespace Norvedex.Macro.API
 
         public NorvedexCollection Filter(NorvedexId metaclassId)
         {
-            return ((object)NativeObject.GetType(metaclassId)).CastIfAny<NorvedexCollection>();
+            return ((object)NativeObject.GetType(metaclassId?.Value)).CastIfAny<NorvedexCollection>();
         }
     }
 }
