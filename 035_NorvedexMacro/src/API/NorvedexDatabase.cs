@@ -89,7 +89,7 @@ namespace Norvedex.Macro.API
             get => CastIfAny<NorvedexLanguage>(NativeNorvedexDatabase.Language());
             // Setting goes through the same native ChangeLanguage call as the ChangeLanguage
             // method below, so both paths have identical effects.
-            set => NativeNorvedexDatabase.ChangeLanguage(value);
+            set => NativeNorvedexDatabase.ChangeLanguage(value?.NativeObject);
         }
 
         /// <summary>
@@ -200,7 +200,7 @@ namespace Norvedex.Macro.API
         {
             // This is the same native call as the Language setter, kept as an explicit method for
             // callers that prefer one.
-            NativeNorvedexDatabase.ChangeLanguage(language);
+            NativeNorvedexDatabase.ChangeLanguage(language?.NativeObject);
         }
 
         /// <summary>
@@ -248,9 +248,9 @@ namespace Norvedex.Macro.API
         /// <param name="user">User instance or null for the current user.</param>
         public string UserAccess(NorvedexUser user)
         {
-            // The user wrapper itself is passed to the native call, and null stands for the
-            // current user as stated above.
-            return NativeNorvedexDatabase.UserAccess(user);
+            // The native object behind the user wrapper is passed to the native call, and null
+            // stands for the current user as stated above.
+            return NativeNorvedexDatabase.UserAccess(user?.NativeObject);
         }
 
         
