@@ -50,8 +50,8 @@ namespace Norvedex.Macro.API
             // Each read wraps the current native language again, so two reads can give different
             // wrapper instances.
             get => CastIfAny<NorvedexLanguage>(NativeNorvedexEnvironment.CurrentLanguage);
-            // The wrapper object is assigned directly to the native property.
-            set => NativeNorvedexEnvironment.CurrentLanguage = value;
+            // The native object behind the wrapper is assigned to the native property.
+            set => NativeNorvedexEnvironment.CurrentLanguage = value?.NativeObject;
         }
 
         /// <summary>
