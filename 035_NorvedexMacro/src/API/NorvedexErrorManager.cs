@@ -102,32 +102,32 @@ namespace Norvedex.Macro.API
 
 		public string LastErrorStatus()
 		{
-			return (string) ((dynamic) nativeObject).invokePropertyGet("LastErrorStatus");
+			return (string) ((dynamic) nativeObject).InvokePropertyGet("LastErrorStatus");
 		}
 
 		public string LastErrorCode()
 		{
-			return (string) ((dynamic) nativeObject).invokePropertyGet("LastErrorCode");
+			return (string) ((dynamic) nativeObject).InvokePropertyGet("LastErrorCode");
 		}
 
 		public string LastErrorLine()
 		{
-			return (string) ((dynamic) nativeObject).invokePropertyGet("LastErrorLine");
+			return (string) ((dynamic) nativeObject).InvokePropertyGet("LastErrorLine");
 		}
 
 		public string LastErrorSourceFile()
 		{
-			return (string) ((dynamic) nativeObject).invokePropertyGet("LastErrorSourceFile");
+			return (string) ((dynamic) nativeObject).InvokePropertyGet("LastErrorSourceFile");
 		}
 
 		public string ErrorLogPath()
 		{
-			return (string) ((dynamic) nativeObject).invokePropertyGet("ErrorLogPath");
+			return (string) ((dynamic) nativeObject).InvokePropertyGet("ErrorLogPath");
 		}
 
 		public string ErrorLogFile()
 		{
-			return (string) ((dynamic) nativeObject).invokePropertyGet("ErrorLogFile");
+			return (string) ((dynamic) nativeObject).InvokePropertyGet("ErrorLogFile");
 		}
 	}
 }
