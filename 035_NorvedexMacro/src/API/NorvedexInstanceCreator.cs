@@ -30,7 +30,7 @@ namespace Norvedex.Macro.API {
         }
 
         public void AddPage(object page, String position) {
-            InvokeMethod("AddTrigger", page, position);
+            InvokeMethod("AddPage", page, position);
         }
     }
 }
