@@ -36,7 +36,7 @@ namespace Norvedex.Macro.API
         public List<string> RecipientsCc
 
         {
-            get => NativeObject.RecipentsCc;
+            get => NativeObject.RecipientsCc;
         }
 
         public List<string> RecipientsBcc
