@@ -10,7 +10,7 @@ namespace Norvedex.Macro.API
         /// </summary>
         public string Name { get => NativeObject.Name()?.ToString(); }
         public string Abbreviation { get => NativeObject.Abbreviation()?.ToString(); }
-        public int Nature { get => NativeObject.Nature()?.ToString(); }
+        public int Nature { get => System.Convert.ToInt32(NativeObject.Nature()); }
         /// <summary>
         /// The native result is cast directly, so a null or non-boolean return throws at runtime
         /// instead of giving false.
