@@ -90,7 +90,7 @@ namespace Norvedex.Macro.API
         {
             // The native call takes its arguments in a different order from this method: the scan
             // mode goes last, and a null fills the fourth slot.
-            NativeObject.invokeMethod("ScanCollection", objectId, collectionId, scanner, null, attList, scanMode);
+            NativeObject.invokeMethod("ScanCollection", objectId != null ? objectId.Value : null, collectionId != null ? collectionId.Value : null, scanner, null, attList, scanMode);
         }
     }
 }
