@@ -199,8 +199,8 @@ namespace Norvedex.Macro.API
         /// <param name="name">Name of the arg. Case sensitive</param>
         public void SetContextObject(string name, NorvedexObject norvedexObject)
         {
-            // The wrapper object is handed to the native setter as it is.
-            NativeNorvedexRoot.set_ContextObject(name, norvedexObject);
+            // The native object behind the wrapper is handed to the native setter.
+            NativeNorvedexRoot.set_ContextObject(name, norvedexObject != null ? norvedexObject.NativeObject : null);
         }
 
         public bool IsClosed
