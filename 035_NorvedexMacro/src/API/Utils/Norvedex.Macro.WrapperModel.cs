@@ -74,7 +74,7 @@ public class NorvedexSchedulerClient : NorvedexWrapperObject
    /// </summary>
    public void AddTrigger(NorvedexObject trigger, String options)
    {
-      NativeObject.AddTrigger(trigger, options);
+      NativeObject.AddTrigger(trigger!=null ? trigger.NativeObject : null, options);
    }
    /// <summary>
    /// Removes a trigger from the device trigger collection. Future executions will not consider the test of that trigger removed.
@@ -90,7 +90,7 @@ public class NorvedexSchedulerClient : NorvedexWrapperObject
    /// </summary>
    public void UpdateTrigger(NorvedexObject trigger, String options)
    {
-      NativeObject.UpdateTrigger(trigger, options);
+      NativeObject.UpdateTrigger(trigger!=null ? trigger.NativeObject : null, options);
    }
    /// <summary>
    /// Get a existing trigger on the device trigger collection
