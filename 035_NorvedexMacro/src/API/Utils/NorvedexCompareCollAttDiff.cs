@@ -24,7 +24,7 @@ namespace Norvedex.Macro.API.Utils
         /// </summary>
         public int Count { get { return NativeObject.InvokePropertyGet<int>("count"); } }
 
-        public ICompareAttDiff Item(int index) => NativeObject.InvokeFunction<NorvedexWrapperObject>("Item", index) == null ? new NorvedexCompareAttDiff() : null;
+        public ICompareAttDiff Item(int index) => InvokeFunction<NorvedexCompareAttDiff>("Item", index);
 
     }
 }
