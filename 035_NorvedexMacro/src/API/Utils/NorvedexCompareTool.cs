@@ -139,7 +139,7 @@ namespace Norvedex.Macro.API.Utils
         {
             // Reads the native "Perimeter" property by name and converts it to T. A T that does
             // not match the native value fails at run time, not at compile time.
-            return NativeObject.InvokePropertyGet<T>("Perimeter");
+            return InvokePropertyGet<T>("Perimeter");
         }
 
         /// <summary>
@@ -235,7 +235,7 @@ namespace Norvedex.Macro.API.Utils
             get
             {
                 var statistics = NativeObject.GetStatistics();
-                return statistics == null ? (ICompareStatistics)null : new NorvedexCompareStatistics();
+                return statistics == null ? (ICompareStatistics)null : CastIfAny<NorvedexCompareStatistics>(statistics);
             }
         }
 
