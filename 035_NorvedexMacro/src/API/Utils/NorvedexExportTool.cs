@@ -76,7 +76,7 @@ namespace Norvedex.Macro.API.Utils
         {
             // Read by property name because the type returned depends on what the caller asks for
             // in T.
-            return NativeObject.InvokePropertyGet<T>("Perimeter");
+            return InvokePropertyGet<T>("Perimeter");
         }
 
         /// <summary>
