@@ -35,7 +35,7 @@ namespace Norvedex.Macro.API.Utils
         /// CastIfAny converts the returned value into a collection wrapper. A null viewId is sent
         /// as null rather than throwing here.
         /// </summary>
-        public NorvedexCollection IndexPageCollection(NorvedexId viewId) => CastIfAny<NorvedexCollection>(InvokeFunction<string>("IndexPageCollection", viewId?.Value));
+        public NorvedexCollection IndexPageCollection(NorvedexId viewId) => CastIfAny<NorvedexCollection>(InvokeFunction<object>("IndexPageCollection", viewId?.Value));
 
         public bool IndexPageSearch(NorvedexId pageIndexId, NorvedexId classId, string fileName, string pageName) =>
             InvokeFunction<bool>("IndexPageSearch", pageIndexId?.Value, classId?.Value, fileName, pageName);  
@@ -144,7 +144,7 @@ namespace Norvedex.Macro.API.Utils
         public string StdPathWithoutUserData(int norvedexHtmlStdPath, bool isFullPath) =>
             InvokePropertyGet<string>("StdPathWithoutUserData", norvedexHtmlStdPath, isFullPath);
 
-        public object CurrentFormatter() => InvokePropertyGet<string>("CurrentFormator");
+        public object CurrentFormatter() => InvokePropertyGet<object>("CurrentFormator");
 
         /// <summary>
         /// Like ResultType, CacheAccess is one property exposed as a getter overload and a setter
