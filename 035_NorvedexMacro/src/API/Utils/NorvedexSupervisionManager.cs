@@ -27,7 +27,7 @@ namespace Norvedex.Macro.API.Utils
         public NorvedexSupervisionEvent EventCreate(string name, NorvedexSupervisionEventType type, int level)
         {
             var result = new StringBuilder();
-            result.Append("{\"name\":\"").Append(name).Append("\",")
+            result.Append("{\"name\":\"").Append(JsonEscape(name)).Append("\",")
                   .Append("\"type\":\"").Append(type.ToString()).Append("\",")
                   .Append("\"level\":").Append(level).Append("}");
 
@@ -39,6 +39,25 @@ namespace Norvedex.Macro.API.Utils
             // The platform expects its own object, so the wrapper's native object is passed. A
             // null argument throws before the platform is called.
             NativeObject.EventDestroy(supervisionEvent.NativeObject);
+        }
+
+        private static string JsonEscape(string text)
+        {
+            if (text == null) return text;
+            var sb = new StringBuilder();
+            foreach (var c in text)
+            {
+                switch (c)
+                {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    default:
+                        if (c < 0x20) sb.Append("\\u").Append(((int)c).ToString("x4"));
+                        else sb.Append(c);
+                        break;
+                }
+            }
+            return sb.ToString();
         }
 
     }
