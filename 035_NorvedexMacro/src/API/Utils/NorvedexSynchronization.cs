@@ -51,7 +51,7 @@ namespace Norvedex.Macro.API.Utils
 
         public int ExitMode
         {
-            get { return NativeObject.GlobalTime; }
+            get { return NativeObject.ExitMode; }
         }
     }
 }
