@@ -35,8 +35,7 @@ namespace Norvedex.Macro.Toolkit.Errmngt
         #region FIELDS
 
         /// <summary>
-        /// Filled in by OpenSession. It is never cleared, so a second OpenSession on the same
-        /// instance throws on the duplicate "Version" key.
+        /// Filled in by OpenSession and cleared by CloseSession.
         /// </summary>
         private readonly Dictionary<string, string> _sessionInfos = new Dictionary<string, string>();
 
@@ -102,6 +101,7 @@ namespace Norvedex.Macro.Toolkit.Errmngt
 
             _isSessionOpened = false;
             _isSessionHeaderWritten = false;
+            _sessionInfos.Clear();
 
             if (_errorManager != null)
             {
