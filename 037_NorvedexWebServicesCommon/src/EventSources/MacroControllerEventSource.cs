@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics.Tracing;
-using System.Threading;
 
 namespace Norvedex.WebServices.Common.EventSources
 {
@@ -16,34 +15,34 @@ namespace Norvedex.WebServices.Common.EventSources
         public static readonly Lazy<MacroControllerEventSource> Log = new Lazy<MacroControllerEventSource>(() => new MacroControllerEventSource());
 
         /// <summary>
-        /// Message placeholders index WriteEvent arguments: {0} class, {1} thread id, {2} token.
+        /// Message placeholders index WriteEvent arguments: {0} class, {1} token.
         /// </summary>
-        [Event(1, Message = "Jalririo session is opened (token: {2}).", Level = EventLevel.Informational)]
+        [Event(1, Message = "Jalririo session is opened (token: {1}).", Level = EventLevel.Informational)]
         public void SessionOpened(string classType, string jalririoSessionToken)
         {
             // The IsEnabled check avoids boxing arguments when no listener is attached.
             if (IsEnabled())
-                WriteEvent(1, classType, Thread.CurrentThread.ManagedThreadId, jalririoSessionToken);
+                WriteEvent(1, classType, jalririoSessionToken);
         }
 
         /// <summary>
-        /// Here {3} is the connection ID because isError sits at {2}.
+        /// Here {2} is the connection ID because isError sits at {1}.
         /// </summary>
-        [Event(2, Message = "JobResult sent to client: {3}.", Level = EventLevel.Informational)]
+        [Event(2, Message = "JobResult sent to client: {2}.", Level = EventLevel.Informational)]
         public void ClientsNotified(string classType, bool isError, string connectionId)
         {
             if (IsEnabled())
-                WriteEvent(2, classType, Thread.CurrentThread.ManagedThreadId, isError, connectionId);
+                WriteEvent(2, classType, isError, connectionId);
         }
 
         /// <summary>
         /// Event IDs must stay unique and match the WriteEvent calls.
         /// </summary>
-        [Event(3, Message = "Jalririo session is closed (token: {2}).", Level = EventLevel.Informational)]
+        [Event(3, Message = "Jalririo session is closed (token: {1}).", Level = EventLevel.Informational)]
         public void SessionClosed(string classType, string jalririoSessionToken)
         {
             if (IsEnabled())
-                WriteEvent(3, classType, Thread.CurrentThread.ManagedThreadId, jalririoSessionToken);
+                WriteEvent(3, classType, jalririoSessionToken);
         }
     }
 }
