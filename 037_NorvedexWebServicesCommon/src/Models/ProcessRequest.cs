@@ -1,4 +1,4 @@
-using Microsoft.Build.Framework;
+using System.ComponentModel.DataAnnotations;
 
 namespace Norvedex.WebServices.Common.Models
 {
@@ -8,8 +8,8 @@ namespace Norvedex.WebServices.Common.Models
     public class ProcessRequest
     {
         /// <summary>
-        /// Required comes from Microsoft.Build.Framework, which Web API model validation does not
-        /// enforce.
+        /// Required comes from System.ComponentModel.DataAnnotations, which Web API model validation
+        /// enforces.
         /// </summary>
         [Required]
         public string EnvironmentId { get; set; }
