@@ -46,11 +46,17 @@ namespace Norvedex.WebServices.Common
             queryMacroMetadata.JalririoSessionToken = _macroBridge.BeginSession(queryMacroMetadata);
             // Runs the blocking macro call on a pool thread so the request thread is freed while
             // it waits.
-            var result = await Task.Run(() => _macroBridge.CallMacro(queryMacroMetadata));
-            // Reached only if CallMacro succeeds; an exception skips closing the session.
-            _macroBridge.CloseSession(queryMacroMetadata.JalririoSessionToken);
+            try
+            {
+                var result = await Task.Run(() => _macroBridge.CallMacro(queryMacroMetadata));
 
-            return Ok(result.Result);
+                return Ok(result.Result);
+            }
+            finally
+            {
+                // Closes the session whether or not CallMacro succeeds.
+                _macroBridge.CloseSession(queryMacroMetadata.JalririoSessionToken);
+            }
         }
     }
 }
