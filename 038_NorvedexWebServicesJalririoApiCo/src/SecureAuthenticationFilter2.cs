@@ -16,6 +16,7 @@ using System.Globalization;
 using IdentityModel.Client;
 using System.Security.Claims;
 using System.Security.Principal;
+using System.Text;
 using System.Configuration;
 using Norvedex.WebServiceFactory.Owin;
 using Newtonsoft.Json;
@@ -109,7 +110,7 @@ namespace Norvedex.WebServices.JalririoApi.Controllers
                     var userInfoResponse = await userInfoClient.GetAsync(token);
                     var claims = new ClaimsIdentity(userInfoResponse.Claims);
                     claims.AddClaim(new Claim("access_token", token));
-                    claims.AddClaim(new Claim("expires_at", new DateTime(int.Parse(validationResult.ExpireAt)).ToString(CultureInfo.InvariantCulture)));
+                    claims.AddClaim(new Claim("expires_at", new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(long.Parse(validationResult.ExpireAt, CultureInfo.InvariantCulture)).ToString(CultureInfo.InvariantCulture)));
                     claims.AddClaim(new Claim("app_specific", "some data"));
                     context.Principal = new ClaimsPrincipal(claims);
                     // Rewrites the header so controllers always find the token under the Bearer
@@ -125,7 +126,7 @@ namespace Norvedex.WebServices.JalririoApi.Controllers
         /// </summary>
         private async Task AuthenticateBasic(HttpAuthenticationContext context, AuthenticationHeaderValue authorization, HttpRequestMessage request)
         {
-            var credentials = ExtractUserNameAndPassword(authorization.Parameter);
+            var credentials = ExtractUserNameAndPassword(Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Parameter)));
 
             if (credentials == null)
             {
