@@ -50,7 +50,8 @@ public class JalririoApplication : HttpApplication
     {
         // Code that runs when an unhandled error occurs
 
-        SignoutUAS();
+        if (Context != null && Context.Session != null)
+            SignoutUAS();
 
         // Get the exception object.
         Exception exc = Server.GetLastError();
