@@ -183,7 +183,7 @@ public partial class account : Page
 						IsFatal = true;
 					}
 					if (Session["PasswdIsExpired"] != null && ((bool)Session["PasswdIsExpired"] == true))
-						newPasswordMessage = newPasswordMessage  + "<h1 class=\"cadre\">" + Utilities.getLocaleMessage("PasswordExpired") + "</h1>";		
+						newPasswordMessage = newPasswordMessage  + "<h1 class=\"cadre\">" + Utilities.getLocaleMessage("PasswordExpired") + "</h1>" + AcError;		
 					else
 						newPasswordMessage += AcError;
 					newPasswordMessage = HttpUtility.JavaScriptStringEncode(newPasswordMessage);//CODEREVIEW:JSENC:REVIEWED
@@ -284,7 +284,10 @@ public partial class account : Page
 				{
 					dynamic dynRespExecPasswdRet = jsSerializer.Deserialize<dynamic>(macroResExecPasswdRet);
 					errorMessage = (string)Utilities.getLocaleMessage(dynRespExecPasswdRet["Error"]);
-					sContentsBuilder.Append("<span class=\"style1\">" + Utilities.getLocaleMessage("PasswordRecoveryEnd") + "</span>");
+					if (errorMessage == "")
+						sContentsBuilder.Append("<span class=\"style1\">" + Utilities.getLocaleMessage("PasswordRecoveryEnd") + "</span>");
+					else
+						sContentsBuilder.Append("<div class=\"error\">" + errorMessage + "</div>");
 				}
 				catch (Exception ex)
 				{

@@ -81,6 +81,7 @@ namespace WebSite.Tests
             Assert.Contains("<label for=\"answer\">Name of your first school?</label>", Browser.Text(browser.Post("account.aspx", "Env=Kq8v1Hn2Pz0E&Login=mary&submitcontinue=Continue")));
             Assert.Contains("No security question is recorded", Browser.Text(browser.Post("account.aspx", "Env=Kq8v1Hn2Pz0E&Login=nina&submitcontinue=Continue")));
             Assert.Contains("an activation link has been sent", Browser.Text(browser.Post("account.aspx", "Env=Kq8v1Hn2Pz0E&Login=mary&Answer=Glenmore&submitreinitialize=x")));
+            Assert.Contains("<div class=\"error\">The answer is not right.</div>", Browser.Text(browser.Post("account.aspx", "Env=Kq8v1Hn2Pz0E&Login=mary&Answer=Elmwood&submitreinitialize=x")));
         }
 
         [Fact]
