@@ -244,6 +244,7 @@ public class connect : System.Web.UI.Page {
 
 						if (webApi == null) {
 							Utilities.ManageErrorRedirect(Page, false);
+							return;
 	                    }
 
 	                    string strSessionToken = null;
@@ -278,6 +279,7 @@ public class connect : System.Web.UI.Page {
 						if (workspace_.Equals("NOGO")) {
 							Session["Error"] = "You cannot create a private workspace on a repository while having a private workspace open in an other repository of the same environment.";
 							Utilities.ManageErrorRedirect(Page, false);
+							return;
 						}
 
 						String authToken = (String)Session["_AuthToken"];
