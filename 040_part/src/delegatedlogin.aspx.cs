@@ -17,7 +17,8 @@ public partial class delegatedlogin : System.Web.UI.Page
 
             // The person record is keyed by the opaque field name and built from the Windows name
             // plus a fixed mail suffix.
-            personInformations["Sy64inney0Y5"] = Session["AuthenticatedWebUser"] + "@company.example";
+            string windowsName = HttpContext.Current.User.Identity.Name;
+            personInformations["Sy64inney0Y5"] = windowsName.Substring(windowsName.LastIndexOf('\\') + 1) + "@company.example";
 
             Session["PersonInformations"] = personInformations;
             Response.Redirect("delegatedenv.aspx");
