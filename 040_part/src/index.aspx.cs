@@ -227,7 +227,7 @@ public class index : System.Web.UI.Page
             {
                 if( (!string.IsNullOrEmpty(Request.QueryString["Env"])   && !Request.QueryString["Env"].Equals(Session["Env"]))
                     || ((!string.IsNullOrEmpty(Request.QueryString["Db"])     && !Request.QueryString["Db"].Equals(Session["Db"])))
-                    || ((!string.IsNullOrEmpty(Request.QueryString["Profile"]) && !Request.QueryString["Profile"].Substring(Request.QueryString["Profile"].Length-8,8).Equals(Session["Profile"])))
+                    || ((!string.IsNullOrEmpty(Request.QueryString["Profile"]) && !Request.QueryString["Profile"].Substring(Request.QueryString["Profile"].Length-12,12).Equals(Session["Profile"])))
                     || ((!string.IsNullOrEmpty(Request.QueryString["Desktop"]) && !Request.QueryString["Desktop"].Equals(Session["DesktopInfo"])))
                 )
                 {

@@ -110,6 +110,9 @@ namespace WebSite.Tests
             Assert.Contains("<title>JALRIRIO (Mary Brennan)</title>", shell);
             Assert.Contains("uri: \"service.aspx?data=generationType-standard|generator-73A074204ECA0734|object-D1aQr3Mn4Oc0&userdata=App-O1aPq2Lm3Nb0\"", shell);
             Assert.Contains("css: {\"desktopColor\":\"#1d4f91\"}", shell);
+            // A link naming the session's own profile goes on; only another profile is "already connected".
+            Assert.Equal(HttpStatusCode.Redirect, browser.Get("index.aspx?Profile=P1gWy4Ec8Ah6").StatusCode);
+            Assert.Contains("already connected", Browser.Text(browser.Get("index.aspx?Profile=P2hXz6Dd0Bi7")));
         }
 
         [Fact]
