@@ -76,7 +76,7 @@ public partial class megaauthentication : System.Web.UI.Page
             authentJson.Append("\",");
             authentJson.Append("\"" + "Environment" + "\"");
             authentJson.Append(":\"");
-            authentJson.Append(env.Replace(@"\",@"\\"));
+            authentJson.Append(HttpUtility.JavaScriptStringEncode(env));
             authentJson.Append("\",");
             authentJson.Append("\"" + "ContextHash" + "\"");
             authentJson.Append(":\"");
@@ -85,7 +85,7 @@ public partial class megaauthentication : System.Web.UI.Page
             authentJson.Append("\",");
             authentJson.Append("\"" + "AuthToken" + "\"");
             authentJson.Append(":\"");
-            authentJson.Append(authtoken);
+            authentJson.Append(HttpUtility.JavaScriptStringEncode(authtoken));
             authentJson.Append("\"}");
 
             var postdata = authentJson.ToString();
@@ -96,7 +96,7 @@ public partial class megaauthentication : System.Web.UI.Page
             }
             else
             {
-                jsonResult = CommonUtilities.CallNorvedexSiteProvider("macro","env="+env+"&macro=7426764A4DC10C5E",(postdata));
+                jsonResult = CommonUtilities.CallNorvedexSiteProvider("macro","env="+HttpUtility.UrlEncode(env)+"&macro=7426764A4DC10C5E",(postdata));
             }
             
             if(jsonResult != null && jsonResult != "")
