@@ -23,7 +23,7 @@ public class upload_maxcontentsizeget : Page
         {
             XmlAttribute maxAllowedContentLength = (XmlAttribute) configMaxContentLength.Attributes["maxAllowedContentLength"];
             if (maxAllowedContentLength != null) 
-                iMaxContentSize = Math.Min(iMaxContentSize,int.Parse(maxAllowedContentLength.Value) / 1024); // value is in byte so divide by 1024 
+                iMaxContentSize = (int)Math.Min(iMaxContentSize,long.Parse(maxAllowedContentLength.Value) / 1024); // value is in byte so divide by 1024 
             
         }
 
