@@ -127,9 +127,8 @@ namespace wmon.Api.Controllers
             XmlDocument xmlDoc = new XmlDocument();
             try
             {
-                // environmentId is concatenated into the query string without encoding. A value
-                // containing '&' or '=' would add extra parameters.
-                xmlDoc.LoadXml(NorvedexSiteProvider.CallService("base", "env=" + environmentId, ""));
+                // environmentId is escaped, so a value containing '&' or '=' adds no parameters.
+                xmlDoc.LoadXml(NorvedexSiteProvider.CallService("base", "env=" + Uri.EscapeDataString(environmentId), ""));
 
                 // The absolute XPath requires EnvironmentDatabases to be the document root, or
                 // else no repositories are returned.
@@ -186,7 +185,7 @@ namespace wmon.Api.Controllers
                 // The macro is expected to return a JSON array of objects with id and name. JSON
                 // that does not match throws, and the error is reported as a 500 through the
                 // generic catch.
-                profiles = jsSerializer.Deserialize<List<Profile>>(NorvedexSiteProvider.CallService("macro", "env=" + environmentId + "&macro=zzVyBCVHMDRG", "{}"));
+                profiles = jsSerializer.Deserialize<List<Profile>>(NorvedexSiteProvider.CallService("macro", "env=" + Uri.EscapeDataString(environmentId) + "&macro=zzVyBCVHMDRG", "{}"));
 
                 response = new HttpResponseMessage(HttpStatusCode.Accepted);
                 apiResponse.result = "success";
