@@ -226,7 +226,7 @@ namespace wmon.Api.Controllers
                         {
                             DownloadTestFile_Internal downloadTestFile = getDownloadTestFileFromFileName(getDownloadableFileFolder(), postParams.fileToDownload);
 
-                            FileStream fs = new FileStream(downloadTestFile.path, FileMode.Open);
+                            FileStream fs = new FileStream(downloadTestFile.path, FileMode.Open, FileAccess.Read, FileShare.Read);
 
                             result = new HttpResponseMessage(HttpStatusCode.Accepted);
                             result.Content = new StreamContent(fs);
