@@ -222,10 +222,9 @@ namespace wmon.Api.Controllers
 					Process process = new Process();
 					process.nbactiveprofiles = 0;
 					process.activeProfiles = new List<ActiveProfile>();
-					// RemoveEmptyEntries drops empty columns, which shifts later values onto the
-					// wrong field names. A row with fewer values than fields throws
-					// IndexOutOfRangeException.
-					string[] parameters = line.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+					// Empty columns are kept so that each value stays on its own field name. A row
+					// with fewer values than fields throws IndexOutOfRangeException.
+					string[] parameters = line.Split(separator, StringSplitOptions.None);
 					for (int j = 0; j < fields.Length; j++)
 					{
 						switch (fields[j])
