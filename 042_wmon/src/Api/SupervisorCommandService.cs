@@ -126,7 +126,7 @@ namespace wmon.Api
             {
                 WebResponse response = WebRequest.Create(actionUrl).GetResponse();
                 sc = new StreamContent(response.GetResponseStream());
-                sc.Headers.ContentType = new MediaTypeHeaderValue(response.ContentType);
+                sc.Headers.ContentType = MediaTypeHeaderValue.Parse(response.ContentType);
 
                 if (responseParams != null)
                 {
