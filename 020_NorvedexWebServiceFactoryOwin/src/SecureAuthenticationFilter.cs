@@ -98,7 +98,7 @@ namespace Norvedex.WebServiceFactory.Owin
                     var userInfoResponse = await userInfo.GetAsync(token);
                     var claimsIdentity = new ClaimsIdentity(userInfoResponse.Claims);
                     claimsIdentity.AddClaim(new Claim("access_token", token));
-                    claimsIdentity.AddClaim(new Claim("expires_at", new DateTime(int.Parse(response.ExpireAt)).ToString(CultureInfo.InvariantCulture)));
+                    claimsIdentity.AddClaim(new Claim("expires_at", new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(long.Parse(response.ExpireAt, CultureInfo.InvariantCulture)).ToString(CultureInfo.InvariantCulture)));
                     claimsIdentity.AddClaim(new Claim("app_specific", "some data"));
                     context.Principal = new ClaimsPrincipal(claimsIdentity);
                     context.Request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
