@@ -206,7 +206,7 @@ namespace norvedex.tools.common
             }
             else
             {
-                authResult = CallService("macro", "env=" + authparams.Environment + "&macro=" + AUTHENTICATION_MACRO_ID, serializer.Serialize(authparams));
+                authResult = CallService("macro", "env=" + HttpUtility.UrlEncode(authparams.Environment) + "&macro=" + AUTHENTICATION_MACRO_ID, serializer.Serialize(authparams));
             }
 
             if (authResult != null && authResult != "")
