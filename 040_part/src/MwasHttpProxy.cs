@@ -3,6 +3,7 @@ using System.Collections.Specialized;
 using System.Diagnostics;
 using System.Net;
 using System.Text;
+using System.Web;
 using System.Web.Configuration;
 
 using Norvedex.Trace.Dtpx;
@@ -122,13 +123,13 @@ public class MwasHttpProxy : NorvedexWebAccess
 		// and the rest map to the query parameters by their fixed positions.
 		object[] tParams = (object[]) aParams;
 
-		string Output = CallNorvedexWebAccessProvider("SessionToken", "env=" + tParams[0] + "&db=" + tParams[1] +
-		                                                          "&app=" + tParams[12] + "&desk=" + tParams[5] + "&person=" + tParams[6] +
-		                                                          "&login=" + tParams[7] + "&profil=" + tParams[8] +
-		                                                          "&lngdata=" + tParams[2] + "&lngitf=" + tParams[3] +
-		                                                          "&smode=" + tParams[10] + "&amode=" + tParams[11] +
-		                                                          "&baselines=" + tParams[13] + "&workspace=" + tParams[14] +
-		                                                          "&group=" + tParams[15] + "&wet=" + tParams[16],
+		string Output = CallNorvedexWebAccessProvider("SessionToken", "env=" + HttpUtility.UrlEncode(Convert.ToString(tParams[0])) + "&db=" + HttpUtility.UrlEncode(Convert.ToString(tParams[1])) +
+		                                                          "&app=" + HttpUtility.UrlEncode(Convert.ToString(tParams[12])) + "&desk=" + HttpUtility.UrlEncode(Convert.ToString(tParams[5])) + "&person=" + HttpUtility.UrlEncode(Convert.ToString(tParams[6])) +
+		                                                          "&login=" + HttpUtility.UrlEncode(Convert.ToString(tParams[7])) + "&profil=" + HttpUtility.UrlEncode(Convert.ToString(tParams[8])) +
+		                                                          "&lngdata=" + HttpUtility.UrlEncode(Convert.ToString(tParams[2])) + "&lngitf=" + HttpUtility.UrlEncode(Convert.ToString(tParams[3])) +
+		                                                          "&smode=" + HttpUtility.UrlEncode(Convert.ToString(tParams[10])) + "&amode=" + HttpUtility.UrlEncode(Convert.ToString(tParams[11])) +
+		                                                          "&baselines=" + HttpUtility.UrlEncode(Convert.ToString(tParams[13])) + "&workspace=" + HttpUtility.UrlEncode(Convert.ToString(tParams[14])) +
+		                                                          "&group=" + HttpUtility.UrlEncode(Convert.ToString(tParams[15])) + "&wet=" + HttpUtility.UrlEncode(Convert.ToString(tParams[16])),
 			(string) tParams[9], out var ContentType);
 
 		if (ContentType.Equals("application/token"))
