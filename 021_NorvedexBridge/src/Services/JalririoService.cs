@@ -2,6 +2,7 @@ namespace Norvedex.Bridge.Services
 {
 	using System;
 	using System.Linq;
+	using System.Net;
 	using System.Net.Http;
 	using System.Text;
 	using Models;
@@ -126,19 +127,19 @@ namespace Norvedex.Bridge.Services
 				{
 					var responseMessage = client.PostAsync(this.MwasUrl
 															+ "/SessionToken.mwas?skey=" + this.SecurityKey
-															+ "&&env=" + mwasSessionConnectionParameters.Environment
-															+ "&db=" + mwasSessionConnectionParameters.Database
-															+ "&app=" + mwasSessionConnectionParameters.Application
-															+ "&desk=" + mwasSessionConnectionParameters.Desktop
-															+ "&person=" + mwasSessionConnectionParameters.Person
-															+ "&login=" + mwasSessionConnectionParameters.Login
-															+ "&profil=" + mwasSessionConnectionParameters.Profile
-															+ "&lngdata=" + mwasSessionConnectionParameters.DataLanguage
-															+ "&lngitf=" + mwasSessionConnectionParameters.GuiLanguage
-															+ "&smode=" + mwasSessionConnectionParameters.SessionMode
-															+ "&amode=" + mwasSessionConnectionParameters.AccessMode
-															+ "&baselines=" + mwasSessionConnectionParameters.Baselines
-															+ "&workspace=" + mwasSessionConnectionParameters.Workspace,
+															+ "&&env=" + WebUtility.UrlEncode(mwasSessionConnectionParameters.Environment)
+															+ "&db=" + WebUtility.UrlEncode(mwasSessionConnectionParameters.Database)
+															+ "&app=" + WebUtility.UrlEncode(mwasSessionConnectionParameters.Application)
+															+ "&desk=" + WebUtility.UrlEncode(mwasSessionConnectionParameters.Desktop)
+															+ "&person=" + WebUtility.UrlEncode(mwasSessionConnectionParameters.Person)
+															+ "&login=" + WebUtility.UrlEncode(mwasSessionConnectionParameters.Login)
+															+ "&profil=" + WebUtility.UrlEncode(mwasSessionConnectionParameters.Profile)
+															+ "&lngdata=" + WebUtility.UrlEncode(mwasSessionConnectionParameters.DataLanguage)
+															+ "&lngitf=" + WebUtility.UrlEncode(mwasSessionConnectionParameters.GuiLanguage)
+															+ "&smode=" + WebUtility.UrlEncode(mwasSessionConnectionParameters.SessionMode)
+															+ "&amode=" + WebUtility.UrlEncode(mwasSessionConnectionParameters.AccessMode)
+															+ "&baselines=" + WebUtility.UrlEncode(mwasSessionConnectionParameters.Baselines)
+															+ "&workspace=" + WebUtility.UrlEncode(mwasSessionConnectionParameters.Workspace),
 						new StringContent(mwasSessionConnectionParameters.AuthenticationToken, Encoding.UTF8, "application/x-www-form-urlencoded")).Result;
 					responseMessage.EnsureSuccessStatusCode();
 					response = responseMessage.Content.ReadAsStringAsync().Result;
