@@ -503,7 +503,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
                         DeserializeSurveyInstance deserializeInstance = new DeserializeSurveyInstance();
                         if (mappingInfo.IsMatrix)
                         {
-                            Dictionary<string, Dictionary<string, Dictionary<string, object>>> instanceObject = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, Dictionary<string, object>>>>(json);
+                            Dictionary<string, Dictionary<string, Dictionary<string, object>>> instanceObject = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, Dictionary<string, object>>>>(json, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
                             if (instanceObject.TryGetValue(Utilities.MATRIX_NAME, out Dictionary<string, Dictionary<string, object>> matrixObject))
                             {
                                 foreach (var row in mappingInfo.Rows)
@@ -521,7 +521,7 @@ namespace Jalririo.Service.Questionnaire.Mapping
                         }
                         else
                         {
-                            Dictionary<string, object> instanceObject = JsonConvert.DeserializeObject<Dictionary<string, object>>(json);
+                            Dictionary<string, object> instanceObject = JsonConvert.DeserializeObject<Dictionary<string, object>>(json, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
                             deserializeInstance.Deserialize(instanceObject, surveyService, mappingInfo.Node, false, content);
                         }
                         // The node status is set inside the undo collection, so an abort also
