@@ -66,7 +66,7 @@ namespace Norvedex.Macro.API
 		/// <param name="toWrite"> Chaine de caractere a ecrire. </param>
 		public void LogWrite(string toWrite)
 		{
-			((dynamic) nativeObject).InvokeMethod("LogWrite", toWrite);
+			nativeObject.InvokeMethod("LogWrite", toWrite);
 		}
 
 		public void ExceptionReport(Exception exception)
@@ -78,7 +78,7 @@ namespace Norvedex.Macro.API
 				"<<<C# Stack Trace Begin\r\n" +
 				exception.StackTrace +
 				"\r\n>>>C# Stack Trace End";
-			((dynamic) nativeObject).InvokeMethod("ExceptionReport", message, NorvedexException.Mode.SYSTEM);
+			nativeObject.InvokeMethod("ExceptionReport", message, NorvedexException.Mode.SYSTEM);
 		}
 
 		/// <summary>
@@ -87,47 +87,47 @@ namespace Norvedex.Macro.API
 		/// </summary>
 		public int errorCount()
 		{
-			return (int) ((dynamic) nativeObject).InvokePropertyGet("ErrorCount");
+			return (int) nativeObject.InvokePropertyGet("ErrorCount");
 		}
 
 		public int globalErrorCount()
 		{
-			return (int) ((dynamic) nativeObject).InvokePropertyGet("GlobalErrorCount");
+			return (int) nativeObject.InvokePropertyGet("GlobalErrorCount");
 		}
 
 		public string LastErrorMessage()
 		{
-			return (string) ((dynamic) nativeObject).InvokePropertyGet("LastErrorMessage");
+			return (string) nativeObject.InvokePropertyGet("LastErrorMessage");
 		}
 
 		public string LastErrorStatus()
 		{
-			return (string) ((dynamic) nativeObject).InvokePropertyGet("LastErrorStatus");
+			return (string) nativeObject.InvokePropertyGet("LastErrorStatus");
 		}
 
 		public string LastErrorCode()
 		{
-			return (string) ((dynamic) nativeObject).InvokePropertyGet("LastErrorCode");
+			return (string) nativeObject.InvokePropertyGet("LastErrorCode");
 		}
 
 		public string LastErrorLine()
 		{
-			return (string) ((dynamic) nativeObject).InvokePropertyGet("LastErrorLine");
+			return (string) nativeObject.InvokePropertyGet("LastErrorLine");
 		}
 
 		public string LastErrorSourceFile()
 		{
-			return (string) ((dynamic) nativeObject).InvokePropertyGet("LastErrorSourceFile");
+			return (string) nativeObject.InvokePropertyGet("LastErrorSourceFile");
 		}
 
 		public string ErrorLogPath()
 		{
-			return (string) ((dynamic) nativeObject).InvokePropertyGet("ErrorLogPath");
+			return (string) nativeObject.InvokePropertyGet("ErrorLogPath");
 		}
 
 		public string ErrorLogFile()
 		{
-			return (string) ((dynamic) nativeObject).InvokePropertyGet("ErrorLogFile");
+			return (string) nativeObject.InvokePropertyGet("ErrorLogFile");
 		}
 	}
 }

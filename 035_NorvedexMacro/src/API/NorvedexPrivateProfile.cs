@@ -127,7 +127,7 @@ namespace Norvedex.Macro.API
                 {
                     // Each access asks the host again for the key at the current position; nothing
                     // is cached between calls.
-                    get {return (object) _collection.Item(_pos);}
+                    get {return _collection.Item(_pos);}
                 }
                 
                 /// <summary>
@@ -137,7 +137,7 @@ namespace Norvedex.Macro.API
                 /// </summary>
                 public bool MoveNext()
                 {
-                    return (bool) ((++_pos <= _size));
+                    return ++_pos <= _size;
                 }
                 
                 public void Reset()
@@ -224,7 +224,7 @@ namespace Norvedex.Macro.API
                 
                 object System.Collections.IEnumerator.Current
                 {
-                    get {return (object) _collection.Item(_pos);}
+                    get {return _collection.Item(_pos);}
                 }
                 
                 /// <summary>
@@ -233,7 +233,7 @@ namespace Norvedex.Macro.API
                 /// </summary>
                 public bool MoveNext()
                 {
-                    return (bool) ((++_pos <= _size));
+                    return ++_pos <= _size;
                 }
                 
                 public void Reset()

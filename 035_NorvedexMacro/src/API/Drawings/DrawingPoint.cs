@@ -12,12 +12,12 @@ namespace Norvedex.Macro.API.Drawings
 
         public int Abscissa
         {
-            get { return (int)((dynamic)nativeObject).Abscissa; }
+            get { return (int)nativeObject.Abscissa; }
         }
 
         public int Ordinate
         {
-            get { return (int)((dynamic)nativeObject).Ordinate; }
+            get { return (int)nativeObject.Ordinate; }
         }
     }
 }

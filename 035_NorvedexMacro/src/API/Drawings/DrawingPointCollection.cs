@@ -12,12 +12,12 @@ namespace Norvedex.Macro.API.Drawings
         {
             // The key is passed through untouched, so its meaning (index or name) is decided by
             // the native collection.
-            return new DrawingPoint(((dynamic)nativeObject).Item(item));
+            return new DrawingPoint(nativeObject.Item(item));
         }
 
         public int Count
         {
-            get { return (int)((dynamic)nativeObject).Count; }
+            get { return (int)nativeObject.Count; }
         }
 
         public IEnumerator GetEnumerator()

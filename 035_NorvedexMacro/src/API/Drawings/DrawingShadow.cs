@@ -11,19 +11,19 @@ namespace Norvedex.Macro.API.Drawings
 
         public int Id
         {
-            get { return (int)((dynamic)nativeObject).Id; }
+            get { return (int)nativeObject.Id; }
         }
 
         public int Style
         {
-            get { return (int)((dynamic)nativeObject).Style; }
-            set { ((dynamic)nativeObject).Style = value; }
+            get { return (int)nativeObject.Style; }
+            set { nativeObject.Style = value; }
         }
 
         public int Color
         {
-            get { return (int)((dynamic)nativeObject).Color; }
-            set { ((dynamic)nativeObject).Color = value; }
+            get { return (int)nativeObject.Color; }
+            set { nativeObject.Color = value; }
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace Norvedex.Macro.API.Drawings
         /// </summary>
         public void ColorSet(short alpha, short red, short green, short blue)
         {
-            ((dynamic)nativeObject).colorSet(alpha, red, green, blue);
+            nativeObject.colorSet(alpha, red, green, blue);
         }
 
         /// <summary>
@@ -41,14 +41,14 @@ namespace Norvedex.Macro.API.Drawings
         /// </summary>
         public int SizeCx
         {
-            get { return (int)((dynamic)nativeObject).SizeCx; }
-            set { ((dynamic)nativeObject).SizeCx = value; }
+            get { return (int)nativeObject.SizeCx; }
+            set { nativeObject.SizeCx = value; }
         }
 
         public int SizeCy
         {
-            get { return (int)((dynamic)nativeObject).SizeCy; }
-            set { ((dynamic)nativeObject).SizeCy = value; }
+            get { return (int)nativeObject.SizeCy; }
+            set { nativeObject.SizeCy = value; }
         }
     }
 }
