@@ -42,10 +42,10 @@ namespace norvedex.tools.common
             {
                 // A non-empty NorvedexWebAccessProvider setting selects the HTTP proxy, otherwise the
                 // in-process COM proxy is used.
-                var npwwa = WebConfigurationManager.AppSettings["NorvedexWebAccessProvider"];
-                if (!string.IsNullOrEmpty(npwwa))
+                var webAccessProviderUrl = WebConfigurationManager.AppSettings["NorvedexWebAccessProvider"];
+                if (!string.IsNullOrEmpty(webAccessProviderUrl))
                 {
-                    _norvedexWebAccess = new MwasHttpProxy(npwwa);
+                    _norvedexWebAccess = new MwasHttpProxy(webAccessProviderUrl);
                     // RUC is added to the caller's dictionary before it is stored, so a caller
                     // passing a dictionary that already holds "RUC" gets an ArgumentException.
                     settings?.Add("RUC", "1");
