@@ -40,6 +40,9 @@ namespace Norvedex.Uas.WindowsAuthenticationService
 
         public IUserNameConverter UserNameConverter => new UserNameConverter();
 
+        /// <summary>The addresses a code or a refusal may be sent back to: the setting RedirectUris, ';', ',' or '|' separated.</summary>
+        private static string[] RedirectUris => (ConfigurationManager.AppSettings["RedirectUris"] ?? "").Split(new[] { ';', ',', '|' }, StringSplitOptions.RemoveEmptyEntries);
+
         [HttpGet]
         [Route]
         public IHttpActionResult Get()
@@ -52,6 +55,8 @@ namespace Norvedex.Uas.WindowsAuthenticationService
                 _log.Info("Connect Controller Get with Host : " + Dns.GetHostName());
 
                 var owinContext = Request.GetOwinContext();
+                if (!string.IsNullOrEmpty(owinContext.Request.Query["redirect_uri"]) && !RedirectUris.Contains(owinContext.Request.Query["redirect_uri"]))
+                    return BadRequest("redirect_uri is not allowed");
                 if (owinContext.Request.User.Identity.IsAuthenticated)
                 {
                     _log.Info("User " + owinContext.Request.User.Identity.Name + " is authenticated ");

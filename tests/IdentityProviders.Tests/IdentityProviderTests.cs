@@ -28,6 +28,10 @@ namespace IdentityProviders.Tests
 
         private string Connect(HostedProgram service, string query) => Get(service.Url + "api/connect?" + query).Headers.Location?.ToString();
 
+        /// <summary>The status of a connect whose redirect_uri is not one of the service's RedirectUris.</summary>
+        private static HttpStatusCode ConnectElsewhere(HostedProgram service) =>
+            Get(service.Url + "api/connect?redirect_uri=" + Uri.EscapeDataString("http://other.example/back") + "&state=s4").StatusCode;
+
         [Fact]
         public void Start_ConfiguresEveryEnabledProvider_WhoseMiddlewareAnswersWithItsCaption_BehindTheCertificateGate()
         {
@@ -52,7 +56,7 @@ namespace IdentityProviders.Tests
         [Fact]
         public void Start_LeavesADisabledProvider_AndOneWhoseKeyDiffersInCase_Unconfigured()
         {
-            using (var uas = F.SignInServer(url => new JObject
+            using (var uas = F.SignInServer(0, url => new JObject
             {
                 ["Salesforce"] = new JObject { ["Enabled"] = false, ["ClientId"] = "sf-id", ["ClientSecret"] = "sf-secret", ["CallbackPath"] = "signin-salesforce" },
                 ["CAS"] = new JObject { ["Enabled"] = true, ["CallbackPath"] = "signin-cas" },
@@ -74,6 +78,7 @@ namespace IdentityProviders.Tests
             string location = Connect(F.Windows, "redirect_uri=" + Uri.EscapeDataString("http://127.0.0.1/back") + "&state=s1");
 
             Assert.Matches("^http://127.0.0.1/back\\?code=[0-9a-f]{32}&state=s1$", location);
+            Assert.Equal(HttpStatusCode.BadRequest, ConnectElsewhere(F.Windows));
         }
 
         [Fact]
@@ -83,6 +88,7 @@ namespace IdentityProviders.Tests
             {
                 Assert.Equal("http://127.0.0.1/back?error=access_denied&state=s3", Connect(service, "redirect_uri=" + Uri.EscapeDataString("http://127.0.0.1/back") + "&state=s3"));
                 Assert.Equal(HttpStatusCode.Unauthorized, Get(service.Url + "api/connect").StatusCode);
+                Assert.Equal(HttpStatusCode.BadRequest, ConnectElsewhere(service));
             }
         }
 

@@ -24,14 +24,17 @@ namespace IdentityProviders.Tests
         public readonly string CoreUrl;
         public readonly HostedProgram Windows, Uas;
         private readonly HostedProgram _core;
+        private readonly string _uasCallback;
 
         public SignInFixture()
         {
             _core = HostedProgram.Core();
             CoreUrl = _core.Url;
 
+            int uasPort = HostedProgram.FreePort();
+            _uasCallback = "http://127.0.0.1:" + uasPort + "/uas/signin-windows";
             Windows = WindowsService();
-            Uas = SignInServer(uas => new JObject
+            Uas = SignInServer(uasPort, uas => new JObject
             {
                 ["Jalririo"] = new JObject { ["Enabled"] = true },
                 ["Salesforce"] = new JObject { ["Enabled"] = true, ["ClientId"] = "sf-id", ["ClientSecret"] = "sf-secret", ["Caption"] = "Salesforce login", ["CallbackPath"] = "signin-salesforce", ["Scope"] = "api;id" },
@@ -51,9 +54,13 @@ namespace IdentityProviders.Tests
             return all;
         }
 
-        /// <summary>The Windows sign-in service with these settings; without a Windows user, its requests have none.</summary>
+        /// <summary>
+        /// The Windows sign-in service with these settings (it may send back to the sign-in server and to http://127.0.0.1/back);
+        /// without a Windows user, its requests have none.
+        /// </summary>
         public HostedProgram WindowsService(IDictionary<string, string> settings = null, bool windowsUser = true) =>
-            HostedProgram.Web("WindowsAuthenticationService", CoreSettings(settings), prepare: windowsUser ? (Action<string>)null : folder =>
+            HostedProgram.Web("WindowsAuthenticationService", CoreSettings(new Dictionary<string, string>(settings ?? new Dictionary<string, string>())
+            { ["RedirectUris"] = _uasCallback + ";http://127.0.0.1/back" }), prepare: windowsUser ? (Action<string>)null : folder =>
             {
                 string webConfig = Path.Combine(folder, "Web.config");
                 var doc = XDocument.Load(webConfig);
@@ -61,10 +68,10 @@ namespace IdentityProviders.Tests
                 doc.Save(webConfig);
             });
 
-        /// <summary>The sign-in server with the plug-ins and these providers' settings (given its address).</summary>
-        public HostedProgram SignInServer(Func<string, JObject> providers)
+        /// <summary>The sign-in server (on this port, a free one if 0) with the plug-ins and these providers' settings (given its address).</summary>
+        public HostedProgram SignInServer(int port, Func<string, JObject> providers)
         {
-            int port = HostedProgram.FreePort();
+            if (port == 0) port = HostedProgram.FreePort();
             string url = "http://127.0.0.1:" + port + "/uas/";
             return HostedProgram.Web("uas", CoreSettings(), port, folder =>
             {
