@@ -73,9 +73,10 @@ namespace CoreServer
                         return Status(command);
                     }
                 case "getStatus":
+                case "getResult":
                     {
                         Command command = Find(call["task"]);
-                        return command != null ? Status(command)
+                        return command != null ? Status(command, call["action"] == "getResult")
                             : Reply.Text(JsonConvert.SerializeObject(new { cmdId = 0, processing = false, progress = 0, state = "unknown task " + call["task"], nextAction = "", result = "" }), "application/json");
                     }
                 case "download":
@@ -94,11 +95,12 @@ namespace CoreServer
             lock (commands) return int.TryParse(task, out int id) && commands.TryGetValue(id, out var c) ? c : null;
         }
 
-        Reply Status(Command c)
+        /// <summary>A command's status; its result only for getResult.</summary>
+        Reply Status(Command c, bool withResult = false)
         {
             lock (c)
             {
-                return Reply.Text(JsonConvert.SerializeObject(new { cmdId = c.Id, processing = c.Processing, progress = c.Progress, state = c.State, nextAction = c.NextAction, result = c.Result }), "application/json");
+                return Reply.Text(JsonConvert.SerializeObject(new { cmdId = c.Id, processing = c.Processing, progress = c.Progress, state = c.State, nextAction = c.NextAction, result = withResult ? c.Result : "" }), "application/json");
             }
         }
 

@@ -63,7 +63,7 @@ namespace wmon.Api
                 throw new Exception("None server node specified");
             }
             SupervisorServiceParam cmdParamsParams = new SupervisorServiceParam() { Name = "task", Value = commandId + "" };
-            string rawCmdStatusResponse = SendAction(GetActionUrl(url, "getStatus", new SupervisorServiceParam[] { cmdParamsParams }));
+            string rawCmdStatusResponse = SendAction(GetActionUrl(url, "getResult", new SupervisorServiceParam[] { cmdParamsParams }));
             JavaScriptSerializer jsStatus = new JavaScriptSerializer();
             SupervisorActionResponse response = jsStatus.Deserialize<SupervisorActionResponse>(rawCmdStatusResponse);
 
