@@ -32,6 +32,7 @@ namespace UasData.Tests
                 await StoresAndFindsEverything(id,
                     new RedisClientDataComponent(Uas.Redis), new RedisScopeDataComponent(Uas.Redis), new RedisClientCorsPolicyDataComponent(Uas.Redis),
                     new RedisIdentityProviderDataComponent(Uas.Redis), new RedisUserDataComponent(null, Uas.Redis), new RedisOperationalDataComponent(Uas.Redis));
+                Assert.Equal("A scope", new RedisScopeDataComponent(Uas.Redis).Get("scope" + id).DisplayName);
             }
             finally
             {
@@ -70,6 +71,7 @@ namespace UasData.Tests
             new NCacheScopeDataComponent(NCacheId).InsertOrUpdate(scope);
             Assert.Equal(client.ClientId, new NCacheClientDataComponent(NCacheId).FindClient("APP" + id).Result.ClientId);
             Assert.Equal(scope[0].Name, new NCacheScopeDataComponent(NCacheId).FindScopesAsync(new[] { "SCOPE" + id }).Result.Single().Name);
+            Assert.Equal(scope[0].Name, new NCacheScopeDataComponent(NCacheId).Get("SCOPE" + id).Name);
 
             // Redis: clients are hash fields and keep their case; users are keyed lower-cased.
             var redisClients = new RedisClientDataComponent(Uas.Redis);

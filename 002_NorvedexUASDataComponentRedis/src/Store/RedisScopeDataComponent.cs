@@ -52,8 +52,8 @@ namespace Norvedex.UAS.DataComponent.Redis.Store
         /// The GetSynchrone.
         /// </summary>
         /// <param name="key">The key<see cref="string"/>.</param>
-        /// <returns>The <see cref="Client"/>.</returns>
-        public Client Get(string key)
+        /// <returns>The <see cref="Scope"/>.</returns>
+        public Scope Get(string key)
         {
             // A null key returns null without contacting the cache.
             if (key == null)
@@ -64,8 +64,7 @@ namespace Norvedex.UAS.DataComponent.Redis.Store
             using (StackExchangeRedisCacheClient cache =
                 new StackExchangeRedisCacheClient(_serializer, _parameters))
             {
-                // Reads the scope hash but deserializes the entry as Client, not as Scope.
-                return cache.HashGet<Client>(ScopeSetKey, key);
+                return cache.HashGet<Scope>(ScopeSetKey, key);
             }
         }
 

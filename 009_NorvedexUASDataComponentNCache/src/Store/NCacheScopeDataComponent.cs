@@ -27,14 +27,13 @@ namespace Norvedex.UAS.DataComponent.NCache.Store
         {
             return string.Concat("Uas:Scopes:", key).ToLowerInvariant();
         }
-        public Client Get(string key)
+        public Scope Get(string key)
         {
             if (key == null)
             {
                 return null;
             }
-            // Looks up the raw key without BuildKey and casts to Client.
-            return this._cache.Get(key) as Client;
+            return this._cache.Get(BuildKey(key)) as Scope;
         }
 
         public void InsertOrUpdate(Scope item)
