@@ -16,8 +16,8 @@ namespace Norvedex.Macro.Interfaces.UnformalsServices
         void OnEraseDrawingObject(NorvedexObject mgobjDrawing, NorvedexObject mgobjDrawingObject);
         void OnInsertDrawingObject(NorvedexObject mgobjDrawing, NorvedexObject mgobjDrawingObject);
         void OnUndo(NorvedexObject mgobjDrawing);
-        void GetCommandCount(NorvedexObject mgobjDrawing, int intNbCommand);
-        void GetCommandDescription(NorvedexObject mgobjDrawing, int intNbCommand, object vntIdPicture, string strName);
+        void GetCommandCount(NorvedexObject mgobjDrawing, ref int intNbCommand);
+        void GetCommandDescription(NorvedexObject mgobjDrawing, int intNbCommand, ref object vntIdPicture, ref string strName);
         void RunCommand(int intNbCommand, NorvedexObject mgobjDrawing);
         /// <summary>
         /// The three drag handlers share one context object and each returns an int to the host.
