@@ -174,13 +174,12 @@ namespace Norvedex.Macro.API
         public bool IsIdentificationAvailable => NativeNorvedexEnvironment.IsIdentificationAvailable == 1;
 
         /// <summary>
-        /// Passes the attribute wrapper straight to GetProp, unlike the id overload below, which
-        /// unwraps to Value.
+        /// Passes the attribute's native object to GetProp, as the id overload below passes its Value.
         /// </summary>
         public string GetPropertyValue(NorvedexAttribute property)
         {
             // The native side is responsible for interpreting the attribute object.
-            return NativeNorvedexEnvironment.GetProp(property);
+            return NativeNorvedexEnvironment.GetProp(NativeObjectOf(property));
         }
 
         /// <summary>

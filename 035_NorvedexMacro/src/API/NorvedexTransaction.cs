@@ -107,8 +107,8 @@ namespace Norvedex.Macro.API
             {
                 throw new ArgumentNullException("property");
             }
-            // The attribute wrapper itself is passed, not its id value.
-            return NativeNorvedexTransaction.GetProp(property);
+            // The attribute's native object is passed, not its id value.
+            return NativeNorvedexTransaction.GetProp(NativeObjectOf(property));
         }
         public string GetPropertyValue(NorvedexId propertyId)
         {

@@ -20,7 +20,7 @@ namespace Norvedex.Macro.API
 
         public string GetPropertyValue(NorvedexObject property)
         {
-            return NativeNorvedexVersionInformation.GetProp(property);
+            return NativeNorvedexVersionInformation.GetProp(NativeObjectOf(property));
         }
 
         public string GetPropertyValue(NorvedexId propertyId)
