@@ -39,6 +39,8 @@ public class CommonUtilities
 	{
 		var request = System.Net.WebRequest.Create(sUrl);
 
+        try
+        {
 		if(!String.IsNullOrEmpty(sData))
 		{
 			request.Method = "POST";
@@ -54,9 +56,6 @@ public class CommonUtilities
 			os.Write(bytes, 0, bytes.Length); //Push it out there
 			os.Close();
 		}
-
-        try
-        {
 
             using (var resp = request.GetResponse())
             {

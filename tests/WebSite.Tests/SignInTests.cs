@@ -82,6 +82,9 @@ namespace WebSite.Tests
             Assert.Contains("No security question is recorded", Browser.Text(browser.Post("account.aspx", "Env=Kq8v1Hn2Pz0E&Login=nina&submitcontinue=Continue")));
             Assert.Contains("an activation link has been sent", Browser.Text(browser.Post("account.aspx", "Env=Kq8v1Hn2Pz0E&Login=mary&Answer=Glenmore&submitreinitialize=x")));
             Assert.Contains("<div class=\"error\">The answer is not right.</div>", Browser.Text(browser.Post("account.aspx", "Env=Kq8v1Hn2Pz0E&Login=mary&Answer=Elmwood&submitreinitialize=x")));
+            // A site provider that can't be reached gives the page's failure text, not an error page.
+            using (var down = _f.Start(new Dictionary<string, string> { ["NorvedexSiteProvider"] = "http://127.0.0.1:" + HostedProgram.FreePort() + "/NorvedexSSP" }))
+                Assert.Contains("The password could not be recovered.", Browser.Text(new Browser(down).Post("account.aspx", "Env=Kq8v1Hn2Pz0E&Login=mary&submitcontinue=Continue")));
         }
 
         [Fact]
