@@ -18,8 +18,8 @@ using Newtonsoft.Json.Serialization;
 namespace Norvedex.UAS.Extensions.Core.Configuration
 {
     /// <summary>
-    /// Process-wide holder of the authentication settings. They are read once, on first access to
-    /// Instance, and shared by every later caller.
+    /// Process-wide holder of the authentication settings. They are read once, on the first access to
+    /// Instance that succeeds, and shared by every later caller.
     /// </summary>
     public sealed class UasConfigurationService
     {
@@ -36,10 +36,11 @@ namespace Norvedex.UAS.Extensions.Core.Configuration
                 {
                     if (instance == null)
                     {
-                        instance = new UasConfigurationService();
-                        // Init runs after the instance is assigned but still inside the lock, so
-                        // no other thread can see the instance before the settings are loaded.
+                        // Init runs before the instance is assigned, inside the lock, so no other
+                        // thread can see the instance before the settings are loaded, and an Init
+                        // that throws leaves no instance: the next access tries again.
                         Init();
+                        instance = new UasConfigurationService();
                     }
                     return instance;
                 }
