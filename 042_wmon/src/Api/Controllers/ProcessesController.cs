@@ -32,8 +32,8 @@ namespace wmon.Api.Controllers
             public string creationdate { get; set; }
             public string executablepath { get; set; }
             public string commandline { get; set; }
-            public int virtualsize { get; set; }
-            public int workingsetsize { get; set; }
+            public long virtualsize { get; set; }
+            public long workingsetsize { get; set; }
         }
 
         /// <summary>
@@ -250,12 +250,12 @@ namespace wmon.Api.Controllers
                                 process.commandline = parameters[j];
                                 break;
                             case "VirtualSize":
-                                int virtualsize = 0;
-                                process.virtualsize = int.TryParse(parameters[j], out virtualsize) ? virtualsize : 0;
+                                long virtualsize = 0;
+                                process.virtualsize = long.TryParse(parameters[j], out virtualsize) ? virtualsize : 0;
                                 break;
                             case "WorkingSetSize":
-                                int workingsetsize = 0;
-                                process.workingsetsize = int.TryParse(parameters[j], out workingsetsize) ? workingsetsize : 0;
+                                long workingsetsize = 0;
+                                process.workingsetsize = long.TryParse(parameters[j], out workingsetsize) ? workingsetsize : 0;
                                 break;
                         }
 					}
