@@ -78,7 +78,7 @@ namespace UasConfiguration.Tests
             var published = JObject.Parse(File.ReadAllText(Path.Combine(_site.Config.Folder, "data", "config.json")));
             Assert.Equal(_site.FrontUrl, (string)published["Authentication"]["PublicOrigin"]);
             Assert.Equal(_site.FrontUrl + "/uas", (string)published["WebServices"]["Authentication"]["AuthenticationServerUrl"]);
-            var saved = JObject.Parse(JToken.Parse(Client.GetStringAsync(Api).Result).Value<string>());
+            var saved = JObject.Parse(Client.GetStringAsync(Api).Result);
             Assert.Equal(FrontServer.GoodKey, (string)saved["general"]["frontserver"]["securityKey"]);
         }
 

@@ -26,7 +26,7 @@ namespace Norvedex.UAS.Web.Configuration.Controllers
                 string serverPath = HttpContext.Current.Server.MapPath(Path);
                 string textData = File.ReadAllText(serverPath);
 
-                return Json(textData);
+                return Json(Newtonsoft.Json.Linq.JObject.Parse(textData));
             }
             catch (FileNotFoundException)
             {
