@@ -56,7 +56,7 @@ namespace IdentityProviders.Tests
         [Fact]
         public void Start_LeavesADisabledProvider_AndOneWhoseKeyDiffersInCase_Unconfigured()
         {
-            using (var uas = F.SignInServer(0, url => new JObject
+            using (var uas = F.SignInServer(url => new JObject
             {
                 ["Salesforce"] = new JObject { ["Enabled"] = false, ["ClientId"] = "sf-id", ["ClientSecret"] = "sf-secret", ["CallbackPath"] = "signin-salesforce" },
                 ["CAS"] = new JObject { ["Enabled"] = true, ["CallbackPath"] = "signin-cas" },

@@ -34,7 +34,7 @@ namespace IdentityProviders.Tests
             int uasPort = HostedProgram.FreePort();
             _uasCallback = "http://127.0.0.1:" + uasPort + "/uas/signin-windows";
             Windows = WindowsService();
-            Uas = SignInServer(uasPort, uas => new JObject
+            Uas = SignInServer(uas => new JObject
             {
                 ["Jalririo"] = new JObject { ["Enabled"] = true },
                 ["Salesforce"] = new JObject { ["Enabled"] = true, ["ClientId"] = "sf-id", ["ClientSecret"] = "sf-secret", ["Caption"] = "Salesforce login", ["CallbackPath"] = "signin-salesforce", ["Scope"] = "api;id" },
@@ -44,7 +44,7 @@ namespace IdentityProviders.Tests
                 ["Saml2"] = new JObject { ["Enabled"] = true, ["Caption"] = "ADFS", ["EntityId"] = "urn:adfs", ["MetadaLocation"] = "https://adfs.example/metadata.xml", ["WantAssertionSigned"] = true, ["ContactPerson"] = new JObject { ["Email"] = "it@example.com" } },
                 ["Windows"] = new JObject { ["Enabled"] = true, ["Caption"] = "Windows account", ["ServerUrl"] = Windows.Url.TrimEnd('/') },
                 ["Microsoft"] = new JObject { ["Enabled"] = true, ["ClientId"] = "ms-id", ["ClientSecret"] = "ms-secret", ["Caption"] = "Microsoft account", ["CallbackPath"] = "signin-microsoft" },
-            });
+            }, uasPort);
         }
 
         private Dictionary<string, string> CoreSettings(IDictionary<string, string> settings = null)
@@ -69,7 +69,7 @@ namespace IdentityProviders.Tests
             });
 
         /// <summary>The sign-in server (on this port, a free one if 0) with the plug-ins and these providers' settings (given its address).</summary>
-        public HostedProgram SignInServer(int port, Func<string, JObject> providers)
+        public HostedProgram SignInServer(Func<string, JObject> providers, int port = 0)
         {
             if (port == 0) port = HostedProgram.FreePort();
             string url = "http://127.0.0.1:" + port + "/uas/";
